@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class Effect211 : ITalentEffect
+{
+    public void ApplyEffect(TalentBonus stats, TalentEffectLevel effectLevel, int exValue)
+    {
+        TalentSaveItem talent = TalentManager.LoadTalentSaveDataById(211);
+        // exValue names the spell id; disabling the talent removes that same id from the
+        // exclusions.
+        if (talent.isEnabled)
+        {
+            stats.excludeSpellIds.Add(exValue);
+        }
+        else
+        {
+            stats.excludeSpellIds.Remove(exValue);
+        }
+    }
+}
