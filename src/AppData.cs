@@ -7,10 +7,8 @@ using System.Text;
 using DG.Tweening;
 using Newtonsoft.Json;
 using Steamworks;
-using UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.U2D;
 using UnityEngine.UI;
 
 public class AppData
@@ -1300,12 +1298,12 @@ public class AppData
         WeaponAffixesType type)
     {
         var data = Singleton<DataSource>.Instance.weaponAffixesDatabase.GetData(type);
-        // normal/normal adds the value, normal/percent scales by (1 + add), and percent/percent
+        // flat/flat adds the value, flat/percent scales by (1 + add), and percent/percent
         // adds the value. Any other combination returns baseValue unchanged. For example, base 10
         // with add 0.2 gives 12 in the first two cases.
-        if (data.BonusType == AffixesBonusType.normal)
+        if (data.BonusType == AffixesBonusType.flat)
         {
-            if (data.ComputeType == AffixesBonusType.normal)
+            if (data.ComputeType == AffixesBonusType.flat)
             {
                 baseValue += addValue;
             }

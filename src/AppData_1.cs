@@ -249,7 +249,7 @@ public class SaveItemData
             return itemData;
         if (itemType == BagItemType.Weapon)
             return itemData;
-        if (itemType == BagItemType.Material)
+        if (itemType == BagItemType.Materail)
             return Singleton<DataSource>.Instance.materialsDatabase.GetData(itemId);
 
         if (itemType == BagItemType.Prop)
@@ -271,7 +271,7 @@ public class SaveItemData
             this.itemData = itemData;
         else if (itemData.ItemType == BagItemType.Weapon)
             this.itemData = itemData;
-        else if (itemData.ItemType == BagItemType.Material)
+        else if (itemData.ItemType == BagItemType.Materail)
             itemId = (itemData as MaterialData).Id;
         else if (itemData.ItemType == BagItemType.Prop)
             itemId = (itemData as PropData).Id;

@@ -224,7 +224,7 @@ public class BagGridSlot : MonoBehaviour
     }
 
     // 设置高亮状态
-    public void SetHighlight(bool canPlace)
+    public void SetHighlight(bool canPlace = true)
     {
         if (canPlace)
         {

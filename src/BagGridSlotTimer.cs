@@ -25,7 +25,7 @@ public class BagGridSlotTimer : MonoBehaviour
  
 
     /// <summary>
-    /// Finds the item covering this cell, skipping Platform slots; slot positions are offsets from
+    /// Finds the item covering this cell, skipping Star slots; slot positions are offsets from
     /// the item's bag position. Only page 0 is searched.
     /// </summary>
     BagItem GetStarItem()
@@ -35,7 +35,7 @@ public class BagGridSlotTimer : MonoBehaviour
         {
             foreach (var slot in item.occupiedSlots)
             {
-                if (slot.type == OccupiedSlotType.Platform) continue;
+                if (slot.type == ItemSlotInfoType.Star) continue;
                 if (item.positionInBag + slot.pos == bagGridSlot.gridPos)
                 {
                     return item;

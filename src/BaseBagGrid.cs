@@ -6,14 +6,6 @@ using UnityEngine.UI;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
 
-/// <summary>
-/// Star cells belong to an item's shape but are skipped by every fit, occupy and highlight check.
-/// </summary>
-public enum ItemSlotInfoType
-{
-    Normal,
-    Star
-}
 public enum ItemLayer { Top, Middle, Lowest, Ground }
 [System.Serializable]
 public class ItemSlotInfo

@@ -198,7 +198,7 @@ public class CharacterStats
     /// <returns></returns>
     public float GetStatsBonus(WeaponAffixesType type, AffixesBonusType computeType)
     {
-        WeaponAffixesData data = Singleton<DataSource>.Instance.weaponAffixesDatabase.GetData(type);
+        AffixesData data = Singleton<DataSource>.Instance.weaponAffixesDatabase.GetData(type);
         if (data.ComputeType != computeType)
         {
             return 0;

@@ -163,7 +163,7 @@ public class CharactersAdvManager
         LevelData levelData = GetLevelStructure(saveLevel);
 
         // 计算普通节点 
-        if (advData.BaseNodeBonusType == AffixesBonusType.normal)
+        if (advData.BaseNodeBonusType == AffixesBonusType.flat)
         {
             baseValue += levelData.normalCount * advData.BaseNodebonus;
         }
@@ -185,7 +185,7 @@ public class CharactersAdvManager
         {
             var node = advData.AdvNodes[index];
             // 属性参数1
-            if (node.Bonus1Type == AffixesBonusType.normal)
+            if (node.Bonus1Type == AffixesBonusType.flat)
             {
                 baseValue += node.Bonus1;
             }
@@ -207,7 +207,7 @@ public class CharactersAdvManager
         {
             var node = advData.AdvNodes[index];
             // 属性参数1
-            if (node.Bonus1Type == AffixesBonusType.normal)
+            if (node.Bonus1Type == AffixesBonusType.flat)
             {
                 baseValue += node.Bonus1;
             }

@@ -435,11 +435,11 @@ public class CharaterStatsPanel : UISingleton<CharaterStatsPanel>
         float magicAttackRangeAdd = 0;
         float magicSpeedAdd = 0;
 
-        magicDamageAdd = BaseMagic.DamageAdd();
-        magicNumAdd = BaseMagic.AttackNumAdd();
+        magicDamageAdd = BaseMagic.DamageAdd(null);
+        magicNumAdd = BaseMagic.AttackNumAdd(null);
         magicMulAttackAdd = 0;
-        magicAttackRangeAdd = BaseMagic.AttackRangeAdd();
-        magicSpeedAdd = BaseMagic.MulAttackAdd();
+        magicAttackRangeAdd = BaseMagic.AttackRangeAdd(null);
+        magicSpeedAdd = BaseMagic.MulAttackAdd(null);
 
         // Indices 0 to 4 must match the child order of magicPannel.
         magicStatsItems[0].txtValueAdd.text = AppData.ToPercentString(magicDamageAdd, true, "0%");
@@ -540,7 +540,7 @@ public class CharaterStatsPanel : UISingleton<CharaterStatsPanel>
                         item.txtValueAdd.text = "";
                     }
                 }
-                else if (itemData.BonusType == AffixesBonusType.normal)
+                else if (itemData.BonusType == AffixesBonusType.flat)
                 {
                     //示例：2
                     item.txtValue.text = AppData.ToIntString(baseValue, false, "0");

@@ -299,7 +299,7 @@ public class DropGroupManager : MonoBehaviour
                     newWeightData.id = materialDrop.id;
                     newWeightData.weight = materialDrop.rate;
                     MaterialType type = GetMaterialTypeById(materialDrop.id);
-                    if (sourceType == DropSourceType.Building)
+                    if (sourceType == DropSourceType.Chest)
                     {
                         if (Singleton<DataSource>.Instance.materialsDatabase.GetData(materialDrop.id).Grade == maxGrade)
                         {
@@ -486,7 +486,7 @@ public class DropGroupManager : MonoBehaviour
         // 2. 根据掉落类型处理不想干事件
         switch (chanceType)
         {
-            case DropChanceType.Once:
+            case DropChanceType.Single:
                 HandleWeighted(items, results, dropModifiers);
                 break;
             case DropChanceType.Multiple:
@@ -521,7 +521,7 @@ public class DropGroupManager : MonoBehaviour
         // 2. 根据掉落类型处理不想干事件
         switch (chanceType)
         {
-            case DropChanceType.Once:
+            case DropChanceType.Single:
                 HandleWeighted(items, results, dropModifiers);
                 break;
             case DropChanceType.Multiple:

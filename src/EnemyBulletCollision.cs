@@ -74,7 +74,7 @@ public class EnemyBulletCollision : MonoBehaviour
         }
         else
         {
-            return new DamageResult(finalAtk);
+            return new DamageResult(finalAtk, false);
         }
     }
 }

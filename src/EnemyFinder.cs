@@ -9,7 +9,7 @@ using UnityEngine;
 public class EnemyFinder : MonoBehaviour
 {
     // 按“离 position 距离从近到远”排序后，返回最近的 count 个敌机
-    public static List<EnemyHurtCollision> GetNearestEnemy(Vector2 position, float radius, int count, EnemyManager excludedTarget = null)
+    public static List<EnemyHurtCollision> GetNearestEnemy(Vector2 position, float radius, int count = int.MaxValue, EnemyManager excludedTarget = null)
     {
         // 1. 查询范围内所有碰撞体（只筛选 EnemyHurt 层）
         LayerMask enemyLayer = LayerMask.GetMask(LayerTag.EnemyHurt.ToString());

@@ -1,11 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Belnelio;
-using DamageNumbersPro;
 using DG.Tweening;
 using UnityEngine;
-using UnityEngine.Rendering.Universal.Internal;
 
 public class EnemyManager : MonoBehaviour
 {
@@ -171,7 +168,7 @@ public class EnemyManager : MonoBehaviour
             }
         }
     }  
-    public void TakeDamage(DamageResult damage, GameObject attacker, bool isKnock = true, float knockValue = 0.12f)
+    public void TakeDamage(DamageResult damage, GameObject attacker = null, bool isKnock = true, float knockValue = 0.12f, bool showTxt = true)
     {
         // Damage is ignored entirely while invincible, dead or globally frozen, so no hit effect,
         // sound or damage number is shown either.
@@ -229,7 +226,7 @@ public class EnemyManager : MonoBehaviour
         // The total counts the adjusted damage, including the 1-point floor, and not the raw hit
         // value.
         ScenePlayerData.totalDamage += damage.Damage;
-        UISingleton<GameManager>.Instance.ShowDamage(Center.position, damage, DamageNumberType.Enemy, EnemyStats.enemyData.IsBoss ? 3 : 1);
+        if (showTxt) UISingleton<GameManager>.Instance.ShowDamage(Center.position, damage, DamageNumberType.Enemy, EnemyStats.enemyData.IsBoss ? 3 : 1);
 
         // Death handling runs on the hit that first takes HP to zero or below. Later hits return
         // early on the IsAlive check.
@@ -343,7 +340,7 @@ public class EnemyManager : MonoBehaviour
             DropGroupManager.DoDrop(this.transform, dropItems, 1f);
         }
     }
-    public void ToDead(bool isCrit, GameObject attacker)
+    public void ToDead(bool isCrit, GameObject attacker = null)
     {
         // ToDead can be reached from a lethal hit and again from the boss-death sweep. The isDying
         // flag makes the second call do nothing.

@@ -118,7 +118,7 @@ public class ForgeChainSegments : MonoBehaviour
 
 
     }
-    public void Retract(float duration)
+    public void Retract(float duration = 0)
     {
         if (duration == 0)
         {

@@ -18,6 +18,8 @@ public class GameInitializer : MonoBehaviour
         {
             // 数据
             transform.Find("DataSource").gameObject.SetActive(true);
+            // 读取存档（存档的关卡记录要按数据表补齐，所以在数据之后、其余初始化之前）
+            AppData.LoadData();
             // 技能管理器
             transform.Find("SkillManager").gameObject.SetActive(true);
             // 音频管理器

@@ -12,6 +12,25 @@ public static class GameInput
 
     public static float StickDeadzone => AudioSave.Data.stickDeadzone;
 
+    private static int _inputModeFrame = -1;
+
+    // 输入模式：本帧键鼠有按下则切到键鼠，手柄有按键或摇杆出死区则切到手柄（每帧只判一次）
+    private static void PollInputMode()
+    {
+        if (_inputModeFrame == Time.frameCount) return;
+        _inputModeFrame = Time.frameCount;
+        if (Input.anyKeyDown) { InputModeState.Set(InputMode.MouseKeyboard); return; }
+        var pad = GetEffectiveGamepad();
+        if (pad == null) return;
+        if (GetMoveStickValue(pad).sqrMagnitude > StickDeadzone * StickDeadzone
+            || pad.buttonSouth.wasPressedThisFrame || pad.buttonEast.wasPressedThisFrame
+            || pad.buttonWest.wasPressedThisFrame || pad.buttonNorth.wasPressedThisFrame
+            || pad.startButton.wasPressedThisFrame || pad.dpad.up.wasPressedThisFrame
+            || pad.dpad.down.wasPressedThisFrame || pad.dpad.left.wasPressedThisFrame
+            || pad.dpad.right.wasPressedThisFrame)
+            InputModeState.Set(InputMode.Gamepad);
+    }
+
     public static Gamepad GetEffectiveGamepad()
     {
         int frame = Time.frameCount;
@@ -359,6 +378,7 @@ public static class GameInput
     // 返回单轴方向
     public static Vector2Int NavigateDirPressedThisFrame()
     {
+        PollInputMode();
         // 鼠标键盘独立路径 — 避免手柄默认值吞掉键盘输入
         if (InputModeState.IsMouseKeyboard)
         {
@@ -398,6 +418,7 @@ public static class GameInput
 
     public static Vector2 Move()
     {
+        PollInputMode();
         float deadzone = StickDeadzone * StickDeadzone;
 
         // 鼠标键盘独立路径 — 避免手柄默认值吞掉键盘输入

@@ -1,9 +1,7 @@
 using DG.Tweening;
 using System.Collections;
 using System.Collections.Generic;
-using Unity.VisualScripting;
 using UnityEngine;
-using UnityEngine.Rendering.Universal;
 using UnityEngine.UI;
 
 /// <summary>
@@ -125,7 +123,7 @@ public class GameManager : UISingleton<GameManager>
 
         // Awake needs the level data only to decide which progress bar is visible; exactly one of
         // the two is active afterwards.
-        MapLevelDataList mapLevelDataList = Singleton<DataSource>.Instance.mapLevelDatabase.GetData(AppData.curMapLevel, AppData.curMapLevelDifficulty);
+        MapLevelData mapLevelDataList = Singleton<DataSource>.Instance.mapLevelDatabase.GetData(AppData.curMapLevel, AppData.curMapLevelDifficulty);
         if (mapLevelDataList.IsGiftLevel)
         {
             uiGiftProgress.gameObject.SetActive(true);
@@ -237,9 +235,9 @@ public class GameManager : UISingleton<GameManager>
                     // is still passed to OnChoiceUpgrade.
                     UpgradeChoiceData upgradeChoiceData = null;
                     // 根据状态类型确定强化选择ID
-                    if (buffType == BuffType.Hurt)
+                    if (buffType == BuffType.Poison)
                     {
-                        // 流血状态强化ID = 25
+                        // 毒素状态强化ID = 25
                         upgradeChoiceData = Singleton<DataSource>.Instance.upgradeChoicesDatabase.GetData(25);
                     }
                     else if (buffType == BuffType.Fire)
@@ -347,18 +345,18 @@ public class GameManager : UISingleton<GameManager>
             return;
 
         Color _showColor = Color.white;
-        if (type == DamageNumberType.Attack)
+        if (type == DamageNumberType.Enemy)
         {
             //玩家受伤-让伤害数字与主角回血/扣血状态同步，展示复合
             if (Singleton<PlayerManager>.Instance.DamageFloatType == -1)
             {
                 _showColor = Color.green;
-                Singleton<PlayerManager>.Instance.DamageFloatType = (int)DamageNumberType.Attack;
+                Singleton<PlayerManager>.Instance.DamageFloatType = (int)DamageNumberType.Enemy;
             }
             else if (Singleton<PlayerManager>.Instance.DamageFloatType == 1)
             {
                 _showColor = Color.red;
-                Singleton<PlayerManager>.Instance.DamageFloatType = (int)DamageNumberType.Attack;
+                Singleton<PlayerManager>.Instance.DamageFloatType = (int)DamageNumberType.Enemy;
             }
             else
             {
@@ -403,8 +401,8 @@ public class GameManager : UISingleton<GameManager>
         // The floor of 1 keeps Log10 at zero or above, even for zero damage.
         float _absDamage = Mathf.Max(1f, Mathf.Abs(damage.Damage));
         float _widthByDamage = 1f;
-        // Example: 1000 Attack damage gives 0.98 + 3 * 0.11 = 1.31.
-        if (type == DamageNumberType.Attack)
+        // Example: 1000 Enemy damage gives 0.98 + 3 * 0.11 = 1.31.
+        if (type == DamageNumberType.Enemy)
         {
             // 5位伤害(约110000级) 接近最大宽度，3位伤害(约100级) 保持紧凑
             _widthByDamage = Mathf.Clamp(0.98f + Mathf.Log10(_absDamage) * 0.11f, 0.98f, 1.42f);

@@ -1,6 +1,5 @@
 using DG.Tweening;
 using UnityEngine;
-using UnityEngine.Rendering.Universal;
 using System;
 	/// <summary>
 	/// Bomb spell: throws bombs that explode and then leave a lingering damage area.

@@ -150,7 +150,7 @@ public class MagicHurtCollision : MonoBehaviour
             enemy.enemyManager.TakeDamage(baseMagic.GetDamage(enemy.enemyManager, GetAttackBonus()), this.gameObject, baseMagic.magicData.HasKnockback || isForceKnock, 0.12f);
         }
         baseMagic.OnTriggerEnemy(this, enemy);
-        if (baseMagic.magicData.DamageType == DamageType.Physical && TalentManager.talentBonus.bleedOnPhysicalDmg > 0)
+        if (baseMagic.magicData.DamageType == MagicDamageType.Physical && TalentManager.talentBonus.bleedOnPhysicalDmg > 0)
         {
             enemy.enemyManager.SetBleedStatus(true);
         }

@@ -15,6 +15,7 @@ public class MapBuilding13 : MapBuildingBase
    {
       // Frozen until the altar is applied.
       animator.speed = 0;
+      ScenePlayerData.exitBuilding = gameObject;
    } 
 
    public override void Start()

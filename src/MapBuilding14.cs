@@ -29,6 +29,7 @@ public class MapBuilding14 : MapBuildingBase
 
 	private void Awake()
 	{
+		ScenePlayerData.exitBuilding = base.gameObject;
 	}
 
 	public override void Start()

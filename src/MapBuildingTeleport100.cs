@@ -17,6 +17,7 @@ public class MapBuildingTeleport100 : MapBuildingBase
 	private void Awake()
 	{
 		SetOpen(value: false);
+		ScenePlayerData.exitBuilding = base.gameObject;
 	}
 
 	public void SetOpen(bool value)

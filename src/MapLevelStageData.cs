@@ -133,3 +133,37 @@ public class MapLevelStageExp
     public int Exp => exp;
     public int UpgradeExp => upgradeExp;
 }
+
+/// <summary>
+/// A level's difficulty table: one stage reward per difficulty (its index is the difficulty),
+/// the factors the player can raise before a run, and the mutation exp steps of each difficulty.
+/// Desc is a format string.
+/// </summary>
+[Serializable]
+public class MapLevelStageData
+{
+    [SerializeField, Header("关卡（从1开始）")]
+    private int level;
+
+    [SerializeField, Header("关卡名称")]
+    private LocalizedText name;
+
+    [SerializeField, Header("关卡描述")]
+    private LocalizedText desc;
+
+    [SerializeField, Header("各难度奖励")]
+    private List<MapLevelStageReward> stageRewards;
+
+    [SerializeField, Header("难度因素")]
+    private List<MapLevelFactor> levelFactors;
+
+    [SerializeField, Header("难度变异值")]
+    private List<MapLevelStageExp> levelStageExps;
+
+    public int Level => level;
+    public string Name => name.GetText();
+    public string Desc => desc.GetText();
+    public List<MapLevelStageReward> StageRewards => stageRewards;
+    public List<MapLevelFactor> LevelFactors => levelFactors;
+    public List<MapLevelStageExp> LevelStageExps => levelStageExps;
+}

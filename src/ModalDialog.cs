@@ -1,7 +1,6 @@
 using DG.Tweening;
 using TMPro;
 using System;
-using Coffee.UIEffects;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Lean.Pool;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

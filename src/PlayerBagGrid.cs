@@ -53,7 +53,7 @@ public class PlayerBagGrid : BaseBagGrid {
         set
         {
             showType = value;
-            if (showType == PlayerBagGridShowType.Normal)
+            if (showType == PlayerBagGridShowType.Bag)
             {
                 bgImage.sprite = spriteBg1;
 
@@ -327,8 +327,8 @@ public class PlayerBagGrid : BaseBagGrid {
     }
     /// <summary>
     /// On a real placement change this saves outside battle, charges gold for shop items, and rolls
-    /// the material bonus. It then refreshes the primary weapon and stars for the moved item. The
-    /// reset for removals runs even during initialization.
+    /// the material bonus. It then refreshes the primary weapon, stars and timed props for the moved
+    /// item. The reset for removals runs even during initialization.
     /// </summary>
     public override void OnPlaceItemChange(BagItem item,bool isAdd)
     {
@@ -351,7 +351,7 @@ public class PlayerBagGrid : BaseBagGrid {
                     // “买一送一” 购买
                     if (item.OriginalGrid == ShopBuyBagGrid.Instance)
                     {
-                        if (item.BagItemBase.ItemType == BagItemType.Material)
+                        if (item.BagItemBase.ItemType == BagItemType.Materail)
                         {
                             // The roll succeeds with probability materialBuyOneGetOneProb; for
                             // example, 0.25 gives the free copy on about one purchase in four.
@@ -375,6 +375,7 @@ public class PlayerBagGrid : BaseBagGrid {
             }
             
             UpdateItemStarEnable(item);
+            Singleton<PlayerManager>.Instance.ItemTimerManager.OnItemChange(item, isAdd);
             // 更新角色属性面板
             UISingleton<CharaterStatsPanel>.Instance.UpdateStats();
             
@@ -497,7 +498,7 @@ public class PlayerBagGrid : BaseBagGrid {
         
         foreach (ItemSlotInfo slot in bagItem.occupiedSlots)
         {
-            if (slot.type != ItemSlotInfoType.Normal)
+            if (slot.type != ItemSlotInfoType.Item)
             {
                 BagItem sourceItem ;
                 if (bagItem.curBagGrid == PlayerBagGrid.Instance && AppData.IsStarActive(bagItem.positionInBag, bagItem, slot, out sourceItem))
@@ -519,7 +520,7 @@ public class PlayerBagGrid : BaseBagGrid {
             {
                 foreach (ItemSlotInfo slot1 in item.occupiedSlots)
                 {
-                    if (slot1.type != ItemSlotInfoType.Normal)
+                    if (slot1.type != ItemSlotInfoType.Item)
                     {
                         foreach (var slot in bagItem.occupiedSlots)
                         {

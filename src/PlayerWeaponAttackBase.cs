@@ -191,7 +191,7 @@ public class PlayerWeaponAttackBase : MonoBehaviour
             {
                 foreach (var slot in item.occupiedSlots)
                 {
-                    if (slot.type != SlotType.Empty)
+                    if (slot.type != ItemSlotInfoType.Item)
                     {
                         BagItem other = null;
                         if (AppData.IsStarActive(item.positionInBag, item, slot, out other))
@@ -221,7 +221,7 @@ public class PlayerWeaponAttackBase : MonoBehaviour
             {
                 foreach (var slot in item.occupiedSlots)
                 {
-                    if (slot.type != SlotType.Empty)
+                    if (slot.type != ItemSlotInfoType.Item)
                     {
                         BagItem other = null;
                         if (AppData.IsStarActive(item.positionInBag, item, slot, out other))

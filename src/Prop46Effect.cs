@@ -36,7 +36,7 @@ public class Prop46Effect : MonoBehaviour
     {
         float speed = 1 * 2;
         float range = 1 * 3;
-        // Returns up to 2 enemies, but only the first is targeted.
+        // Returns every enemy within 2 units, but only the nearest is targeted.
         var enemys = EnemyFinder.GetNearestEnemy(center.position, 2);
 
         if (enemys.Count == 0)

@@ -1,4 +1,3 @@
-using Lean.Pool;
 using System.Linq;
 using System.Collections.Generic;
 using TMPro;
@@ -98,7 +97,7 @@ public class PropStats : ItemStatsPanel
 
         switch (type)
         {
-            case BagItemType.Material:
+            case BagItemType.Materail:
                 {
                     MaterialData material = bagItem.BagItemBase as MaterialData;
 

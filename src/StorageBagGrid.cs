@@ -62,7 +62,7 @@ public class StorageBagGrid : BaseBagGrid
 
   public static StorageBagGrid Instance { get; private set; }
 
-  public void FlipBg(bool value)
+  public void FlipBg(bool value = true)
   {
   }
 
@@ -748,7 +748,7 @@ public class StorageBagGrid : BaseBagGrid
         {
           // Gold is charged here, after placement, and matches the check in CanPlaceItemHandle.
           AppData.UsePlayerGold(item.GetRealPrice(), true);
-          if (item.BagItemBase.ItemType == BagItemType.Material)
+          if (item.BagItemBase.ItemType == BagItemType.Materail)
           {
             if (UnityEngine.Random.Range(0f, 1f) < TalentManager.talentBonus.materialBuyOneGetOneProb)
             {

@@ -106,13 +106,13 @@ public class TalentBoardScript : MonoBehaviour
             level.text = saveData.level + "/" + levls.Length;
         }
 
-        if (type == TalentType.Main || type == TalentType.Enable)
+        if (type == TalentType.Normal || type == TalentType.Enable)
         {
             
             descBox1.SetActive(true);
             descBox2.SetActive(false);
             //value2是是否启用
-            if (data.talentKind == TalentKind.Free)
+            if (data.talentKind == TalentKind.Default)
             {
                 label2.SetActive(false);
                 value2.gameObject.SetActive(false);
@@ -166,7 +166,7 @@ public class TalentBoardScript : MonoBehaviour
                     costMoney = levls[saveData.level].cost;
                 }
 
-                if (data.talentKind == TalentKind.Free)
+                if (data.talentKind == TalentKind.Default)
                 {
                     btn1Obj_active.SetActive(true);
                     btn1Obj_disable.SetActive(false);
@@ -212,7 +212,7 @@ public class TalentBoardScript : MonoBehaviour
             costType = data.currencyType;
             moneyIcon.sprite = getCostIcon(data.currencyType);
             // Coins get a gold tint. Every other currency gets a pale cyan tint.
-            if (data.currencyType == CurrencyType.Coins)
+            if (data.currencyType == CurrencyType.Gold)
             {
                 cost.color = new Color(0.9372549f, 0.7137255f, 0.25882354f);
             }
@@ -238,7 +238,7 @@ public class TalentBoardScript : MonoBehaviour
             {
                 for (int i = 0; i < levls.Length; i++)
                 {
-                    if (data.talentBonusType == TalentBonusType.percentage)
+                    if (data.talentBonusType == TalentBonusType.percent)
                     {
                         // curLevel - 1 is the index of the current tier, and that entry is drawn
                         // green. At level 0 this is -1, so no entry matches and every value is
@@ -587,7 +587,7 @@ public class TalentBoardScript : MonoBehaviour
     {
         // The sprite order in the money array is fixed by these indexes: 0 Soul Ingot, 1 Soul
         // Dust, 2 Soul Thread, 3 Coins. Any other currency returns null.
-        if (mCostType == CurrencyType.Coins)
+        if (mCostType == CurrencyType.Gold)
         {
             return money[3];
         }
@@ -611,7 +611,7 @@ public class TalentBoardScript : MonoBehaviour
 
     public string getCostMsg(CurrencyType mCostType)
     {
-        if (mCostType == CurrencyType.Coins)
+        if (mCostType == CurrencyType.Gold)
         {
             var pdata = Singleton<DataSource>.Instance.promptsDatabase.GetData("金币不足");
             return pdata.Content;
@@ -643,7 +643,7 @@ public class TalentBoardScript : MonoBehaviour
     /// </summary>
     public bool UseCost(CurrencyType mCostType, long cost)
     {
-        if (mCostType == CurrencyType.Coins)
+        if (mCostType == CurrencyType.Gold)
         {
             return AppData.UsePlayerGold(cost);
         }
@@ -837,7 +837,7 @@ public class TalentBoardScript : MonoBehaviour
     /// </summary>
     static object FormatTalentValue(float value, TalentBonusType type)
     {
-        if (type == TalentBonusType.percentage)
+        if (type == TalentBonusType.percent)
         {
             return (value * 100f).ToString() + "%";
         }

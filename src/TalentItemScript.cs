@@ -31,7 +31,7 @@ public class TalentItemScript : MonoBehaviour
 
             // Level markers are numbered from 1, so "Level1" through "LevelN" are shown for N
             // configured levels.
-            if (type == TalentType.Active || type == TalentType.Enable)
+            if (type == TalentType.Normal || type == TalentType.Enable)
             {
                 for (int i = 0; i < item.talentEffectLevels.Length; i++)
                 {

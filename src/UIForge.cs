@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 
-using BagItems;
 
 using DG.Tweening;
 
 using TMPro;
 
-using Unity.VisualScripting;
 using UnityEngine.InputSystem;
 
 using UnityEngine;

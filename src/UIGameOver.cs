@@ -30,7 +30,7 @@ public class UIGameOver : UISingleton<UIGameOver>, IGamepadNorthPrimaryAction
 
     private void Start()
     {
-        if (AppData.saveData.currentLanguage != LanguageType.CN)
+        if (AppData.saveData.currentLanguage != LanguageManager.Language.Chinese)
         {
             imgTitle.GetComponent<Image>().sprite = spriteTitleEn;
             imgTitle.GetComponent<Image>().SetNativeSize();

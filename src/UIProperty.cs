@@ -168,7 +168,7 @@ public class UIProperty : UISingleton<UIProperty>, IGamepadNorthPrimaryAction
             var bookItem = bookItems[i];
             if (bookItem == null)
                 continue;
-            // Damage also follows Fire and CritDamage, receiving the changed stat's level as its
+            // Damage also follows Attack and CritDamage, receiving the changed stat's level as its
             // temporary bonus.
             if (bookItem.Type == changedType)
             {
@@ -176,8 +176,8 @@ public class UIProperty : UISingleton<UIProperty>, IGamepadNorthPrimaryAction
                 continue;
             }
 
-            // 火焰暂存变化时，攻击图标也要刷新。
-            if (changedType == WeaponAffixesType.Fire && bookItem.Type == WeaponAffixesType.Damage)
+            // 力量暂存变化时，攻击图标也要刷新。
+            if (changedType == WeaponAffixesType.Attack && bookItem.Type == WeaponAffixesType.Damage)
             {
                 bookItem.SetTempBonusByLevel(level);
             }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using Unity.VisualScripting;
 using TMPro;
 
 public class UISelectLevelLeft : UISingleton<UISelectLevelLeft>

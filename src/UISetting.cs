@@ -803,11 +803,11 @@ public class UISetting : UISingleton<UISetting>
 		{
 			if (muted.isOn)
 			{
-				AudioSave.SetMute(isMuted: true);
+				AudioSave.SetMute(mute: true);
 			}
 			else
 			{
-				AudioSave.SetMute(isMuted: false);
+				AudioSave.SetMute(mute: false);
 			}
 			AudioSave.Save();
 		}

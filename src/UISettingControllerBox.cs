@@ -286,7 +286,7 @@ public class UISettingControllerBox : MonoBehaviour
         }
 
         // Used only when no localized component is assigned.
-        return LanguageManager.GetLanguage() == Language.Chinese ? chineseFallback : englishFallback;
+        return LanguageManager.GetLanguage() == LanguageManager.Language.Chinese ? chineseFallback : englishFallback;
     }
 
     private static bool IsGamepadConnected()

@@ -48,7 +48,7 @@ public class UISkill : UISingleton<UISkill>
         {
             txtValue.text = AppData.ToPercentString(value);
         }
-        else if (type == UISkillType.Number)
+        else if (type == UISkillType.Timer)
         {
             timeCount = curValue;
             txtValue.text = ((int)value).ToString();
@@ -67,7 +67,7 @@ public class UISkill : UISingleton<UISkill>
 
     private void Update()
     {
-        if (type == UISkillType.Number)
+        if (type == UISkillType.Timer)
         {
             timeCount -= Time.deltaTime;
             // Below zero the countdown clamps to 0 and hides. A deactivated object gets no Update,

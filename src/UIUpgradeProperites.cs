@@ -352,7 +352,7 @@ public class UIUpgradeProperites : MonoBehaviour
                 {
                     // Each set flag of the MagicTag flags value except the "_" member becomes one
                     // tag name. Names are space-separated with a trailing space.
-                    foreach (MagicTag tag in System.Enum.GetValues(typeof(MagicTag)).Cast<MagicTag>().Where(t => (t != MagicTag._)&& magicData.MagicTag.HasFlag(t)).ToList())
+                    foreach (MagicTag tag in System.Enum.GetValues(typeof(MagicTag)).Cast<MagicTag>().Where(t => (t != MagicTag.None)&& magicData.MagicTag.HasFlag(t)).ToList())
                     {
                         try
                         {

@@ -353,7 +353,7 @@ public static class UpgradeChoicesManager
                         break;
                 }
             }
-            else if (upgradeData.TargetType == UpgradeTargetType.Constraint)
+            else if (upgradeData.TargetType == UpgradeTargetType.Affix)
             {
                 if (AppData.GetAffixesRelatedTypes(WeaponAffixesType.Hp).Contains(upgradeData.AffixesType))
                 {

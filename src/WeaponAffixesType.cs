@@ -1,9 +1,5 @@
 using System;
-using EXIT.Core;
-using EXIT.Data;
-using EXIT.UI;
 using Fungus;
-using EXIT_AP_Framework.Resource;
 using UnityEngine;
 
 /// <summary>

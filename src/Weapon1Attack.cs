@@ -1,0 +1,7 @@
+/// <summary>
+/// 斩击
+/// Shape 1: a slash in front of the hero; has fire, ice, electric and poison prefabs.
+/// </summary>
+public class Weapon1Attack : WeaponShapeAttack
+{
+}
