@@ -3,6 +3,7 @@
 using System;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Audio;
 
 public static class BattleScene
 {
@@ -16,38 +17,71 @@ public static class BattleScene
     /// <summary>Assigns each database of DataSource from src/Resources/Data/&lt;TypeName&gt;.json, as the inspector would.</summary>
     public static void LoadDatabases(DataSource dataSource)
     {
-        MethodInfo load = typeof(Resources).GetMethod(nameof(Resources.Load));
         foreach (FieldInfo field in typeof(DataSource).GetFields(BindingFlags.Public | BindingFlags.Instance))
-        {
-            if (!typeof(ScriptableObject).IsAssignableFrom(field.FieldType)) continue;
-            object db = load.MakeGenericMethod(field.FieldType).Invoke(null, new object[] { "Data/" + field.FieldType.Name });
-            if (db != null) field.SetValue(dataSource, db);
-        }
+            if (typeof(ScriptableObject).IsAssignableFrom(field.FieldType))
+                field.SetValue(dataSource, Load(field.FieldType));
     }
 
-    /// <summary>A child of parent, inactive until the game activates it, with the given components.</summary>
-    public static GameObject Child(Transform parent, string name, params Type[] components)
+    /// <summary>The database asset of a type, from src/Resources/Data/&lt;TypeName&gt;.json.</summary>
+    public static object Load(Type type) =>
+        typeof(Resources).GetMethod(nameof(Resources.Load)).MakeGenericMethod(type).Invoke(null, new object[] { "Data/" + type.Name });
+
+    /// <summary>Sets a serialized field (public or private [SerializeField], declared on the type or a base), as the inspector would.</summary>
+    public static T Set<T>(T target, string field, object value)
+    {
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+            if (f == null) continue;
+            f.SetValue(target, value);
+            return target;
+        }
+        throw new MissingFieldException(target.GetType().Name, field);
+    }
+
+    /// <summary>A GameObject under parent (null: a scene root) with the given components; inactive ones stay inactive until the game activates them.</summary>
+    public static GameObject Object(Transform parent, string name, bool active, params Type[] components)
     {
         var go = new GameObject(name);
-        go.SetActive(false);
-        go.transform.SetParent(parent, false);
+        if (!active) go.SetActive(false);
+        if (parent != null) go.transform.SetParent(parent, false);
         foreach (Type t in components) go.AddComponent(t);
         return go;
     }
 
-    /// <summary>Builds the scene root: GameInitializer with its inactive children, then activates it.</summary>
+    /// <summary>A child of parent, inactive until the game activates it, with the given components.</summary>
+    public static GameObject Child(Transform parent, string name, params Type[] components) => Object(parent, name, false, components);
+
+    /// <summary>A blank prefab (an asset Instantiate copies) with the given components.</summary>
+    public static GameObject Prefab(string name, params Type[] components)
+    {
+        var go = EngineLoop.MarkAsPrefab(new GameObject(name));
+        foreach (Type t in components) go.AddComponent(t);
+        return go;
+    }
+
+    /// <summary>Builds the scene: GameInitializer with its inactive children, activated first (its Awake is the game's
+    /// bootstrap), then the rest of the scene that the started scripts look up. Returns the GameInitializer root.</summary>
     public static GameObject Build()
     {
-        var root = new GameObject("GameInitializer");
-        root.SetActive(false);
+        var root = Object(null, "GameInitializer", false);
         LoadDatabases(Child(root.transform, "DataSource", typeof(DataSource)).GetComponent<DataSource>());
         Child(root.transform, "SkillManager", typeof(SkillManager));
-        Child(root.transform, "AudioManager", typeof(AudioManager));
+        BuildAudioManager(root.transform);
         Child(root.transform, "UIManager", typeof(UIManager));
         BuildPlayer(root.transform);
         root.AddComponent<GameInitializer>();
         root.SetActive(true);
         return root;
+    }
+
+    static void BuildAudioManager(Transform parent)
+    {
+        var audio = Child(parent, "AudioManager", typeof(AudioManager)).GetComponent<AudioManager>();
+        audio.db = (AudioDatabase)Load(typeof(AudioDatabase));
+        var mixer = new AudioMixer();
+        foreach (string group in new[] { "masterGroup", "musicGroup", "sfxGroup" })
+            Set(audio, group, new AudioMixerGroup(mixer));
     }
 
     static GameObject BuildPlayer(Transform parent)

@@ -202,7 +202,7 @@ public class EnemyManager : MonoBehaviour
                 // clears during boss slow motion.
                 DOVirtual.DelayedCall(AppData.knockBackInterval, () => isKnocked = false, true);
             }
-            Defeated();
+            StartCoroutine(Defeated());
         }
 
         // isDamaging stays set until Flash finishes, so overlapping hits do not start overlapping

@@ -201,6 +201,12 @@ public class QuickBagGrid : BaseBagGrid
         {
             return false;
         }
+        // 从商店买来的道具同背包、仓库一样要付得起
+        if (item.OriginalGrid != null && (item.OriginalGrid == ShopBuyBagGrid.Instance || item.OriginalGrid == ShopSellBagGrid.Instance)
+            && AppData.saveData.playerGold - item.GetRealPrice() < 0)
+        {
+            return false;
+        }
         return true;
     }
 

@@ -201,7 +201,7 @@ public class UIConverter : UISingleton<UIConverter>, IGamepadNorthPrimaryAction
         // Storage view reuses the player bag's position, so only one of the two is shown at a
         // time.
         TempBagGrid.Instance.Show(new Vector2(-42, 0));
-        PlayerBagGrid.Instance.Hide();
+        PlayerBagGrid.Instance.Hide(false, false);
         switchStorage.SetHighlight(true);
         switchBag.SetHighlight(false);
         isShowStorage = true;
@@ -210,7 +210,7 @@ public class UIConverter : UISingleton<UIConverter>, IGamepadNorthPrimaryAction
     public void OnClickBag()
     {
         PlayerBagGrid.Instance.Show(new Vector2(-42, 0));
-        TempBagGrid.Instance.Hide();
+        TempBagGrid.Instance.Hide(false, false);
         switchStorage.SetHighlight(false);
         switchBag.SetHighlight(true);
         isShowStorage = false;
