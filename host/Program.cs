@@ -2,6 +2,7 @@
 // Usage: dotnet run --project host -- <save folder> [frames]
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 public static class Program
@@ -18,10 +19,18 @@ public static class Program
         int frames = args.Length > 1 ? int.Parse(args[1]) : 300;
 
         Application.persistentDataPath = folder;
+        Debug.Log($"[host] save folder {folder}: {(Directory.GetFiles(folder, "*.sav").Length > 0 ? "a save is there" : "no save yet")}");
         BattleScene.DefineLayers();
         EngineLoop.RunRuntimeInitializeMethods(typeof(GameInitializer).Assembly);
         BattleScene.Build();
         int ran = EngineLoop.Run(frames);
+
+        // What the run left, as read from the game's own objects.
+        Debug.Log($"[host] save: {AppData.saveData.levelRecords.Count} level record(s), {AppData.saveData.BagItems.Count} bag item(s)");
+        foreach (BagItem item in PlayerBagGrid.Instance.itemDatas[0])
+            Debug.Log($"[host] bag: {item.BagItemBase.GetType().Name} {(item.BagItemBase as WeaponData)?.Name} shape {(item.BagItemBase as WeaponData)?.ShapeId} at {item.positionInBag}");
+        var attacks = PlayerManager.Instance.GetComponentsInChildren<PlayerWeaponAttackBase>().Select(a => a.GetType().Name);
+        Debug.Log($"[host] player's weapon attack: {string.Join(", ", attacks)}");
         Debug.Log($"[host] ran {ran} frames; {EngineLoop.Exceptions.Count} exception(s) in scripts");
         return EngineLoop.Exceptions.Count == 0 ? 0 : 1;
     }

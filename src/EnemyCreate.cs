@@ -3,8 +3,9 @@ using UnityEngine;
 public class EnemyCreate:MonoBehaviour
 {
     /// <summary>
-    /// Spawns from the pool and re-initialises it. IniData runs before the stats bonus, so the
-    /// bonus scales freshly reset stats. The enemy is registered in ScenePlayerData.enemies.
+    /// Spawns from the pool and re-initialises it. The stats bonus is set before IniData, so the
+    /// enemy starts at the full HP of its bonused maximum. The enemy is registered in
+    /// ScenePlayerData.enemies.
     /// </summary>
     public static T CreateEnemy<T>(int enemyId,Vector2 pos,float statsBonus = 1f) where T:EnemyManager
     {
@@ -16,8 +17,8 @@ public class EnemyCreate:MonoBehaviour
         var enemyManager = enemy.GetOrAddComponent<T>();
         enemyManager.Id = enemyId;
         enemyManager.buffManager = buff;
-        enemyManager.IniData();
         enemyManager.EnemyStats.SetMapLevelStatsBonus(statsBonus);
+        enemyManager.IniData();
 
         ScenePlayerData.enemies.Add(enemyManager);
         return enemyManager;

@@ -19,15 +19,18 @@ public static class GameInput
     {
         if (_inputModeFrame == Time.frameCount) return;
         _inputModeFrame = Time.frameCount;
-        if (Input.anyKeyDown) { InputModeState.Set(InputMode.MouseKeyboard); return; }
         var pad = GetEffectiveGamepad();
-        if (pad == null) return;
-        if (GetMoveStickValue(pad).sqrMagnitude > StickDeadzone * StickDeadzone
-            || pad.buttonSouth.wasPressedThisFrame || pad.buttonEast.wasPressedThisFrame
+        bool padPressed = pad != null && (pad.buttonSouth.wasPressedThisFrame || pad.buttonEast.wasPressedThisFrame
             || pad.buttonWest.wasPressedThisFrame || pad.buttonNorth.wasPressedThisFrame
             || pad.startButton.wasPressedThisFrame || pad.dpad.up.wasPressedThisFrame
             || pad.dpad.down.wasPressedThisFrame || pad.dpad.left.wasPressedThisFrame
-            || pad.dpad.right.wasPressedThisFrame)
+            || pad.dpad.right.wasPressedThisFrame || pad.leftShoulder.wasPressedThisFrame
+            || pad.rightShoulder.wasPressedThisFrame || pad.leftTrigger.wasPressedThisFrame
+            || pad.rightTrigger.wasPressedThisFrame || pad.leftStickButton.wasPressedThisFrame
+            || pad.rightStickButton.wasPressedThisFrame);
+        // Input.anyKeyDown counts the pad's buttons too, so a pad press is not taken for a key.
+        if (Input.anyKeyDown && !padPressed) { InputModeState.Set(InputMode.MouseKeyboard); return; }
+        if (padPressed || (pad != null && GetMoveStickValue(pad).sqrMagnitude > StickDeadzone * StickDeadzone))
             InputModeState.Set(InputMode.Gamepad);
     }
 

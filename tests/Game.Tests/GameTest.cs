@@ -24,6 +24,7 @@ public abstract class GameTest : IDisposable
         Application.persistentDataPath = SaveFolder;
         BattleScene.DefineLayers();
         UnityEngine.Random.InitState(12345);
+        ResetSessionStatics();
     }
 
     public void Dispose()
@@ -38,7 +39,8 @@ public abstract class GameTest : IDisposable
     /// <summary>Runs frames until seconds of game time have passed.</summary>
     protected static void Seconds(float seconds) => EngineLoop.Run((int)Math.Ceiling(seconds * 60f) + 1);
 
-    /// <summary>A new session: the singletons' statics and AppData's loaded save are cleared, as on a fresh start.</summary>
+    /// <summary>A new session: the singletons' statics and AppData's loaded save are cleared, level 1 difficulty 0 chosen and
+    /// not in battle, as on a fresh start.</summary>
     static void ResetGameStatics()
     {
         Assembly game = typeof(GameInitializer).Assembly;
@@ -54,5 +56,34 @@ public abstract class GameTest : IDisposable
         }
         typeof(AppData).GetField("isLoadData", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
         AppData.saveData = new AppSaveData();
+        AppData.SetLevelInfo(1, 0);
+        AppData.curMapIndex = 0;
+        AppData.isInBattle = AppData.isDeadBack = false;
+    }
+
+    /// <summary>The rest of a new process's state that plain statics carry from test to test: no scene builder, the
+    /// session's flags (title menu not shown, not in battle or loading, no guide battle), the keyboard input mode, no
+    /// per-frame input caches (frame numbers restart with the engine), no settings loaded (AudioSave keeps the folder
+    /// it first saw: its file there is removed), no language chosen, no handlers on the static
+    /// events (EventBus...) left by the destroyed objects of earlier tests, out of battle with no item carried and no
+    /// talent bonus applied.</summary>
+    static void ResetSessionStatics()
+    {
+        const BindingFlags S = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
+        EngineLoop.SceneBuilder = null;
+        AppData.hasShownMain = AppData.isInBattle = AppData.isLoadingScene = ScenePlayerData.isBattleGuiding = false;
+        foreach (Type t in typeof(GameInitializer).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+            foreach (FieldInfo f in t.GetFields(S))
+                if (f.FieldType == typeof(int) && f.Name.EndsWith("Frame") && !f.IsInitOnly && !f.IsLiteral) f.SetValue(null, -1);
+                else if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsInitOnly) f.SetValue(null, null);
+        typeof(InputModeState).GetProperty(nameof(InputModeState.Current)).SetValue(null, InputMode.MouseKeyboard);
+        string audio = (string)typeof(AudioSave).GetField("SavePath", S).GetValue(null);
+        Directory.CreateDirectory(Path.GetDirectoryName(audio));
+        File.Delete(audio);
+        typeof(AudioSave).GetField("currentData", S).SetValue(null, null);
+        typeof(LanguageManager).GetField("currentLanguage", S).SetValue(null, LanguageManager.Language.None);
+        AppData.isInBattle = false;
+        AppData.curDropingBagItem = null;
+        TalentManager.talentBonus.InitData();
     }
 }
