@@ -101,7 +101,7 @@ public static class BattleScene
 
     /// <summary>The effect pools, one per EffectType, each a blank sprite prefab; weapon effects are triggers on the
     /// AttackEffect layer with the WeaponExchant that tints them.</summary>
-    static GameObject BuildEffectPool()
+    public static GameObject BuildEffectPool()
     {
         GameObject go = Object(null, "EffectPool", false);
         var pool = go.AddComponent<EffectPool>();
@@ -129,7 +129,7 @@ public static class BattleScene
 
     /// <summary>The battle controller with the HUD parts its Awake and Start reach: the progress bars, the first-battle
     /// cover and guide mask, the key prompt, the minimap camera and the layers effects and enemies go into.</summary>
-    static GameObject BuildGameManager(Transform canvas)
+    public static GameObject BuildGameManager(Transform canvas)
     {
         GameObject go = Object(null, "GameManager", false);
         var gm = go.AddComponent<GameManager>();
@@ -171,7 +171,7 @@ public static class BattleScene
     }
 
     /// <summary>The player's bag: its cells and items go into slotContent after the layer anchors.</summary>
-    static PlayerBagGrid BuildPlayerBagGrid(Transform canvas)
+    public static PlayerBagGrid BuildPlayerBagGrid(Transform canvas)
     {
         GameObject slot = Prefab("BagGridSlot", typeof(RectTransform), typeof(Image), typeof(BagGridSlot));
         foreach (string mask in new[] { "itemBg", "unopenMask", "canPlaceMask", "unReplaceMask", "occupiedMask", "openMask" })
@@ -193,7 +193,7 @@ public static class BattleScene
         return grid;
     }
 
-    static void BuildAudioManager(Transform parent)
+    public static void BuildAudioManager(Transform parent)
     {
         var audio = Child(parent, "AudioManager", typeof(AudioManager)).GetComponent<AudioManager>();
         audio.db = (AudioDatabase)Load(typeof(AudioDatabase));
@@ -204,7 +204,7 @@ public static class BattleScene
 
     /// <summary>The hero: PlayerManager and its body on the root, the animated character (where the weapon's attack
     /// script is mounted), the weapon sprite, the centre point and the trigger that takes enemy contact damage.</summary>
-    static GameObject BuildPlayer(Transform parent)
+    public static GameObject BuildPlayer(Transform parent)
     {
         var player = Child(parent, "Player", typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(BagItemTimerManager), typeof(PlayerManager), typeof(PlayerCollector));
         player.layer = (int)LayerTag.Player;

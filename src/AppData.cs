@@ -1867,6 +1867,8 @@ public class AppData
         isLoadData = true;
         // Achievements are synced only after saveData is final and the loaded flag is set.
         AchieveManager.SyncCareerProgressAchievements();
+        // 天赋效果绑定，并按存档重算天赋加成
+        TalentManager.InitData();
     }
     private static bool SaveToSteamCloud(string saveData)
     {
