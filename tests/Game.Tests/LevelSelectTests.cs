@@ -1,0 +1,39 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Job 6: the level select screen — a difficulty factor raised, the run started through the loading scene.</summary>
+public class LevelSelectTests : GameTest
+{
+    /// <summary>Factors can only be raised, and so raise the difficulty, once the level has been cleared.</summary>
+    [Theory]
+    [InlineData(false, 0)]
+    [InlineData(true, 1)]
+    public void PlayerRaisesAFactorAndStartsTheRunAtTheDifficultyItGives(bool cleared, int difficulty)
+    {
+        VillageScene.Build(typeof(UISelectLevel));
+        Transform screen = UnityEngine.Object.FindObjectOfType<UISelectLevel>(true).transform;
+        Type rowType = typeof(UISelectLevel).Assembly.GetType("UISelectLevelParams");
+        Component factor = VillageScene.Fill(BattleScene.UI(screen, "EnemyHp").AddComponent(rowType));
+        BattleScene.Set(factor, "type", MapLevelFactorType.EnemyHp);
+        BattleScene.Set(factor, "typeIndex", 1);
+        AppData.saveData.levelRecords[0].difficultyRecords[0].cleared = cleared;
+        Step();
+        UISelectLevel select = VillageScene.Open<UISelectLevel>();
+
+        var plus = (Button)rowType.GetField("plus", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(factor);
+        VillageScene.Press(plus.gameObject);
+        select.GameStart();
+        Seconds(0.5f);
+
+        Assert.Equal(difficulty, AppData.GetLastPlayInfo(1).curEnemyHp);
+        Assert.Equal(1, AppData.curMapLevel);
+        Assert.Equal(difficulty, AppData.curMapLevelDifficulty);
+        Assert.Equal(SceneName.GameScene, AppData.nextLoadingScene);
+        Assert.Equal(SceneName.LoadingScene.ToString(), SceneManager.GetActiveScene().name);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+}
