@@ -265,12 +265,12 @@ public class EnemyManager : MonoBehaviour
     void DropItem(bool isCrit, GameObject attacker)
     {
         List<DropModifier> dropModifiers = new List<DropModifier>();
-        List<GameObject> dropItems = DropGroupManager.GetAllDropItems(this.transform, DropSourceType.Enemy, dropModifiers);
 
         // A boss hands its drops to a spawned chest instead of scattering them. Normal enemies
-        // call DoDrop directly.
+        // call DoDrop directly, with the drop modifiers built below.
         if (EnemyStats.enemyData.IsBoss)
         {
+            List<GameObject> dropItems = DropGroupManager.GetAllDropItems(this.transform, DropSourceType.Enemy, dropModifiers);
             Vector3 pos = transform.position;
             if (EnemyStats.enemyData.Id == 1001)
                 pos = transform.position + new Vector3(0, -2.5f, 0);
@@ -321,6 +321,7 @@ public class EnemyManager : MonoBehaviour
             modifier.chanceMultiplier = coinMultiplier;
             dropModifiers.Add(modifier);
 
+            modifier = new DropModifier();
             modifier.dropType = DropType.Materail;
             modifier.chanceMultiplier = coinMultiplier;
             dropModifiers.Add(modifier);
@@ -331,12 +332,14 @@ public class EnemyManager : MonoBehaviour
                 var advNode = CharactersAdvManager.GetAdvNode(WeaponAffixesType.CritDamage, 1);
                 if (advNode != null)
                 {
+                    modifier = new DropModifier();
                     modifier.dropType = DropType.Coin;
                     modifier.flatCountBonus = (int)advNode.Bonus2;
                     dropModifiers.Add(modifier);
                 }
             }
 
+            List<GameObject> dropItems = DropGroupManager.GetAllDropItems(this.transform, DropSourceType.Enemy, dropModifiers);
             DropGroupManager.DoDrop(this.transform, dropItems, 1f);
         }
     }

@@ -1,0 +1,44 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Job 31: ranged enemies keep their distance and shoot; the boss takes over the HUD and casts its skills.</summary>
+public class EnemyTests : GameTest
+{
+    readonly PlayerManager hero;
+    public EnemyTests() { hero = CombatScene.Build(armed: false); }
+
+    [Theory]
+    [InlineData(2, true)]
+    [InlineData(22, true)]
+    [InlineData(23, true)]
+    [InlineData(21, false)]
+    public void RangedEnemyStopsAtItsRangeAndItsAttackHurtsTheHero(int id, bool fromAfar)
+    {
+        EnemyManager enemy = CombatScene.Enemy(id, new Vector2(9f, 0));
+        float range = enemy.EnemyStats.enemyData.AttackDistance;
+        Assert.True(CombatScene.Until(() => hero.CharacterStats.CurrentHp < hero.CharacterStats.Hp, 10f));
+        if (fromAfar) Assert.True(Vector2.Distance(enemy.transform.position, hero.transform.position) > range - 0.5f);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void BossTakesOverTheHudStopsTheTimerAndItsSpikesHurtTheHero()
+    {
+        EnemyManager boss = CombatScene.Enemy(1000, new Vector2(4f, 0));
+        Step();
+        GameManager gm = UISingleton<GameManager>.Instance;
+        Assert.True(ScenePlayerData.isStopTimer);
+        Assert.False(gm.uIBattleProgress.gameObject.activeSelf);
+        Assert.Same(boss, gm.uIBossHud.bossManager);
+        Assert.True(gm.uIBossHud.gameObject.activeSelf);
+
+        Seconds(4f);
+        var spikes = Object.FindObjectsOfType<BossSkillCollision>().Where(s => s.gameObject.activeInHierarchy).ToList();
+        Assert.NotEmpty(spikes);
+        hero.transform.position = spikes[0].transform.position;
+        Step(2);
+        Assert.True(hero.CharacterStats.CurrentHp < hero.CharacterStats.Hp);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+}
