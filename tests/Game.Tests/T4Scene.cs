@@ -1,0 +1,111 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// Shared setup of the T4 tests (album, tasks, guide, wishlist, battle start, waves, HUD, victory): blank scene
+/// objects with the real components that a panel's serialized fields point at, as the scene asset would hold them.
+/// </summary>
+public static class T4Scene
+{
+    /// <summary>A UI child of parent (inactive when asked) with component T whose blank serialized fields are filled.</summary>
+    public static T Panel<T>(Transform parent, string name = null, bool active = true) where T : Component
+    {
+        GameObject go = BattleScene.UI(parent, name ?? typeof(T).Name);
+        if (!active) go.SetActive(false);
+        return Fill(go.AddComponent<T>());
+    }
+
+    /// <summary>As the inspector would: every unset serialized field that holds a scene object of the engine's kind
+    /// (GameObject, Transform, Image, text, ScrollRect, CanvasGroup...) gets a blank UI child named after the field.</summary>
+    public static T Fill<T>(T c) where T : Component
+    {
+        for (Type t = c.GetType(); t != null && t.Assembly != typeof(MonoBehaviour).Assembly; t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+            {
+                if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null || f.GetValue(c) as UnityEngine.Object != null) continue;
+                Type ft = f.FieldType == typeof(TMP_Text) ? typeof(TextMeshProUGUI) : f.FieldType;
+                if (ft == typeof(GameObject)) f.SetValue(c, BattleScene.UI(c.transform, f.Name));
+                else if (ft == typeof(Transform) || ft == typeof(RectTransform)) f.SetValue(c, BattleScene.UI(c.transform, f.Name).transform);
+                else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft.Namespace != null && (ft.Namespace.StartsWith("UnityEngine") || ft.Namespace == "TMPro"))
+                    f.SetValue(c, BattleScene.UI(c.transform, f.Name).AddComponent(ft));
+            }
+        return c;
+    }
+
+    /// <summary>A serialized field's value (public or private, declared on the type or a base).</summary>
+    public static object Field(object o, string name)
+    {
+        for (Type t = o.GetType(); t != null; t = t.BaseType)
+            if (t.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly) is FieldInfo f) return f.GetValue(o);
+        throw new MissingFieldException(o.GetType().Name, name);
+    }
+
+    /// <summary>The text a panel's text field shows.</summary>
+    public static string Text(Component panel, string field) => ((TMP_Text)Field(panel, field)).text;
+
+    /// <summary>A list field of count blank entries (sprites, colours) where the code indexes into it.</summary>
+    public static void Entries(object target, string field, int count)
+    {
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+            if (f == null) continue;
+            var list = (IList)Activator.CreateInstance(f.FieldType);
+            Type item = f.FieldType.GetGenericArguments()[0];
+            for (int i = 0; i < count; i++) list.Add(item.IsValueType ? Activator.CreateInstance(item) : null);
+            f.SetValue(target, list);
+            return;
+        }
+    }
+
+    /// <summary>A blank prefab: a UI object marked as an asset, with T and its blank fields.</summary>
+    public static T UIPrefab<T>(string name = null) where T : Component
+    {
+        GameObject go = EngineLoop.MarkAsPrefab(new GameObject(name ?? typeof(T).Name, typeof(RectTransform)));
+        return Fill(go.AddComponent<T>());
+    }
+
+    /// <summary>The player's click on a UI object.</summary>
+    public static void Click(Component target) =>
+        ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+
+    /// <summary>The battle scene of CombatScene (first guide done), its first frame run.</summary>
+    public static PlayerManager Combat()
+    {
+        ScenePlayerData.isStopAllEnemy = false;
+        new GameObject("SceneArt").AddComponent<T4SceneArt>();
+        return CombatScene.Build();
+    }
+
+    /// <summary>The data and sound the village's panels reach for, as the game's start leaves them.</summary>
+    public static void Boot()
+    {
+        GameObject ds = BattleScene.Object(null, "DataSource", false, typeof(DataSource));
+        BattleScene.LoadDatabases(ds.GetComponent<DataSource>());
+        ds.SetActive(true);
+        GameObject audio = BattleScene.Object(null, "AudioManager", false, typeof(AudioManager));
+        audio.GetComponent<AudioManager>().db = (AudioDatabase)BattleScene.Load(typeof(AudioDatabase));
+        var mixer = new UnityEngine.Audio.AudioMixer();
+        foreach (string group in new[] { "masterGroup", "musicGroup", "sfxGroup" })
+            BattleScene.Set(audio.GetComponent<AudioManager>(), group, new UnityEngine.Audio.AudioMixerGroup(mixer));
+        audio.SetActive(true);
+    }
+}
+
+/// <summary>Art the scene asset holds and the host's battle scene does not yet: the progress bar's two boss marks.
+/// Its Start runs before every other script's.</summary>
+[DefaultExecutionOrder(-32000)]
+public class T4SceneArt : MonoBehaviour
+{
+    void Start()
+    {
+        foreach (UIBattleProgress bar in FindObjectsOfType<UIBattleProgress>(true))
+            if (((System.Collections.IList)typeof(UIBattleProgress).GetField("bossSprites", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bar)).Count == 0)
+                T4Scene.Entries(bar, "bossSprites", 2);
+    }
+}
