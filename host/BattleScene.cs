@@ -146,6 +146,8 @@ public static class BattleScene
         Set(bar, "arrow", UI(battle.transform, "Arrow", typeof(Image)).transform);
         foreach (string mark in new[] { "mineCart1", "mineCart2", "mineCart3", "boss" })
             Set(bar, mark, UI(battle.transform, mark, typeof(Image)).transform);
+        Sprite blank = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
+        Set(bar, "bossSprites", new List<Sprite> { blank, blank });
         gm.uIBattleProgress = bar;
         var gift = UI(canvas, "UIGiftProgress");
         gift.SetActive(false);

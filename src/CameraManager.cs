@@ -9,9 +9,6 @@ public class CameraManager : MonoBehaviour
 {
     public static CameraManager instance;
 
-    [Header("跟随目标（为空时跟随玩家）")]
-    [SerializeField] private Transform target;
-
     [Header("跟随速度")]
     [SerializeField] private float followSpeed = 8f;
 
@@ -21,18 +18,12 @@ public class CameraManager : MonoBehaviour
     [HideInInspector]
     public bool IsStopFollow;
 
+    private Transform target;
+
     private void Awake()
     {
         // The camera of the current scene; a scene change brings its own camera.
         instance = this;
-    }
-
-    private void OnDestroy()
-    {
-        if (instance == this)
-        {
-            instance = null;
-        }
     }
 
     private void LateUpdate()

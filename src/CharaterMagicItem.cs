@@ -18,29 +18,20 @@ public class CharaterMagicItem : MonoBehaviour, IPointerEnterHandler, IPointerEx
     public void SetLock(bool value)
     {
         isLocked = value;
-        if (lockObj != null)
-        {
-            lockObj.SetActive(value);
-        }
+        lockObj.SetActive(value);
         RefreshIcon();
     }
 
     public void SetMagicData(MagicData data)
     {
         magicData = data;
-        if (icon != null && data != null)
-        {
-            icon.sprite = data.Icon;
-        }
+        icon.sprite = data.Icon;
         RefreshIcon();
     }
 
     private void RefreshIcon()
     {
-        if (icon != null)
-        {
-            icon.gameObject.SetActive(!isLocked && magicData != null);
-        }
+        icon.gameObject.SetActive(!isLocked && magicData != null);
     }
 
     public void OnPointerEnter(PointerEventData eventData)
@@ -49,32 +40,11 @@ public class CharaterMagicItem : MonoBehaviour, IPointerEnterHandler, IPointerEx
         {
             return;
         }
-        CharaterStatsPanel panel = UISingleton<CharaterStatsPanel>.Instance;
-        if (panel != null && panel.pannelUpgradeMagic != null)
-        {
-            panel.pannelUpgradeMagic.Show(GetComponent<RectTransform>(), magicData);
-        }
+        UISingleton<CharaterStatsPanel>.Instance.pannelUpgradeMagic.Show(GetComponent<RectTransform>(), magicData);
     }
 
     public void OnPointerExit(PointerEventData eventData)
     {
-        HideDesc();
-    }
-
-    /// <summary>
-    /// A slot hidden or removed mid-hover must not leave the popup on screen.
-    /// </summary>
-    private void OnDisable()
-    {
-        HideDesc();
-    }
-
-    private void HideDesc()
-    {
-        CharaterStatsPanel panel = UISingleton<CharaterStatsPanel>.Instance;
-        if (panel != null && panel.pannelUpgradeMagic != null)
-        {
-            panel.pannelUpgradeMagic.HideAni();
-        }
+        UISingleton<CharaterStatsPanel>.Instance.pannelUpgradeMagic.HideAni();
     }
 }

@@ -68,10 +68,6 @@ public class ChoicesButton : MonoBehaviour, IPointerClickHandler
 
     public void OnPointerClick(PointerEventData eventData)
     {
-        if (!isActiveAndEnabled)
-        {
-            return;
-        }
         if (isLocked)
         {
             onLockClick.Invoke();

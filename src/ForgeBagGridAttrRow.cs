@@ -20,10 +20,7 @@ public class ForgeBagGridAttrRow : MonoBehaviour
     public void UpdateContent(Vector2 range)
     {
         AffixesData data = Singleton<DataSource>.Instance.weaponAffixesDatabase.GetData(type);
-        if (txtName != null)
-        {
-            txtName.text = data.Name;
-        }
+        txtName.text = data.Name;
         string min = FormatValue(data, range.x);
         string max = FormatValue(data, range.y);
         txtValue.text = Mathf.Approximately(range.x, range.y) ? min : min + "~" + max;

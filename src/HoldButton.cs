@@ -26,7 +26,7 @@ public class HoldButton : Button, IPointerDownHandler, IPointerUpHandler, IPoint
 
     public void OnPointerDown(PointerEventData eventData)
     {
-        if (!interactable || !isActiveAndEnabled)
+        if (!interactable)
         {
             return;
         }

@@ -41,10 +41,7 @@ public class ItemStatsPanel : MonoBehaviour
     public virtual void Show(BagItem item)
     {
         gameObject.SetActive(true);
-        if (item != null)
-        {
-            transform.position = item.transform.position + offset;
-        }
+        transform.position = item.transform.position + offset;
     }
 
     public virtual void Hide()

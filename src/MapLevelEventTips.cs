@@ -30,16 +30,10 @@ public class MapLevelEventTips : UISingleton<MapLevelEventTips>
             StopCoroutine(autoHideRoutine);
             autoHideRoutine = null;
         }
-        if (txtContent != null)
-        {
-            txtContent.text = content;
-        }
-        if (canvasGroup != null)
-        {
-            canvasGroup.DOKill();
-            canvasGroup.alpha = 0f;
-            canvasGroup.DOFade(1f, fadeTime);
-        }
+        txtContent.text = content;
+        canvasGroup.DOKill();
+        canvasGroup.alpha = 0f;
+        canvasGroup.DOFade(1f, fadeTime);
         if (autoHide)
         {
             autoHideRoutine = StartCoroutine(AutoHide());
@@ -53,21 +47,15 @@ public class MapLevelEventTips : UISingleton<MapLevelEventTips>
             StopCoroutine(autoHideRoutine);
             autoHideRoutine = null;
         }
-        if (canvasGroup != null)
-        {
-            canvasGroup.DOKill();
-        }
+        canvasGroup.DOKill();
         gameObject.SetActive(false);
     }
 
     private IEnumerator AutoHide()
     {
         yield return new WaitForSeconds(showTime);
-        if (canvasGroup != null)
-        {
-            canvasGroup.DOFade(0f, fadeTime);
-            yield return new WaitForSeconds(fadeTime);
-        }
+        canvasGroup.DOFade(0f, fadeTime);
+        yield return new WaitForSeconds(fadeTime);
         autoHideRoutine = null;
         Hide();
     }

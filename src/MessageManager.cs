@@ -50,10 +50,6 @@ public class MessageManager : UISingleton<MessageManager>
     /// </summary>
     public void ShowMessage(BagItemBase item, BagGridType gridType)
     {
-        if (item == null)
-        {
-            return;
-        }
         string text = GetItemName(item);
         string gridName = GetGridTypeName(gridType);
         if (!string.IsNullOrEmpty(gridName))
@@ -64,22 +60,10 @@ public class MessageManager : UISingleton<MessageManager>
     }
 
     /// <summary>
-    /// A forged weapon was stored; same notice as for any other item.
-    /// </summary>
-    public void ShowMessage(WeaponData weapon, BagGridType gridType)
-    {
-        ShowMessage((BagItemBase)weapon, gridType);
-    }
-
-    /// <summary>
     /// A spell was gained. Spells are shown in the orange quality colour, as in the spell panel.
     /// </summary>
     public void ShowMessage(MagicData magic)
     {
-        if (magic == null)
-        {
-            return;
-        }
         AddMessage(magic.Icon, magic.Name, GetQualityColor(QualityType.Orange));
     }
 

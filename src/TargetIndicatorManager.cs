@@ -76,10 +76,6 @@ public class TargetIndicatorManager : MonoBehaviour
     /// </summary>
     private void AddIndicator(Transform target, GameObject prefab)
     {
-        if (target == null)
-        {
-            return;
-        }
         foreach (Indicator item in indicators)
         {
             if (item.target == target)
@@ -142,7 +138,7 @@ public class TargetIndicatorManager : MonoBehaviour
             return;
         }
         Vector3 viewport = cam.WorldToViewportPoint(indicator.target.position);
-        bool onScreen = viewport.z >= 0f && viewport.x >= 0f && viewport.x <= 1f && viewport.y >= 0f && viewport.y <= 1f;
+        bool onScreen = viewport.x >= 0f && viewport.x <= 1f && viewport.y >= 0f && viewport.y <= 1f;
         indicator.view.SetActive(!onScreen);
         if (onScreen)
         {
@@ -150,17 +146,7 @@ public class TargetIndicatorManager : MonoBehaviour
         }
 
         Vector2 dir = new Vector2(viewport.x - 0.5f, viewport.y - 0.5f);
-        // Behind the camera the projection is mirrored.
-        if (viewport.z < 0f)
-        {
-            dir = -dir;
-        }
         float max = Mathf.Max(Mathf.Abs(dir.x), Mathf.Abs(dir.y));
-        if (max <= 0f)
-        {
-            dir = Vector2.right;
-            max = 1f;
-        }
         // Scales the direction until it touches the border square, minus the margin.
         Vector2 edge = dir / max * (0.5f - edgeMargin);
         Vector3 screenPoint = cam.ViewportToScreenPoint(new Vector3(0.5f + edge.x, 0.5f + edge.y, 0f));

@@ -17,7 +17,6 @@ public class UIFireFly : MonoBehaviour
 
     private Transform target;
     private bool destroyOnComplete;
-    private Tween flyTween;
 
     /// <summary>
     /// The point the spark belongs to: where FlyToTarget ends and FlyFromTarget starts.
@@ -34,30 +33,19 @@ public class UIFireFly : MonoBehaviour
 
     public void FlyToTarget(Transform from)
     {
-        if (target == null || from == null)
-        {
-            Finish();
-            return;
-        }
         Fly(from.position, target.position);
     }
 
     public void FlyFromTarget(Transform to)
     {
-        if (target == null || to == null)
-        {
-            Finish();
-            return;
-        }
         Fly(target.position, to.position);
     }
 
     private void Fly(Vector3 start, Vector3 end)
     {
-        flyTween?.Kill();
         transform.position = start;
         gameObject.SetActive(true);
-        flyTween = transform.DOJump(end, jumpPower, 1, flyTime)
+        transform.DOJump(end, jumpPower, 1, flyTime)
             .SetEase(flyEase)
             .SetUpdate(true)
             .SetLink(gameObject)
@@ -66,15 +54,9 @@ public class UIFireFly : MonoBehaviour
 
     private void Finish()
     {
-        flyTween = null;
         if (destroyOnComplete)
         {
             Destroy(gameObject);
         }
-    }
-
-    private void OnDestroy()
-    {
-        flyTween?.Kill();
     }
 }

@@ -20,23 +20,15 @@ public class UIFirstSwitch : UISingleton<UIFirstSwitch>
     public void Show(Action onComplete)
     {
         gameObject.SetActive(true);
-        StopAllCoroutines();
         StartCoroutine(ShowRoutine(onComplete));
     }
 
     private IEnumerator ShowRoutine(Action onComplete)
     {
-        if (canvasGroup != null)
-        {
-            canvasGroup.DOKill();
-            canvasGroup.alpha = 1f;
-        }
+        canvasGroup.alpha = 1f;
         yield return new WaitForSecondsRealtime(showTime);
-        if (canvasGroup != null)
-        {
-            canvasGroup.DOFade(0f, fadeTime).SetUpdate(true);
-            yield return new WaitForSecondsRealtime(fadeTime);
-        }
+        canvasGroup.DOFade(0f, fadeTime).SetUpdate(true);
+        yield return new WaitForSecondsRealtime(fadeTime);
         gameObject.SetActive(false);
         onComplete?.Invoke();
     }

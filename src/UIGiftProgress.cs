@@ -18,8 +18,6 @@ public class UIGiftProgress : MonoBehaviour
     [Header("不在锻造范围内的提示")]
     [SerializeField] private GameObject outTip;
 
-    private float currentProgress;
-
     private void Start()
     {
         SetLoopTimes(1);
@@ -32,10 +30,7 @@ public class UIGiftProgress : MonoBehaviour
     /// </summary>
     public void SetLoopTimes(int loopTimes)
     {
-        if (txtLoopTimes != null)
-        {
-            txtLoopTimes.text = loopTimes.ToString();
-        }
+        txtLoopTimes.text = loopTimes.ToString();
     }
 
     /// <summary>
@@ -43,15 +38,9 @@ public class UIGiftProgress : MonoBehaviour
     /// </summary>
     public void SetProgress(float progressValue)
     {
-        currentProgress = Mathf.Clamp01(progressValue);
-        if (progress != null)
-        {
-            progress.fillAmount = currentProgress;
-        }
-        if (txtProgress != null)
-        {
-            txtProgress.text = Mathf.FloorToInt(currentProgress * 100f) + "%";
-        }
+        float currentProgress = Mathf.Clamp01(progressValue);
+        progress.fillAmount = currentProgress;
+        txtProgress.text = Mathf.FloorToInt(currentProgress * 100f) + "%";
     }
 
     /// <summary>
@@ -59,13 +48,7 @@ public class UIGiftProgress : MonoBehaviour
     /// </summary>
     public void UpdateProgresText(bool isIn)
     {
-        if (inTip != null)
-        {
-            inTip.SetActive(isIn);
-        }
-        if (outTip != null)
-        {
-            outTip.SetActive(!isIn);
-        }
+        inTip.SetActive(isIn);
+        outTip.SetActive(!isIn);
     }
 }

@@ -80,10 +80,6 @@ public class UIManager : UISingleton<UIManager>
     /// </summary>
     public void OpenUI(GameObject ui)
     {
-        if (ui == null)
-        {
-            return;
-        }
         PruneStack();
         uiStack.Remove(ui);
         uiStack.Add(ui);
@@ -134,10 +130,6 @@ public class UIManager : UISingleton<UIManager>
     /// </summary>
     public void RegisterUI(GameObject ui)
     {
-        if (ui == null)
-        {
-            return;
-        }
         PruneStack();
         uiStack.Remove(ui);
         uiStack.Add(ui);
@@ -169,10 +161,6 @@ public class UIManager : UISingleton<UIManager>
     /// </summary>
     public bool HasUI(GameObject ui)
     {
-        if (ui == null)
-        {
-            return false;
-        }
         PruneStack();
         return uiStack.Contains(ui);
     }

@@ -48,36 +48,18 @@ public class WeaponGiftForgeStats : UISingleton<WeaponGiftForgeStats>
     public void SetSwordData(SwordHiltData swordData, bool isTempExit = false)
     {
         curSwordData = swordData;
-        if (titleFinish != null)
+        titleFinish.SetActive(!isTempExit);
+        titleTempExit.SetActive(isTempExit);
+        icon.sprite = swordData.Icon();
+        icon.SetNativeSize();
+        txtName.text = swordData.Name;
+        int qualityIndex = (int)swordData.Quality - 1;
+        if (qualityIndex >= 0 && qualityIndex < colors.Count)
         {
-            titleFinish.SetActive(!isTempExit);
+            txtName.color = colors[qualityIndex];
         }
-        if (titleTempExit != null)
-        {
-            titleTempExit.SetActive(isTempExit);
-        }
-        if (icon != null)
-        {
-            icon.sprite = swordData.Icon();
-            icon.SetNativeSize();
-        }
-        if (txtName != null)
-        {
-            txtName.text = swordData.Name;
-            int qualityIndex = (int)swordData.Quality - 1;
-            if (qualityIndex >= 0 && qualityIndex < colors.Count)
-            {
-                txtName.color = colors[qualityIndex];
-            }
-        }
-        if (txtAttack != null)
-        {
-            txtAttack.text = AppData.GetAffixName(WeaponAffixesType.Attack) + ":" + AppData.ToIntString(swordData.Attack, false, "0");
-        }
-        if (txtAttackInterval != null)
-        {
-            txtAttackInterval.text = AppData.GetAffixName(WeaponAffixesType.AttackInterval) + ":" + AppData.ToIntString(swordData.AttackInterval, false, "0");
-        }
+        txtAttack.text = AppData.GetAffixName(WeaponAffixesType.Attack) + ":" + AppData.ToIntString(swordData.Attack, false, "0");
+        txtAttackInterval.text = AppData.GetAffixName(WeaponAffixesType.AttackInterval) + ":" + AppData.ToIntString(swordData.AttackInterval, false, "0");
     }
 
     /// <summary>

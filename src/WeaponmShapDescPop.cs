@@ -22,23 +22,11 @@ public class WeaponmShapDescPop : UISingleton<WeaponmShapDescPop>
     {
         WeaponShapeData data = Singleton<DataSource>.Instance.weaponShapesDatabase.GetData(shapeId);
         gameObject.SetActive(true);
-        if (icon != null)
-        {
-            icon.sprite = data.Icon;
-            icon.SetNativeSize();
-        }
-        if (txtName != null)
-        {
-            txtName.text = data.Name;
-        }
-        if (txtDesc != null)
-        {
-            txtDesc.text = AppData.GetWeaponDesc(shapeId, true);
-        }
-        if (anchor != null)
-        {
-            transform.position = anchor.position + offset;
-        }
+        icon.sprite = data.Icon;
+        icon.SetNativeSize();
+        txtName.text = data.Name;
+        txtDesc.text = AppData.GetWeaponDesc(shapeId, true);
+        transform.position = anchor.position + offset;
         // The text sizes the background, so the layout is rebuilt before the frame is drawn.
         AppData.ForceRebuildLayoutDeep(transform);
     }
