@@ -26,11 +26,6 @@ public static class AchieveManager
         CheckAchieve(type, 1f);
     }
 
-    public static void CheckAchieve(AchieveType type, int value)
-    {
-        CheckAchieve(type, (float)value);
-    }
-
     public static void CheckAchieve(AchieveType type, float value)
     {
         AchieveDatabase achieveDatabase = Singleton<DataSource>.Instance.achieveDatabase;

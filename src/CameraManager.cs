@@ -26,6 +26,14 @@ public class CameraManager : MonoBehaviour
         instance = this;
     }
 
+    private void OnDestroy()
+    {
+        if (instance == this)
+        {
+            instance = null;
+        }
+    }
+
     private void LateUpdate()
     {
         if (IsStopFollow)

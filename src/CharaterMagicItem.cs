@@ -40,11 +40,32 @@ public class CharaterMagicItem : MonoBehaviour, IPointerEnterHandler, IPointerEx
         {
             return;
         }
-        UISingleton<CharaterStatsPanel>.Instance.pannelUpgradeMagic.Show(GetComponent<RectTransform>(), magicData);
+        CharaterStatsPanel panel = UISingleton<CharaterStatsPanel>.Instance;
+        if (panel != null && panel.pannelUpgradeMagic != null)
+        {
+            panel.pannelUpgradeMagic.Show(GetComponent<RectTransform>(), magicData);
+        }
     }
 
     public void OnPointerExit(PointerEventData eventData)
     {
-        UISingleton<CharaterStatsPanel>.Instance.pannelUpgradeMagic.HideAni();
+        HideDesc();
+    }
+
+    /// <summary>
+    /// A slot hidden or removed mid-hover must not leave the popup on screen.
+    /// </summary>
+    private void OnDisable()
+    {
+        HideDesc();
+    }
+
+    private void HideDesc()
+    {
+        CharaterStatsPanel panel = UISingleton<CharaterStatsPanel>.Instance;
+        if (panel != null && panel.pannelUpgradeMagic != null)
+        {
+            panel.pannelUpgradeMagic.HideAni();
+        }
     }
 }

@@ -23,7 +23,7 @@ public class UpgradeChoiceDataInfo
     private UpgradeChoiceParam GetParam()
     {
         var paramList = upgradeChoiceData.ParamList;
-        if (paramList == null || paramList.Count == 0)
+        if (paramList.Count == 0)
         {
             return null;
         }
@@ -37,7 +37,7 @@ public class UpgradeChoiceDataInfo
     /// </summary>
     public float GetStatsBonus(WeaponAffixesType type, AffixesBonusType computeType)
     {
-        if (upgradeChoiceData == null || upgradeChoiceData.IsMagic)
+        if (upgradeChoiceData.IsMagic)
         {
             return 0;
         }

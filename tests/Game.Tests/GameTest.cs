@@ -85,5 +85,7 @@ public abstract class GameTest : IDisposable
         AppData.isInBattle = false;
         AppData.curDropingBagItem = null;
         TalentManager.talentBonus.InitData();
+        DropTracker.lastDropTime.Clear();
+        ((System.Collections.IDictionary)typeof(DropTracker).GetField("killCounters", S).GetValue(null)).Clear();
     }
 }

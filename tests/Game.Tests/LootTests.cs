@@ -54,4 +54,19 @@ public class LootTests : GameTest
         Assert.Empty(ScenePlayerData.dropItems);
         Assert.Empty(EngineLoop.Exceptions);
     }
+
+    [Theory]
+    [InlineData(0, false)]
+    [InlineData(33, true)]
+    public void ScavengerUpgradeRaisesTheMaterialDropOfAKilledEnemy(int bonus, bool dropsMaterial)
+    {
+        var scavenger = new UpgradeChoiceData();
+        JsonUtility.FromJsonOverwrite("{\"id\":15,\"extraValue1\":" + bonus + "}", scavenger);
+        ScenePlayerData.upgradeChoiceDatas.Add(new UpgradeChoiceDataInfo { upgradeChoiceData = scavenger });
+        Random.InitState(1); // a run whose 3% material roll of a normal enemy misses
+        CombatScene.Enemy(0, new Vector2(12f, 0)).TakeDamage(new DamageResult(1000, false));
+
+        Assert.Equal(dropsMaterial, Object.FindObjectsOfType<ItemDrop>().Any(d => d.GetDropItemData() is MaterialData));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
 }
