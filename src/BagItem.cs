@@ -24,8 +24,6 @@ public class BagItem : MonoBehaviour, IPointerClickHandler, IPointerDownHandler,
     [SerializeField] private Image timerMask;
     [Header("星星预制体")]
     [SerializeField] private ItemStar starPrefab;
-    [Header("星星容器")]
-    [SerializeField] private Transform starContent;
 
     /// <summary>
     /// The grid the item sits in, or, while it is dragged, the grid under it (null over nothing).
@@ -135,11 +133,6 @@ public class BagItem : MonoBehaviour, IPointerClickHandler, IPointerDownHandler,
     public static List<ItemSlotInfo> RotateAroundCenter(List<ItemSlotInfo> slots, int angle)
     {
         var result = new List<ItemSlotInfo>();
-        if (slots == null || slots.Count == 0)
-        {
-            return result;
-        }
-
         int turns = ((Mathf.RoundToInt(angle / 90f) % 4) + 4) % 4;
         int minX = int.MaxValue, minY = int.MaxValue, maxX = int.MinValue, maxY = int.MinValue;
         foreach (var slot in slots)
@@ -238,26 +231,20 @@ public class BagItem : MonoBehaviour, IPointerClickHandler, IPointerDownHandler,
     {
         foreach (var star in stars)
         {
-            if (star != null)
-            {
-                Destroy(star.gameObject);
-            }
+            Destroy(star.gameObject);
         }
         stars.Clear();
 
         baseSlots = new List<ItemSlotInfo>();
-        if (bagItemBase != null && bagItemBase.OccupiedSlots != null)
+        foreach (var slot in bagItemBase.OccupiedSlots)
         {
-            foreach (var slot in bagItemBase.OccupiedSlots)
+            var copy = new ItemSlotInfo(slot.pos, slot.type);
+            if (slot.type != ItemSlotInfoType.Item)
             {
-                var copy = new ItemSlotInfo(slot.pos, slot.type);
-                if (slot.type != ItemSlotInfoType.Item)
-                {
-                    copy.itemStar = CreateStar();
-                    stars.Add(copy.itemStar);
-                }
-                baseSlots.Add(copy);
+                copy.itemStar = CreateStar();
+                stars.Add(copy.itemStar);
             }
+            baseSlots.Add(copy);
         }
         occupiedSlots = RotateAroundCenter(baseSlots, Mathf.RoundToInt(rotationAngle));
     }
@@ -268,16 +255,15 @@ public class BagItem : MonoBehaviour, IPointerClickHandler, IPointerDownHandler,
     /// </summary>
     private ItemStar CreateStar()
     {
-        Transform parent = starContent != null ? starContent : transform;
         ItemStar star;
         if (starPrefab != null)
         {
-            star = Instantiate(starPrefab, parent);
+            star = Instantiate(starPrefab, transform);
         }
         else
         {
             var go = new GameObject("ItemStar", typeof(RectTransform), typeof(Image));
-            go.transform.SetParent(parent, false);
+            go.transform.SetParent(transform, false);
             star = go.AddComponent<ItemStar>();
         }
         foreach (var graphic in star.GetComponentsInChildren<Graphic>(true))
@@ -288,17 +274,16 @@ public class BagItem : MonoBehaviour, IPointerClickHandler, IPointerDownHandler,
     }
 
     /// <summary>
-    /// Bounds of the cells the picture covers (Item and Both); a shape of stars only uses all cells.
+    /// Bounds of the cells the picture covers (Item and Both).
     /// </summary>
     private static bool GetItemCellBounds(List<ItemSlotInfo> slots, out Vector2Int min, out Vector2Int max)
     {
         min = Vector2Int.zero;
         max = Vector2Int.zero;
         bool found = false;
-        bool starsOnly = !slots.Exists(slot => slot.type != ItemSlotInfoType.Star);
         foreach (var slot in slots)
         {
-            if (!starsOnly && slot.type == ItemSlotInfoType.Star)
+            if (slot.type == ItemSlotInfoType.Star)
             {
                 continue;
             }
@@ -332,10 +317,6 @@ public class BagItem : MonoBehaviour, IPointerClickHandler, IPointerDownHandler,
         {
             SetRationAngle(0);
         }
-        if (bagItemBase == null)
-        {
-            return;
-        }
 
         if (icon != null)
         {
@@ -357,11 +338,8 @@ public class BagItem : MonoBehaviour, IPointerClickHandler, IPointerDownHandler,
         var size = new Vector2(width * step - curBagGrid.slotSpace, height * step - curBagGrid.slotSpace);
 
         var rt = GetComponent<RectTransform>();
-        if (rt != null)
-        {
-            rt.pivot = new Vector2(0.5f, 0.5f);
-            rt.sizeDelta = size;
-        }
+        rt.pivot = new Vector2(0.5f, 0.5f);
+        rt.sizeDelta = size;
         if (icon != null && icon.transform != transform)
         {
             icon.rectTransform.sizeDelta = size;
@@ -392,11 +370,7 @@ public class BagItem : MonoBehaviour, IPointerClickHandler, IPointerDownHandler,
                 continue;
             }
             slot.itemStar.transform.localPosition = new Vector3((slot.pos.x - centerX) * step, -(slot.pos.y - centerY) * step, 0);
-            var starRt = slot.itemStar.GetComponent<RectTransform>();
-            if (starRt != null)
-            {
-                starRt.sizeDelta = new Vector2(cell, cell);
-            }
+            slot.itemStar.GetComponent<RectTransform>().sizeDelta = new Vector2(cell, cell);
         }
     }
 
@@ -417,11 +391,7 @@ public class BagItem : MonoBehaviour, IPointerClickHandler, IPointerDownHandler,
         {
             return;
         }
-        var rt = GetComponent<RectTransform>();
-        if (rt != null)
-        {
-            rt.pivot = new Vector2(0.5f, 0.5f);
-        }
+        GetComponent<RectTransform>().pivot = new Vector2(0.5f, 0.5f);
         transform.position = center;
     }
 
@@ -445,10 +415,6 @@ public class BagItem : MonoBehaviour, IPointerClickHandler, IPointerDownHandler,
     private static Vector3 GetSlotCenter(BagGridSlot slot)
     {
         var rt = slot.GetComponent<RectTransform>();
-        if (rt == null)
-        {
-            return slot.transform.position;
-        }
         return rt.TransformPoint(rt.rect.center);
     }
 
@@ -461,10 +427,9 @@ public class BagItem : MonoBehaviour, IPointerClickHandler, IPointerDownHandler,
         center = Vector3.zero;
         bool found = false;
         float minX = 0, minY = 0, maxX = 0, maxY = 0, z = 0;
-        bool starsOnly = !occupiedSlots.Exists(slot => slot.type != ItemSlotInfoType.Star);
         foreach (var slot in occupiedSlots)
         {
-            if (!starsOnly && slot.type == ItemSlotInfoType.Star)
+            if (slot.type == ItemSlotInfoType.Star)
             {
                 continue;
             }
@@ -585,18 +550,11 @@ public class BagItem : MonoBehaviour, IPointerClickHandler, IPointerDownHandler,
     #region 外观
 
     /// <summary>
-    /// Shows the stars at their cells; whether each is lit is PlayerBagGrid's call.
+    /// Puts the stars on their cells; whether each is lit is PlayerBagGrid's call.
     /// </summary>
     public void ApplyStarEffect()
     {
         LayoutStars();
-        foreach (var star in stars)
-        {
-            if (star != null)
-            {
-                star.gameObject.SetActive(true);
-            }
-        }
     }
 
     /// <summary>
@@ -606,10 +564,7 @@ public class BagItem : MonoBehaviour, IPointerClickHandler, IPointerDownHandler,
     {
         foreach (var star in stars)
         {
-            if (star != null)
-            {
-                star.SetEnable(false);
-            }
+            star.SetEnable(false);
         }
     }
 
@@ -676,10 +631,6 @@ public class BagItem : MonoBehaviour, IPointerClickHandler, IPointerDownHandler,
     /// </summary>
     public long GetRealPrice()
     {
-        if (bagItemBase == null)
-        {
-            return 0;
-        }
         long price = bagItemBase.Price;
         if (OriginalGrid != null && OriginalGrid == ShopBuyBagGrid.Instance)
         {
@@ -696,7 +647,7 @@ public class BagItem : MonoBehaviour, IPointerClickHandler, IPointerDownHandler,
             factor *= 1 - TalentManager.talentBonus.shopPriceReduction;
             price = (long)System.Math.Round(price * factor);
         }
-        return price < 0 ? 0 : price;
+        return price;
     }
 
     /// <summary>
@@ -722,78 +673,36 @@ public class BagItem : MonoBehaviour, IPointerClickHandler, IPointerDownHandler,
     }
 
     /// <summary>
-    /// Throws the item out of the bags onto the ground at the player's feet, as a pickup that waits
-    /// a few seconds before it can be absorbed again (village: into the drop layer, as an unpicked
-    /// item). With no effect pool to make the pickup, the item goes back where it was instead.
+    /// Throws the carried item out of the bags onto the ground at the player's feet, as a pickup
+    /// that waits a few seconds before it can be absorbed again (village: into the drop layer, as
+    /// an unpicked item).
     /// </summary>
     public void DropItem()
     {
-        isDraging = false;
-        if (curBagGrid != null)
-        {
-            curBagGrid.ClearUnReplaces();
-            curBagGrid.ClearHighlights();
-        }
-        if (!SpawnGroundDrop())
-        {
-            ReturnToOriginal();
-            ReleaseDrag();
-            return;
-        }
-        if (curBagGrid != null && pageInBag >= 0)
-        {
-            curBagGrid.RemoveItem(this);
-        }
-        if (OriginalGrid != null)
-        {
-            OriginalGrid.RemoveItem(this);
-        }
-        positionInBag = new Vector2Int(-1, -1);
-        pageInBag = -1;
+        SpawnGroundDrop();
         ReleaseDrag();
         Destroy(gameObject);
     }
 
-    private bool SpawnGroundDrop()
+    private void SpawnGroundDrop()
     {
-        var pool = UISingleton<EffectPool>.Instance;
-        if (bagItemBase == null || pool == null)
-        {
-            return false;
-        }
         EffectType effectType = bagItemBase.ItemType == BagItemType.Materail
             ? AppData.GetDropEffectType(bagItemBase.GetQualityType())
             : EffectType.Item_Drop_Prop;
-        GameObject dropObj = pool.SpawnEffect(effectType);
-        if (dropObj == null)
-        {
-            return false;
-        }
-        var itemDrop = dropObj.GetComponent<ItemDrop>();
-        if (itemDrop == null)
-        {
-            pool.ReturnToPool(dropObj, effectType);
-            return false;
-        }
-
-        if (AppData.isInBattle && UISingleton<GameManager>.Instance != null)
+        GameObject dropObj = UISingleton<EffectPool>.Instance.SpawnEffect(effectType);
+        if (AppData.isInBattle)
         {
             dropObj.transform.parent = UISingleton<GameManager>.Instance.effectLayer;
         }
-        else if (UISingleton<VillageManager>.Instance != null)
+        else
         {
             dropObj.transform.parent = UISingleton<VillageManager>.Instance.dropLayer;
             UISingleton<VillageManager>.Instance.unPickItems.Add(dropObj);
         }
-
-        Vector3 from = Singleton<PlayerManager>.Instance.transform.position;
-        dropObj.transform.position = from;
+        var itemDrop = dropObj.GetComponent<ItemDrop>();
         itemDrop.SetItemData(bagItemBase, effectType);
         itemDrop.SetDealyAbsorb();
-        Vector2 direction = Random.insideUnitCircle.normalized;
-        Vector3 to = from + (Vector3)(direction * Random.Range(0.3f, 0.6f));
-        dropObj.transform.DOJump(to, 1.2f, 1, 0.5f).SetEase(Ease.OutQuad).SetUpdate(true);
-        return true;
+        DropGroupManager.DoDrop(Singleton<PlayerManager>.Instance.transform, new List<GameObject> { dropObj });
     }
 
     #endregion
@@ -898,10 +807,7 @@ public class BagItem : MonoBehaviour, IPointerClickHandler, IPointerDownHandler,
         transform.SetAsLastSibling();
         lastPointerPosition = eventData.position;
         transform.position = (Vector3)eventData.position + grabOffset;
-        if (AudioManager.Instance != null)
-        {
-            AudioManager.Instance.PlaySound(AudioHash.Item_Pick);
-        }
+        AudioManager.Instance.PlaySound(AudioHash.Item_Pick);
         UpdateDragHover(eventData.position);
     }
 
@@ -1088,12 +994,11 @@ public class BagItem : MonoBehaviour, IPointerClickHandler, IPointerDownHandler,
     {
         foreach (var zone in FindObjectsOfType<T>())
         {
-            if (zone == null || !zone.gameObject.activeInHierarchy)
+            if (!zone.gameObject.activeInHierarchy)
             {
                 continue;
             }
-            var rt = zone.GetComponent<RectTransform>();
-            if (rt != null && RectTransformUtility.RectangleContainsScreenPoint(rt, pointer))
+            if (RectTransformUtility.RectangleContainsScreenPoint(zone.GetComponent<RectTransform>(), pointer))
             {
                 return zone;
             }
@@ -1108,7 +1013,7 @@ public class BagItem : MonoBehaviour, IPointerClickHandler, IPointerDownHandler,
     {
         foreach (var grid in FindObjectsOfType<BaseBagGrid>())
         {
-            if (grid != null && grid.isActiveAndEnabled && grid.IsInReact(this))
+            if (grid.isActiveAndEnabled && grid.IsInReact(this))
             {
                 return grid;
             }
@@ -1214,10 +1119,7 @@ public class BagItem : MonoBehaviour, IPointerClickHandler, IPointerDownHandler,
         }
 
         OriginalGrid = grid;
-        if (AudioManager.Instance != null)
-        {
-            AudioManager.Instance.PlaySound(AudioHash.Item_Place, 1, 1);
-        }
+        AudioManager.Instance.PlaySound(AudioHash.Item_Place, 1, 1);
         if (grid.gameObject.activeInHierarchy)
         {
             grid.StartCoroutine(FlashOutLine());
@@ -1266,16 +1168,11 @@ public class BagItem : MonoBehaviour, IPointerClickHandler, IPointerDownHandler,
 
     /// <summary>
     /// Puts the item back where the drag started, turned as it was. If that spot has been taken, a
-    /// copy goes to the first free spot of that grid; with no room at all the item is dropped, and
-    /// with no way to drop it either, it goes back to its spot regardless.
+    /// copy goes to the first free spot of that grid; with no room at all the item is dropped.
     /// </summary>
     private void ReturnToOriginal()
     {
         BaseBagGrid grid = OriginalGrid;
-        if (grid == null)
-        {
-            return;
-        }
         SetRationAngle(dragStartAngle);
         curBagGrid = grid;
         AttachTo(grid);
@@ -1285,22 +1182,12 @@ public class BagItem : MonoBehaviour, IPointerClickHandler, IPointerDownHandler,
             grid.PlaceItemAt(dragStartPage, dragStartPos, this);
             return;
         }
-        BagItem copy = grid.TransferItem(this);
-        if (copy != null)
+        if (grid.TransferItem(this) == null)
         {
-            Destroy(gameObject);
-            return;
-        }
-        if (SpawnGroundDrop())
-        {
+            SpawnGroundDrop();
             curBagGrid = null;
-            Destroy(gameObject);
-            return;
         }
-        if (startExists)
-        {
-            grid.PlaceItemAt(dragStartPage, dragStartPos, this);
-        }
+        Destroy(gameObject);
     }
 
     private bool IsFreeFor(BaseBagGrid grid, int page, Vector2Int origin)

@@ -17,18 +17,13 @@ public class BaseSkill : MonoBehaviour
     public bool isSkilling;
 
     [Header("持续时间")]
-    [SerializeField] protected float duration = 6f;
+    [SerializeField] private float duration = 6f;
     [Header("冷却时间")]
-    [SerializeField] protected float cooldown = 20f;
+    [SerializeField] private float cooldown = 20f;
     [Header("冷却中每击杀一个敌人减少的冷却时间")]
-    [SerializeField] protected float cooldownReducePerKill = 0.2f;
-    /// <summary>
-    /// 0 or below means no limit.
-    /// </summary>
-    [Header("每局最多释放次数")]
-    public int maxCastTimes = 0;
+    [SerializeField] private float cooldownReducePerKill = 0.2f;
 
-    protected float durationTimer;
+    private float durationTimer;
     private GameObject skillEffect;
     private EffectType skillEffectType;
 
@@ -55,7 +50,7 @@ public class BaseSkill : MonoBehaviour
         durationTimer = duration;
         AudioManager.Instance.PlaySound("Skill" + skillData.Id.ToString(), 1f, 1f);
 
-        if (Enum.TryParse($"Skill{skillData.Id}_1", out EffectType effectType) && UISingleton<EffectPool>.Instance)
+        if (Enum.TryParse($"Skill{skillData.Id}_1", out EffectType effectType))
         {
             GameObject effect = UISingleton<EffectPool>.Instance.SpawnEffect(effectType, 0);
             if (effect != null)
@@ -72,7 +67,7 @@ public class BaseSkill : MonoBehaviour
     /// <summary>
     /// Ends the active phase and starts the cooldown.
     /// </summary>
-    public virtual void EndSkill()
+    public void EndSkill()
     {
         if (!isSkilling)
         {
@@ -87,7 +82,7 @@ public class BaseSkill : MonoBehaviour
     /// <summary>
     /// Ends the active phase without a cooldown, when the run is over or the weapon changes.
     /// </summary>
-    public virtual void ClearSkill()
+    public void ClearSkill()
     {
         isSkilling = false;
         durationTimer = 0f;
@@ -106,21 +101,12 @@ public class BaseSkill : MonoBehaviour
     /// <summary>
     /// A kill while the skill cools down shortens the wait.
     /// </summary>
-    public virtual void OnKillEnemy(GameObject enemy)
+    public void OnKillEnemy(GameObject enemy)
     {
         SkillManager skillManager = Singleton<SkillManager>.Instance;
         if (!isSkilling && skillManager.currentCooldown > 0f)
         {
             skillManager.currentCooldown = Mathf.Max(0f, skillManager.currentCooldown - cooldownReducePerKill);
         }
-    }
-
-    /// <summary>
-    /// The value with this skill's bonus for the stat while active. Skills whose bonus
-    /// CharacterStats reads itself add nothing here.
-    /// </summary>
-    public virtual float GetStatsAdd(float value, WeaponAffixesType type)
-    {
-        return value;
     }
 }

@@ -9,14 +9,10 @@ using UnityEngine.UI;
 /// </summary>
 public class ItemStar : MonoBehaviour
 {
-    [Header("星星图片")]
-    [SerializeField] private Image image;
     [Header("激活图片")]
     [SerializeField] private Sprite enableSprite;
     [Header("未激活图片")]
     [SerializeField] private Sprite disableSprite;
-    [Header("激活特效")]
-    [SerializeField] private GameObject enableEffect;
 
     /// <summary>
     /// A dim star keeps its shape visible at this alpha, so the player still sees where it points.
@@ -24,18 +20,6 @@ public class ItemStar : MonoBehaviour
     private const float DisableAlpha = 0.4f;
 
     public bool isEnable;
-
-    private Image StarImage
-    {
-        get
-        {
-            if (image == null)
-            {
-                image = GetComponent<Image>();
-            }
-            return image;
-        }
-    }
 
     private void Awake()
     {
@@ -49,22 +33,15 @@ public class ItemStar : MonoBehaviour
     public void SetEnable(bool value)
     {
         isEnable = value;
-        Image img = StarImage;
-        if (img != null)
+        Image image = GetComponent<Image>();
+        Sprite sprite = value ? enableSprite : disableSprite;
+        if (sprite != null)
         {
-            Sprite sprite = value ? enableSprite : disableSprite;
-            if (sprite != null)
-            {
-                img.sprite = sprite;
-            }
-            Color color = img.color;
-            color.a = value ? 1f : DisableAlpha;
-            img.color = color;
+            image.sprite = sprite;
         }
-        if (enableEffect != null)
-        {
-            enableEffect.SetActive(value);
-        }
+        Color color = image.color;
+        color.a = value ? 1f : DisableAlpha;
+        image.color = color;
     }
 
     /// <summary>

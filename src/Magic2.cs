@@ -7,16 +7,6 @@ using UnityEngine;
 /// </summary>
 public class Magic2 : BaseMagic
 {
-    public override void OnInitData()
-    {
-        base.OnInitData();
-    }
-
-    public override void OnUpdate()
-    {
-        base.OnUpdate();
-    }
-
     public override void OnActivateMagic()
     {
         base.OnActivateMagic();
@@ -51,10 +41,5 @@ public class Magic2 : BaseMagic
             hurt.effectType = EffectType.Magic2_0;
             hurt.baseMagic = this;
         }
-    }
-
-    public override void OnEndMagic()
-    {
-        base.OnEndMagic();
     }
 }

@@ -9,16 +9,6 @@ public class Magic20 : BaseMagic
 {
     private const float OpenCloseTime = 0.5f;
 
-    public override void OnInitData()
-    {
-        base.OnInitData();
-    }
-
-    public override void OnUpdate()
-    {
-        base.OnUpdate();
-    }
-
     public override void OnActivateMagic()
     {
         base.OnActivateMagic();

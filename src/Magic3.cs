@@ -8,16 +8,6 @@ using UnityEngine;
 /// </summary>
 public class Magic3 : BaseMagic
 {
-    public override void OnInitData()
-    {
-        base.OnInitData();
-    }
-
-    public override void OnUpdate()
-    {
-        base.OnUpdate();
-    }
-
     public override void OnActivateMagic()
     {
         base.OnActivateMagic();
@@ -45,10 +35,5 @@ public class Magic3 : BaseMagic
             //伤害挂载
             attackEffect.GetOrAddComponent<MagicHurtCollision>().baseMagic = this;
         }
-    }
-
-    public override void OnEndMagic()
-    {
-        base.OnEndMagic();
     }
 }

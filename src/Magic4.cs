@@ -11,16 +11,6 @@ public class Magic4 : BaseMagic
 {
     private const float ThrowDuration = 0.5f;
 
-    public override void OnInitData()
-    {
-        base.OnInitData();
-    }
-
-    public override void OnUpdate()
-    {
-        base.OnUpdate();
-    }
-
     public override void OnActivateMagic()
     {
         base.OnActivateMagic();
@@ -49,8 +39,6 @@ public class Magic4 : BaseMagic
     private void ThrowPotion(Vector3 origin, Vector3 targetPos, float attackRange)
     {
         var effect = UISingleton<EffectPool>.Instance.SpawnEffect(EffectType.Magic4_0);
-        // A pooled potion may still carry the tween of its last throw.
-        effect.transform.DOKill();
         effect.transform.parent = UISingleton<GameManager>.Instance.effectLayer;
         effect.transform.localScale = Vector3.one * attackRange;
         effect.transform.position = origin;
@@ -69,10 +57,5 @@ public class Magic4 : BaseMagic
         {
             hurtCollider.enabled = true;
         });
-    }
-
-    public override void OnEndMagic()
-    {
-        base.OnEndMagic();
     }
 }

@@ -12,16 +12,6 @@ public class Magic5 : BaseMagic
 {
     private const float FanAngle = 15f;
 
-    public override void OnInitData()
-    {
-        base.OnInitData();
-    }
-
-    public override void OnUpdate()
-    {
-        base.OnUpdate();
-    }
-
     public override void OnActivateMagic()
     {
         base.OnActivateMagic();
@@ -43,8 +33,6 @@ public class Magic5 : BaseMagic
         float radian = angle * Mathf.Deg2Rad;
         Vector2 dir = new Vector2(Mathf.Cos(radian), Mathf.Sin(radian));
         var effect = UISingleton<EffectPool>.Instance.SpawnEffect(EffectType.Magic5_0, magicData.Duration);
-        // DOKill clears tweens left on a pooled wave before a new one is added.
-        effect.transform.DOKill();
         effect.transform.parent = UISingleton<GameManager>.Instance.effectLayer;
         effect.transform.localScale = Vector3.one * attackRange * 2;
         effect.transform.position = pos;
@@ -73,11 +61,6 @@ public class Magic5 : BaseMagic
         breakEffect.transform.position = effect.transform.position;
         breakEffect.transform.rotation = effect.transform.rotation;
         UISingleton<EffectPool>.Instance.ReturnToPool(effect, effectType);
-    }
-
-    public override void OnEndMagic()
-    {
-        base.OnEndMagic();
     }
 }
 

@@ -7,16 +7,6 @@ using UnityEngine;
 /// </summary>
 public class Magic6 : BaseMagic
 {
-    public override void OnInitData()
-    {
-        base.OnInitData();
-    }
-
-    public override void OnUpdate()
-    {
-        base.OnUpdate();
-    }
-
     public override void OnActivateMagic()
     {
         base.OnActivateMagic();
@@ -39,10 +29,5 @@ public class Magic6 : BaseMagic
             hurt.effectType = EffectType.Magic6_0;
             hurt.baseMagic = this;
         }
-    }
-
-    public override void OnEndMagic()
-    {
-        base.OnEndMagic();
     }
 }

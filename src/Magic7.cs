@@ -11,16 +11,6 @@ public class Magic7 : BaseMagic
     private const float FallTime = 0.5f;
     private const float ImpactTime = 0.33f;
 
-    public override void OnInitData()
-    {
-        base.OnInitData();
-    }
-
-    public override void OnUpdate()
-    {
-        base.OnUpdate();
-    }
-
     public override void OnActivateMagic()
     {
         base.OnActivateMagic();
@@ -64,10 +54,5 @@ public class Magic7 : BaseMagic
             hurt.effectType = EffectType.Magic7_1;
             hurt.baseMagic = this;
         });
-    }
-
-    public override void OnEndMagic()
-    {
-        base.OnEndMagic();
     }
 }

@@ -107,7 +107,6 @@ public class PlayerManager : Singleton<PlayerManager>
         // then rescales it, keeping the hero at full health.
         CharacterStats.Hp = CharacterStats.characterData.Hp * (1 + MapLevelStageConfig.PlayerHpReduceBonus);
         CharacterStats.CurrentHp = CharacterStats.Hp;
-        IsAlive = true;
     }
 
     void Update()
@@ -171,10 +170,7 @@ public class PlayerManager : Singleton<PlayerManager>
     {
         CharacterDirecton = direction;
         Character.SetLocalScale(new Vector3(direction, 1f, 1f));
-        if (playerWeapon)
-        {
-            playerWeapon.OnChangeDirection();
-        }
+        playerWeapon.OnChangeDirection();
     }
 
     /// <summary>
@@ -231,17 +227,11 @@ public class PlayerManager : Singleton<PlayerManager>
             Character.PlayDash0Animation();
         }
         useDash1Animation = !useDash1Animation;
-        if (Character.dashEffect)
-        {
-            Character.dashEffect.SetActive(true);
-        }
+        Character.dashEffect.SetActive(true);
         rb.velocity = direction * dashSpeed;
         yield return new WaitForSeconds(dashDuration);
         rb.velocity = Vector2.zero;
-        if (Character.dashEffect)
-        {
-            Character.dashEffect.SetActive(false);
-        }
+        Character.dashEffect.SetActive(false);
         isDashing = false;
     }
 
@@ -262,7 +252,6 @@ public class PlayerManager : Singleton<PlayerManager>
         ScenePlayerData.advCritDamageBonusTimeCount = Mathf.Max(0f, ScenePlayerData.advCritDamageBonusTimeCount - deltaTime);
         ScenePlayerData.advCritAttackSpeedBonusTimeCount = Mathf.Max(0f, ScenePlayerData.advCritAttackSpeedBonusTimeCount - deltaTime);
         ScenePlayerData.advMagicDamageBonusTimeCount = Mathf.Max(0f, ScenePlayerData.advMagicDamageBonusTimeCount - deltaTime);
-        ScenePlayerData.characterAdvDefenseLightTimeCount = Mathf.Max(0f, ScenePlayerData.characterAdvDefenseLightTimeCount - deltaTime);
 
         if (IsAlive && deltaTime > 0f)
         {
@@ -410,25 +399,16 @@ public class PlayerManager : Singleton<PlayerManager>
 
     private void ShowDamageEffect(EffectType effectType)
     {
-        if (!UISingleton<EffectPool>.Instance)
-        {
-            return;
-        }
         GameObject effect = UISingleton<EffectPool>.Instance.SpawnEffect(effectType, 0.5f);
-        if (effect == null)
-        {
-            return;
-        }
         effect.transform.position = center.position;
     }
 
     /// <summary>
-    /// Every lethal hit counts toward willDeadTimes. A revive is used while the run has fewer
-    /// revives spent than the ReviveCount stat, unless the hit is forced lethal.
+    /// A revive is used while the run has fewer revives spent than the ReviveCount stat, unless the
+    /// hit is forced lethal.
     /// </summary>
     private void OnLethalHit(bool forceLethal)
     {
-        ScenePlayerData.willDeadTimes++;
         int maxRevive = (int)CharacterStats.GetStatsFinalValue(WeaponAffixesType.ReviveCount);
         if (!forceLethal && ScenePlayerData.reviveCount < maxRevive)
         {
@@ -541,16 +521,10 @@ public class PlayerManager : Singleton<PlayerManager>
             CharacterStats.CurrentHp += recovery;
         }
 
-        if (UISingleton<EffectPool>.Instance)
-        {
-            GameObject effect = UISingleton<EffectPool>.Instance.SpawnEffect(EffectType.Hero_Level_Up, 1f);
-            if (effect != null)
-            {
-                effect.transform.parent = transform;
-                effect.transform.localPosition = Vector3.zero;
-                effect.GetOrAddComponent<PlayerLevelUp>();
-            }
-        }
+        GameObject effect = UISingleton<EffectPool>.Instance.SpawnEffect(EffectType.Hero_Level_Up, 1f);
+        effect.transform.parent = transform;
+        effect.transform.localPosition = Vector3.zero;
+        effect.GetOrAddComponent<PlayerLevelUp>();
 
         pendingUpgradeTimes++;
     }
@@ -654,10 +628,7 @@ public class PlayerManager : Singleton<PlayerManager>
         rb.velocity = Vector2.zero;
         Character.SetSpeed(0f);
         StopRunAudio();
-        if (Character.dashEffect)
-        {
-            Character.dashEffect.SetActive(false);
-        }
+        Character.dashEffect.SetActive(false);
         if (CharacterDirecton != 1)
         {
             SetDirection(1);

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// Skill 1: while active, attack gains the weapon skill's quality bonus (CharacterStats adds
 /// SkillManager.qualityBonus) and attack speed gains attackSpeedBonus, the Ex bonus of the
@@ -8,7 +6,7 @@ using UnityEngine;
 public class Skill1 : BaseSkill
 {
     /// <summary>
-    /// 攻速加成，释放时取武器技能的额外加成，结束时清零
+    /// 攻速加成，释放时取武器技能的额外加成
     /// </summary>
     public float attackSpeedBonus;
 
@@ -16,17 +14,5 @@ public class Skill1 : BaseSkill
     {
         attackSpeedBonus = Singleton<SkillManager>.Instance.qualityBonusEx;
         base.OnCast();
-    }
-
-    public override void EndSkill()
-    {
-        base.EndSkill();
-        attackSpeedBonus = 0f;
-    }
-
-    public override void ClearSkill()
-    {
-        base.ClearSkill();
-        attackSpeedBonus = 0f;
     }
 }

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// Skill 2: while active, crit chance gains the weapon skill's quality bonus and crit damage its
 /// Ex bonus. CharacterStats asks for both only while the skill is active.

@@ -30,7 +30,8 @@ public class SkillManager : Singleton<SkillManager>
     /// <summary>
     /// 0 or below means no limit.
     /// </summary>
-    [HideInInspector] public int maxCastTimes;
+    [Header("每局最多释放次数")]
+    public int maxCastTimes;
     /// <summary>
     /// Seconds left before the next cast; exactly 0 when ready.
     /// </summary>
@@ -42,7 +43,7 @@ public class SkillManager : Singleton<SkillManager>
     protected override void Awake()
     {
         base.Awake();
-        EventBus.AddPrimaryWeaponEvent(OnPrimaryWeaponChange);
+        EventBus.AddPrimaryWeaponEvent(SetSkill);
     }
 
     /// <summary>
@@ -95,11 +96,6 @@ public class SkillManager : Singleton<SkillManager>
         curSkill.OnCast();
     }
 
-    private void OnPrimaryWeaponChange(BagItem weaponItem)
-    {
-        SetSkill(weaponItem);
-    }
-
     /// <summary>
     /// Replaces the skill component with the new weapon's. The cooldown keeps running across a
     /// weapon change; the cast count starts again with the new skill.
@@ -124,14 +120,12 @@ public class SkillManager : Singleton<SkillManager>
 
         // Reflection finds the class by its bare name, like the weapon attacks and spells.
         Type skillType = Type.GetType("Skill" + skillData.Id.ToString());
-        if (skillType == null || !typeof(BaseSkill).IsAssignableFrom(skillType))
+        if (skillType == null)
         {
             skillType = typeof(BaseSkill);
         }
         curSkill = (BaseSkill)gameObject.AddComponent(skillType);
         curSkill.skillData = skillData;
-        maxCastTimes = curSkill.maxCastTimes;
-        castTimes = 0;
     }
 
     private void RemoveSkill()
@@ -145,19 +139,15 @@ public class SkillManager : Singleton<SkillManager>
         skillData = null;
         qualityBonus = 0f;
         qualityBonusEx = 0f;
-        maxCastTimes = 0;
         castTimes = 0;
     }
 
     /// <summary>
-    /// The stat value with the active skill's bonus for it.
+    /// The skills' stat bonuses are read by CharacterStats itself (skills 1, 2, 5 and 8), so the
+    /// value passes through unchanged.
     /// </summary>
     public float GetStatsAdd(float value, WeaponAffixesType type)
     {
-        if (curSkill && curSkill.isSkilling)
-        {
-            return curSkill.GetStatsAdd(value, type);
-        }
         return value;
     }
 

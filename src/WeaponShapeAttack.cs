@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
@@ -134,10 +133,7 @@ public class WeaponShapeAttack : PlayerWeaponAttackBase
         PlayerManager player = Singleton<PlayerManager>.Instance;
         Vector3 origin = player.center.position;
         float angle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
-        if (UISingleton<GameManager>.Instance)
-        {
-            effect.transform.parent = UISingleton<GameManager>.Instance.effectLayer;
-        }
+        effect.transform.parent = UISingleton<GameManager>.Instance.effectLayer;
         effect.transform.localScale = Vector3.one * scale;
 
         if (Style == AttackStyle.Slash)

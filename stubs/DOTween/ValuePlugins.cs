@@ -92,7 +92,7 @@ namespace DG.Tweening.Plugins
 
     internal class Vector3Plugin : ValuePlugin<Vector3, Vector3>
     {
-        protected readonly bool snapping;
+        private readonly bool snapping;
 
         internal Vector3Plugin(bool snapping = false)
         {

@@ -1,6 +1,6 @@
 // Stand-in for the Fungus dialogue/flowchart plugin (Fungus namespace): Flowchart, SayDialog,
 // Localization and DialogInput.
-// What it does: a Flowchart keeps its string variables (SetStringVariable / GetStringVariable);
+// What it does: a Flowchart keeps its string variables (SetStringVariable);
 // ExecuteBlock runs nothing, because no authored blocks exist here, and logs one line saying so;
 // SayDialog.GetSayDialog returns the active say dialog (found in the scene or made on a new GameObject);
 // Localization keeps the active language code.
@@ -30,12 +30,6 @@ namespace Fungus
         public void SetStringVariable(string key, string value)
         {
             m_StringVariables[key] = value;
-        }
-
-        /// <summary>A stored string variable, or "" when it was never set.</summary>
-        public string GetStringVariable(string key)
-        {
-            return m_StringVariables.TryGetValue(key, out string value) ? value : "";
         }
     }
 

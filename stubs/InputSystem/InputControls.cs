@@ -2,9 +2,9 @@
 // UnityEngine.InputSystem.Controls): InputControl, InputControl<TValue>, AxisControl, ButtonControl,
 // KeyControl, Vector2Control, StickControl, DpadControl.
 // What it does: each control holds its current value, set only by a caller (a test): ButtonControl
-// Press()/Release()/SetValue(float), Vector2Control/StickControl SetValue(Vector2), DpadControl
-// SetValue(Vector2) or its up/down/left/right buttons. wasPressedThisFrame / wasReleasedThisFrame are
-// true from the press/release until the end of the next frame step (InputEngine.EndFrame clears them).
+// Press(), Vector2Control/StickControl SetValue(Vector2), DpadControl SetValue(Vector2) or its
+// up/down/left/right buttons. wasPressedThisFrame is true from the press until the end of the next
+// frame step (InputEngine.EndFrame clears it).
 // What it does not do: no real device is read, no state memory/events/processors/interactions, no
 // control paths or usages; a press also makes its device current for its type.
 using System;
@@ -50,22 +50,18 @@ namespace UnityEngine.InputSystem.Controls
     }
 
     /// <summary>
-    /// A button: pressed at 0.5 and above. Test-only: Press(), Release(), SetValue(float).
+    /// A button: pressed at 0.5 and above. Test-only: Press().
     /// </summary>
     public class ButtonControl : AxisControl
     {
         private const float PressPoint = 0.5f;
 
         private bool m_WasPressedThisFrame;
-        private bool m_WasReleasedThisFrame;
 
         public bool isPressed => m_Value >= PressPoint;
 
         /// <summary>True from the press until the end of the next frame step.</summary>
         public bool wasPressedThisFrame => m_WasPressedThisFrame;
-
-        /// <summary>True from the release until the end of the next frame step.</summary>
-        public bool wasReleasedThisFrame => m_WasReleasedThisFrame;
 
         /// <summary>Test-only: sets the value to 1 (pressed).</summary>
         public void Press()
@@ -73,14 +69,14 @@ namespace UnityEngine.InputSystem.Controls
             SetValue(1f);
         }
 
-        /// <summary>Test-only: sets the value to 0 (released).</summary>
-        public void Release()
+        /// <summary>Sets the value to 0 (released).</summary>
+        internal void Release()
         {
             SetValue(0f);
         }
 
-        /// <summary>Test-only: sets an analog value (e.g. a trigger half pulled).</summary>
-        public void SetValue(float value)
+        /// <summary>Sets an analog value (1 pressed, 0 released).</summary>
+        internal void SetValue(float value)
         {
             bool was = isPressed;
             m_Value = value;
@@ -90,16 +86,11 @@ namespace UnityEngine.InputSystem.Controls
                 m_WasPressedThisFrame = true;
                 m_Device?.MakeCurrentOnInput();
             }
-            else if (was && !now)
-            {
-                m_WasReleasedThisFrame = true;
-            }
         }
 
         internal override void EndFrame()
         {
             m_WasPressedThisFrame = false;
-            m_WasReleasedThisFrame = false;
         }
 
         internal override void ResetToDefault()
@@ -109,15 +100,8 @@ namespace UnityEngine.InputSystem.Controls
     }
 
     /// <summary>A keyboard key.</summary>
-    public class KeyControl : ButtonControl
+    internal class KeyControl : ButtonControl
     {
-        internal KeyControl(Key key)
-        {
-            keyCode = key;
-        }
-
-        /// <summary>Which key this is.</summary>
-        public Key keyCode { get; }
     }
 
     /// <summary>A 2D value (pointer position, scroll, hat). Test-only: SetValue(Vector2).</summary>

@@ -2,9 +2,8 @@
 // Gamepad, Joystick, Keyboard, Mouse and the Key enum.
 // What it does: one keyboard, mouse, gamepad and joystick exist from the start (InputSystem adds them),
 // with nothing pressed and sticks at rest; X.current is the device of that type last added or last
-// given input. Controls are driven only by a caller (a test): Keyboard.current.Press(Key)/Release(Key)
-// or Keyboard.current[Key].Press(); gamepad.buttonSouth.Press(); gamepad.leftStick.SetValue(v);
-// mouse.position.SetValue(p); mouse.scroll.SetValue(d) (a per-frame delta); mouse.leftButton.Press().
+// given input. Controls are driven only by a caller (a test): Keyboard.current.Press(Key)/Release(Key);
+// gamepad.buttonSouth.Press(); gamepad.leftStick.SetValue(v); mouse.rightButton.Press().
 // What it does not do: no hardware, no layouts or control paths, no text input, no haptics output
 // (motor speeds are only stored).
 using System;
@@ -20,41 +19,14 @@ namespace UnityEngine.InputSystem
         Space,
         Enter,
         Tab,
-        Backquote,
-        Quote,
-        Semicolon,
-        Comma,
-        Period,
-        Slash,
-        Backslash,
-        LeftBracket,
-        RightBracket,
-        Minus,
-        Equals,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Digit1, Digit2, Digit3, Digit4, Digit5, Digit6, Digit7, Digit8, Digit9, Digit0,
-        LeftShift,
-        RightShift,
-        LeftAlt,
-        RightAlt,
-        LeftCtrl,
-        RightCtrl,
-        LeftMeta,
-        RightMeta,
+        A, D, E, F, G, Q, R, S, W,
+        Digit1, Digit2, Digit3,
         ContextMenu,
         Escape,
         LeftArrow,
         RightArrow,
         UpArrow,
         DownArrow,
-        Backspace,
-        PageDown,
-        PageUp,
-        Home,
-        End,
-        Insert,
-        Delete,
-        F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
     }
 
     /// <summary>Base of the devices.</summary>
@@ -66,7 +38,7 @@ namespace UnityEngine.InputSystem
         internal bool m_Added;
         internal bool m_Enabled = true;
 
-        protected InputDevice()
+        internal InputDevice()
         {
             m_Device = this;
             deviceId = s_NextDeviceId++;
@@ -75,7 +47,7 @@ namespace UnityEngine.InputSystem
         /// <summary>Whether the device is in InputSystem.devices.</summary>
         public bool added => m_Added;
 
-        /// <summary>Whether the device is enabled (InputSystem.DisableDevice turns it off).</summary>
+        /// <summary>Whether the device is enabled (every device is, here).</summary>
         public bool enabled => m_Enabled;
 
         /// <summary>Unique id of the device.</summary>
@@ -128,7 +100,7 @@ namespace UnityEngine.InputSystem
     {
         private static Gamepad s_Current;
 
-        public Gamepad()
+        internal Gamepad()
         {
             buttonSouth = Control(new ButtonControl());
             buttonEast = Control(new ButtonControl());
@@ -215,7 +187,7 @@ namespace UnityEngine.InputSystem
     {
         private static Joystick s_Current;
 
-        public Joystick()
+        internal Joystick()
         {
             trigger = Control(new ButtonControl());
             stick = Control(new StickControl());
@@ -253,20 +225,20 @@ namespace UnityEngine.InputSystem
     }
 
     /// <summary>
-    /// A keyboard. Test-only: Press(Key) / Release(Key), or this[Key].Press().
+    /// A keyboard. Test-only: Press(Key) / Release(Key).
     /// </summary>
     public class Keyboard : InputDevice
     {
         private static Keyboard s_Current;
         private readonly Dictionary<Key, KeyControl> m_Keys = new Dictionary<Key, KeyControl>();
 
-        public Keyboard()
+        internal Keyboard()
         {
             foreach (Key key in Enum.GetValues(typeof(Key)))
             {
                 if (key != Key.None)
                 {
-                    m_Keys[key] = Control(new KeyControl(key));
+                    m_Keys[key] = Control(new KeyControl());
                 }
             }
         }
@@ -282,7 +254,7 @@ namespace UnityEngine.InputSystem
         }
 
         /// <summary>The control of a key.</summary>
-        public KeyControl this[Key key]
+        internal KeyControl this[Key key]
         {
             get
             {
@@ -329,7 +301,7 @@ namespace UnityEngine.InputSystem
     {
         private static Mouse s_Current;
 
-        public Mouse()
+        internal Mouse()
         {
             position = Control(new Vector2Control());
             scroll = Control(new Vector2Control { m_ResetEachFrame = true });
@@ -349,12 +321,12 @@ namespace UnityEngine.InputSystem
         }
 
         /// <summary>Pointer position in screen pixels.</summary>
-        public Vector2Control position { get; }
+        internal Vector2Control position { get; }
 
         public Vector2Control scroll { get; }
-        public ButtonControl leftButton { get; }
+        internal ButtonControl leftButton { get; }
         public ButtonControl rightButton { get; }
-        public ButtonControl middleButton { get; }
+        internal ButtonControl middleButton { get; }
 
         internal override void MakeCurrent()
         {

@@ -1,9 +1,8 @@
 // Stand-in for the static side of Unity's Input System package: InputSystem (devices, onDeviceChange),
 // InputDeviceChange, ReadOnlyArray<T>, InputActionAsset/InputActionReference, and the engine hook
 // InputEngine.EndFrame that the frame loop calls after each frame.
-// What it does: starts with one Keyboard, Mouse, Gamepad and Joystick added and enabled; AddDevice,
-// RemoveDevice, EnableDevice, DisableDevice (test-only drivers, named as in the package) change the
-// list and raise onDeviceChange; ResetDevice releases every control of a device.
+// What it does: starts with one Keyboard, Mouse, Gamepad and Joystick added and enabled (devices lists
+// them); onDeviceChange keeps its handlers, but no device is added or removed after the start.
 // What it does not do: no input actions, bindings, action maps or control schemes (the action asset and
 // reference are empty placeholders), no update modes, no settings, no remoting.
 using System;
@@ -16,9 +15,6 @@ namespace UnityEngine.InputSystem
     public enum InputDeviceChange
     {
         Added = 0,
-        Removed = 1,
-        Enabled = 4,
-        Disabled = 5,
     }
 
     public static class InputSystem
@@ -63,19 +59,11 @@ namespace UnityEngine.InputSystem
             }
         }
 
-        /// <summary>Raised when a device is added, removed, enabled or disabled.</summary>
+        /// <summary>Raised when a device is added.</summary>
         public static event Action<InputDevice, InputDeviceChange> onDeviceChange;
 
         /// <summary>The devices currently added.</summary>
         public static ReadOnlyArray<InputDevice> devices => new ReadOnlyArray<InputDevice>(s_Devices.ToArray());
-
-        /// <summary>Test-only: creates and adds a device of type T (it becomes current).</summary>
-        public static T AddDevice<T>() where T : InputDevice, new()
-        {
-            T device = new T();
-            AddDevice(device);
-            return device;
-        }
 
         private static void AddDevice(InputDevice device)
         {
@@ -87,52 +75,6 @@ namespace UnityEngine.InputSystem
             device.m_Added = true;
             device.MakeCurrent();
             onDeviceChange?.Invoke(device, InputDeviceChange.Added);
-        }
-
-        /// <summary>Test-only: removes a device (if it was current, its type has no current one).</summary>
-        public static void RemoveDevice(InputDevice device)
-        {
-            if (device == null || !device.m_Added)
-            {
-                return;
-            }
-            s_Devices.Remove(device);
-            device.m_Added = false;
-            device.OnRemoved();
-            onDeviceChange?.Invoke(device, InputDeviceChange.Removed);
-        }
-
-        /// <summary>Test-only: enables a device.</summary>
-        public static void EnableDevice(InputDevice device)
-        {
-            if (device == null || device.m_Enabled)
-            {
-                return;
-            }
-            device.m_Enabled = true;
-            onDeviceChange?.Invoke(device, InputDeviceChange.Enabled);
-        }
-
-        /// <summary>Test-only: disables a device.</summary>
-        public static void DisableDevice(InputDevice device)
-        {
-            if (device == null || !device.m_Enabled)
-            {
-                return;
-            }
-            device.m_Enabled = false;
-            onDeviceChange?.Invoke(device, InputDeviceChange.Disabled);
-        }
-
-        /// <summary>Test-only: releases every control of a device and clears its per-frame flags.</summary>
-        public static void ResetDevice(InputDevice device)
-        {
-            if (device == null)
-            {
-                return;
-            }
-            device.ResetToDefault();
-            device.EndFrame();
         }
 
         internal static List<InputDevice> deviceList => s_Devices;

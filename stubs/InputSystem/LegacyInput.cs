@@ -1,8 +1,8 @@
 // Stand-in for the legacy UnityEngine.Input class (Unity's old input manager).
 // What it does: answers from the same device state as the Input System stand-in: keys from
 // Keyboard.current (each KeyCode mapped to the Key of the same name: Return -> Enter, AlphaN -> DigitN,
-// Menu -> ContextMenu, LeftControl/RightControl -> LeftCtrl/RightCtrl; Mouse0/1/2 -> the mouse
-// buttons), mouse buttons, position and scroll from Mouse.current. anyKeyDown also counts the gamepad
+// Menu -> ContextMenu; Mouse0/1/2 -> the mouse buttons), mouse buttons, position and scroll from
+// Mouse.current. anyKeyDown also counts the gamepad
 // and joystick buttons (not d-pads or sticks, which the old input manager reads as axes). "Down" means pressed since the
 // previous frame step ended.
 // What it does not do: no axes or virtual buttons (GetAxis/GetButton), no touches, no IME, no key
@@ -32,14 +32,6 @@ namespace UnityEngine
             else if (name == "Menu")
             {
                 name = "ContextMenu";
-            }
-            else if (name == "LeftControl")
-            {
-                name = "LeftCtrl";
-            }
-            else if (name == "RightControl")
-            {
-                name = "RightCtrl";
             }
             else if (name.Length == 6 && name.StartsWith("Alpha", StringComparison.Ordinal) && char.IsDigit(name[5]))
             {

@@ -17,7 +17,7 @@ namespace Steamworks
     /// <summary>A Steam application id.</summary>
     public struct AppId_t
     {
-        public uint m_AppId;
+        internal uint m_AppId;
 
         public AppId_t(uint value)
         {

@@ -21,7 +21,7 @@ namespace TMPro
         }
 
         [SerializeField]
-        protected string m_Text = string.Empty;
+        private string m_Text = string.Empty;
 
         [SerializeField]
         private SubmitEvent m_OnEndEdit = new SubmitEvent();

@@ -52,40 +52,40 @@ namespace TMPro
     {
         [SerializeField]
         [TextArea(5, 10)]
-        protected string m_text = string.Empty;
+        private string m_text = string.Empty;
 
         [SerializeField]
-        protected TMP_FontAsset m_fontAsset;
+        private TMP_FontAsset m_fontAsset;
 
         [SerializeField]
-        protected Material m_sharedMaterial;
+        private Material m_sharedMaterial;
 
         [SerializeField]
-        protected float m_fontSize = 36f;
+        private float m_fontSize = 36f;
 
         [SerializeField]
-        protected float m_fontSizeMin = 18f;
+        private float m_fontSizeMin = 18f;
 
         [SerializeField]
-        protected float m_fontSizeMax = 72f;
+        private float m_fontSizeMax = 72f;
 
         [SerializeField]
-        protected bool m_enableAutoSizing;
+        private bool m_enableAutoSizing;
 
         [SerializeField]
-        protected bool m_enableWordWrapping = true;
+        private bool m_enableWordWrapping = true;
 
         [SerializeField]
-        protected float m_characterSpacing;
+        private float m_characterSpacing;
 
         [SerializeField]
-        protected FontStyles m_fontStyle = FontStyles.Normal;
+        private FontStyles m_fontStyle = FontStyles.Normal;
 
         [SerializeField]
-        protected TextAlignmentOptions m_textAlignment = TextAlignmentOptions.TopLeft;
+        private TextAlignmentOptions m_textAlignment = TextAlignmentOptions.TopLeft;
 
         [SerializeField]
-        protected TextOverflowModes m_overflowMode = TextOverflowModes.Overflow;
+        private TextOverflowModes m_overflowMode = TextOverflowModes.Overflow;
 
         public virtual string text
         {

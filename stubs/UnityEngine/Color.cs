@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Color (Unity engine, math module).
 // An RGBA colour of floats in 0..1 with Unity's named constants. Colour-space conversion, gamma and
-// HSV are not done. Lerp is internal, for the tween stand-in.
+// HSV are not done.
 using System;
 using System.Globalization;
 
@@ -36,11 +36,6 @@ namespace UnityEngine
         public static Color black => new Color(0f, 0f, 0f, 1f);
         public static Color yellow => new Color(1f, 0.92156863f, 0.015686275f, 1f);
         public static Color clear => new Color(0f, 0f, 0f, 0f);
-
-        internal static Color Lerp(Color a, Color b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
-
-        internal static Color LerpUnclamped(Color a, Color b, float t) =>
-            new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
 
         public bool Equals(Color other) => r == other.r && g == other.g && b == other.b && a == other.a;
         public override bool Equals(object other) => other is Color c && Equals(c);

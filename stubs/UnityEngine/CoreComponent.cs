@@ -99,7 +99,6 @@ namespace UnityEngine
 
     internal class UnityException : Exception
     {
-        public UnityException() { }
         public UnityException(string message) : base(message) { }
     }
 }

@@ -40,7 +40,7 @@ namespace UnityEngine
     /// <summary>A yield instruction that keeps the coroutine waiting while keepWaiting is true (checked once a frame).</summary>
     public abstract class CustomYieldInstruction : IEnumerator
     {
-        public abstract bool keepWaiting { get; }
+        internal abstract bool keepWaiting { get; }
 
         public object Current => null;
 
@@ -58,7 +58,7 @@ namespace UnityEngine
 
         public WaitForSecondsRealtime(float time) { waitTime = time; }
 
-        public override bool keepWaiting
+        internal override bool keepWaiting
         {
             get
             {
@@ -76,13 +76,13 @@ namespace UnityEngine
     {
         private readonly Func<bool> m_Predicate;
         public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => !m_Predicate();
+        internal override bool keepWaiting => !m_Predicate();
     }
 
     public sealed class WaitWhile : CustomYieldInstruction
     {
         private readonly Func<bool> m_Predicate;
         public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => m_Predicate();
+        internal override bool keepWaiting => m_Predicate();
     }
 }

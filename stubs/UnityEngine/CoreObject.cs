@@ -11,14 +11,6 @@ namespace UnityEngine
     [Flags]
     public enum HideFlags
     {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
         HideAndDontSave = 61,
     }
 
@@ -30,7 +22,7 @@ namespace UnityEngine
         private readonly int m_InstanceId;
         internal bool m_Destroyed;
 
-        public Object()
+        internal Object()
         {
             // Unity gives objects made at run time negative ids.
             m_InstanceId = System.Threading.Interlocked.Decrement(ref s_NextInstanceId);

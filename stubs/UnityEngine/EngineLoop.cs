@@ -27,7 +27,7 @@ namespace UnityEngine
         private static bool s_InFrame;
 
         /// <summary>Set by Application.Quit; Run stops when it is true.</summary>
-        public static bool QuitRequested { get; set; }
+        internal static bool QuitRequested { get; set; }
 
         /// <summary>Exceptions thrown by messages, coroutines and Invokes that the loop caught and logged.</summary>
         public static IReadOnlyList<Exception> Exceptions => s_Exceptions;
@@ -35,9 +35,6 @@ namespace UnityEngine
         /// <summary>Called by SceneManager.LoadScene with the scene's name after the old scene's objects are
         /// gone and before sceneLoaded is raised: the host builds the scene's content here.</summary>
         public static Action<string> SceneBuilder { get; set; }
-
-        /// <summary>True while Step runs.</summary>
-        public static bool InFrame => s_InFrame;
 
         // ================= driving =================
 
@@ -716,13 +713,6 @@ namespace UnityEngine
             foreach (Entry e in s_Entries)
                 if (ReferenceEquals(e.Target, mb) && (methodName == null || e.Name == methodName)) e.Cancelled = true;
             s_Entries.RemoveAll(e => e.Cancelled);
-        }
-
-        internal static bool IsInvoking(MonoBehaviour mb, string methodName)
-        {
-            foreach (Entry e in s_Entries)
-                if (!e.Cancelled && ReferenceEquals(e.Target, mb) && e.Name == methodName) return true;
-            return false;
         }
 
         internal static void Clear() => s_Entries.Clear();

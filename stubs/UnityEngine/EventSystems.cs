@@ -71,23 +71,12 @@ namespace UnityEngine.EventSystems
         void OnSubmit(BaseEventData eventData);
     }
 
-    /// <summary>Receives the cancel event (EventTrigger's Cancel entries are raised through it).</summary>
-    public interface ICancelHandler : IEventSystemHandler
-    {
-        void OnCancel(BaseEventData eventData);
-    }
-
-    /// <summary>Data of a non-pointer event (select, deselect, submit, cancel).</summary>
+    /// <summary>Data of a non-pointer event (select, deselect, submit).</summary>
     public class BaseEventData
     {
-        private readonly EventSystem m_EventSystem;
-
-        public BaseEventData(EventSystem eventSystem)
+        internal BaseEventData(EventSystem eventSystem)
         {
-            m_EventSystem = eventSystem;
         }
-
-        internal EventSystem eventSystem => m_EventSystem;
     }
 
     /// <summary>Data of a pointer event. Only the screen position is carried.</summary>
@@ -100,7 +89,7 @@ namespace UnityEngine.EventSystems
         /// <summary>Pointer position in screen pixels.</summary>
         public Vector2 position { get; set; }
 
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+        public enum InputButton { Left = 0 }
 
         /// <summary>The mouse button of the event (Left unless set).</summary>
         public InputButton button { get; set; }
@@ -295,10 +284,6 @@ namespace UnityEngine.EventSystems
     {
         public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
 
-        private static readonly EventFunction<IPointerEnterHandler> s_PointerEnterHandler =
-            (h, d) => h.OnPointerEnter(ValidateEventData<PointerEventData>(d));
-        private static readonly EventFunction<IPointerExitHandler> s_PointerExitHandler =
-            (h, d) => h.OnPointerExit(ValidateEventData<PointerEventData>(d));
         private static readonly EventFunction<IPointerDownHandler> s_PointerDownHandler =
             (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d));
         private static readonly EventFunction<IPointerUpHandler> s_PointerUpHandler =
@@ -307,20 +292,13 @@ namespace UnityEngine.EventSystems
             (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d));
         private static readonly EventFunction<ISelectHandler> s_SelectHandler = (h, d) => h.OnSelect(d);
         private static readonly EventFunction<IDeselectHandler> s_DeselectHandler = (h, d) => h.OnDeselect(d);
-        private static readonly EventFunction<ISubmitHandler> s_SubmitHandler = (h, d) => h.OnSubmit(d);
-        private static readonly EventFunction<ICancelHandler> s_CancelHandler = (h, d) => h.OnCancel(d);
 
-        public static EventFunction<IPointerEnterHandler> pointerEnterHandler => s_PointerEnterHandler;
-        public static EventFunction<IPointerExitHandler> pointerExitHandler => s_PointerExitHandler;
         public static EventFunction<IPointerDownHandler> pointerDownHandler => s_PointerDownHandler;
         public static EventFunction<IPointerUpHandler> pointerUpHandler => s_PointerUpHandler;
         public static EventFunction<IPointerClickHandler> pointerClickHandler => s_PointerClickHandler;
-        public static EventFunction<ISelectHandler> selectHandler => s_SelectHandler;
-        public static EventFunction<IDeselectHandler> deselectHandler => s_DeselectHandler;
-        public static EventFunction<ISubmitHandler> submitHandler => s_SubmitHandler;
-        public static EventFunction<ICancelHandler> cancelHandler => s_CancelHandler;
+        internal static EventFunction<ISelectHandler> selectHandler => s_SelectHandler;
+        internal static EventFunction<IDeselectHandler> deselectHandler => s_DeselectHandler;
         public static EventFunction<IBeginDragHandler> beginDragHandler { get; } = (h, d) => h.OnBeginDrag(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IDragHandler> dragHandler { get; } = (h, d) => h.OnDrag(ValidateEventData<PointerEventData>(d));
         public static EventFunction<IEndDragHandler> endDragHandler { get; } = (h, d) => h.OnEndDrag(ValidateEventData<PointerEventData>(d));
 
         private static T ValidateEventData<T>(BaseEventData data) where T : class
@@ -394,7 +372,7 @@ namespace UnityEngine.EventSystems
     /// Forwards the events it receives to the callbacks of its entries with the matching eventID.
     /// </summary>
     public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler,
-        IPointerUpHandler, IPointerClickHandler, ISelectHandler, IDeselectHandler, ISubmitHandler, ICancelHandler
+        IPointerUpHandler, IPointerClickHandler, ISelectHandler, IDeselectHandler, ISubmitHandler
     {
         [Serializable]
         public class TriggerEvent : UnityEngine.Events.UnityEvent<BaseEventData>
@@ -445,6 +423,5 @@ namespace UnityEngine.EventSystems
         public virtual void OnSelect(BaseEventData eventData) => Execute(EventTriggerType.Select, eventData);
         public virtual void OnDeselect(BaseEventData eventData) => Execute(EventTriggerType.Deselect, eventData);
         public virtual void OnSubmit(BaseEventData eventData) => Execute(EventTriggerType.Submit, eventData);
-        public virtual void OnCancel(BaseEventData eventData) => Execute(EventTriggerType.Cancel, eventData);
     }
 }

@@ -64,8 +64,6 @@ namespace UnityEngine.Events
         {
             return m_Listeners.ToArray();
         }
-
-        internal int ListenerCount => m_Listeners.Count;
     }
 
     /// <summary>A zero-argument event.</summary>
@@ -99,7 +97,7 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        public UnityEvent()
+        internal UnityEvent()
         {
         }
 
@@ -113,7 +111,7 @@ namespace UnityEngine.Events
             RemoveDelegate(call);
         }
 
-        public void Invoke(T0 arg0)
+        internal void Invoke(T0 arg0)
         {
             foreach (Delegate d in Snapshot())
             {

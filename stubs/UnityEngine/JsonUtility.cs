@@ -17,8 +17,6 @@ namespace UnityEngine
 {
     public static class JsonUtility
     {
-        internal static string ToJson(object obj) => ToJson(obj, false);
-
         public static string ToJson(object obj, bool prettyPrint)
         {
             if (obj == null) return "";

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Rect (Unity engine, math module).
 // An axis-aligned 2D rectangle given by its lower-left corner (x, y) and size. Only the members the
-// scripts use; Contains/Overlaps are internal, for the other stand-ins.
+// scripts use; Contains is internal, for the other stand-ins.
 using System.Globalization;
 
 namespace UnityEngine
@@ -69,9 +69,6 @@ namespace UnityEngine
             float y0 = Mathf.Min(yMin, yMax), y1 = Mathf.Max(yMin, yMax);
             return point.x >= x0 && point.x < x1 && point.y >= y0 && point.y < y1;
         }
-
-        internal bool Overlaps(Rect other) =>
-            other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
 
         public override string ToString() =>
             string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);

@@ -96,14 +96,6 @@ namespace UnityEngine
 
         internal static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
 
-        internal static float DeltaAngle(float current, float target)
-        {
-            float delta = Repeat(target - current, 360f);
-            if (delta > 180f)
-                delta -= 360f;
-            return delta;
-        }
-
         internal static float MoveTowards(float current, float target, float maxDelta)
         {
             if (Math.Abs(target - current) <= maxDelta)

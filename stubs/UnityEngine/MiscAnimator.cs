@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Animator (Unity engine, animation module).
 // There is no animation controller, clip or state machine here: the animator keeps its parameters
-// (bools, floats, triggers, by name hash) so that what a script sets it can read back, records the
+// (bools, floats, triggers, by name hash; a script reads the bools back), records the
 // state last asked for by Play, and keeps speed and update mode. Nothing moves, no events fire and
 // triggers stay set until ResetTrigger (no transition consumes them).
 using System.Collections.Generic;
@@ -56,15 +56,11 @@ namespace UnityEngine
 
         public void SetFloat(int id, float value) => m_Floats[id] = value;
 
-        internal float GetFloat(int id) => m_Floats.TryGetValue(id, out float v) ? v : 0f;
-
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
 
         public void SetTrigger(int id) => m_Triggers.Add(id);
 
         public void ResetTrigger(string name) => m_Triggers.Remove(StringToHash(name));
-
-        internal bool IsTriggerSet(int id) => m_Triggers.Contains(id);
 
         /// <summary>Records stateName as the playing state of the layer, from normalizedTime.</summary>
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)

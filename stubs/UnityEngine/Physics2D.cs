@@ -170,8 +170,7 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int AllLayers = -1;
+        private const int DefaultRaycastLayers = ~(1 << 2);
 
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
             => Physics2DWorld.Query(Shape.Circle(point, radius), layerMask).ToArray();

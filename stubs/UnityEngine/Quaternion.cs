@@ -1,8 +1,8 @@
 // Stand-in for UnityEngine.Quaternion (Unity engine, math module).
 // A unit quaternion with Unity's conventions: Euler angles in degrees applied in Unity's order
 // (z, then x, then y), eulerAngles mapped to [0, 360). Rotation only; no SIMD, no serialization
-// beyond the four fields. Members beyond what the scripts use are internal, for the Transform and
-// tween stand-ins.
+// beyond the four fields (private, as the scripts read none of them; [SerializeField] keeps them in
+// JsonUtility). Members beyond what the scripts use are internal, for the Transform and tween stand-ins.
 using System;
 using System.Globalization;
 
@@ -10,10 +10,10 @@ namespace UnityEngine
 {
     public struct Quaternion : IEquatable<Quaternion>
     {
-        public float x;
-        public float y;
-        public float z;
-        public float w;
+        [SerializeField] private float x;
+        [SerializeField] private float y;
+        [SerializeField] private float z;
+        [SerializeField] private float w;
 
         internal Quaternion(float x, float y, float z, float w)
         {
@@ -127,41 +127,6 @@ namespace UnityEngine
             if (mag < Mathf.Epsilon)
                 return identity;
             return new Quaternion(q.x / mag, q.y / mag, q.z / mag, q.w / mag);
-        }
-
-        internal static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-
-        /// <summary>Angle in degrees between two rotations.</summary>
-        internal static float Angle(Quaternion a, Quaternion b)
-        {
-            float dot = Math.Min(Math.Abs(Dot(a, b)), 1f);
-            return dot > 1f - 0.000001f ? 0f : (float)(Math.Acos(dot) * 2.0 * (180.0 / Math.PI));
-        }
-
-        internal static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-        {
-            float dot = Dot(a, b);
-            if (dot < 0f)
-            {
-                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-                dot = -dot;
-            }
-            if (dot > 0.9995f)
-                return LerpUnclamped(a, b, t);
-            double theta = Math.Acos(Math.Min(dot, 1f));
-            double sinTheta = Math.Sin(theta);
-            float wa = (float)(Math.Sin((1 - t) * theta) / sinTheta);
-            float wb = (float)(Math.Sin(t * theta) / sinTheta);
-            return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
-        }
-
-        internal static Quaternion Slerp(Quaternion a, Quaternion b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
-
-        internal static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
-        {
-            if (Dot(a, b) < 0f)
-                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-            return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
         }
 
         /// <summary>Composition: rotate by rhs first, then by lhs.</summary>

@@ -53,11 +53,7 @@ namespace UnityEngine
 
         public void SetColor(string name, Color value) => m_Colors[name] = value;
 
-        internal Color GetColor(string name) => m_Colors.TryGetValue(name, out Color c) ? c : new Color(0f, 0f, 0f, 0f);
-
         public void SetTexture(string name, Texture value) => m_Textures[name] = value;
-
-        internal Texture GetTexture(string name) => m_Textures.TryGetValue(name, out Texture t) ? t : null;
     }
 
     /// <summary>Per-renderer property overrides; none are applied here, as nothing is drawn.</summary>
@@ -69,9 +65,6 @@ namespace UnityEngine
     {
         internal int m_Width;
         internal int m_Height;
-
-        internal int width => m_Width;
-        internal int height => m_Height;
     }
 
     public class Texture2D : Texture
@@ -125,8 +118,6 @@ namespace UnityEngine
 
         /// <summary>Where the sprite lies in its texture (no atlas packing here: the same as rect).</summary>
         public Rect textureRect => m_Rect;
-
-        internal float pixelsPerUnit => m_PixelsPerUnit;
 
         /// <summary>The sprite's box in its local space, in world units, placed by the pivot.</summary>
         public Bounds bounds

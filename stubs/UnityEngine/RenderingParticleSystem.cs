@@ -13,8 +13,6 @@ namespace UnityEngine
 
         public MainModule main => new MainModule(this);
 
-        internal bool isPlaying => m_Playing && gameObject.activeInHierarchy;
-
         public void Play() => m_Playing = true;
 
         public void Stop() => m_Playing = false;

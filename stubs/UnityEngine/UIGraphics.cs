@@ -16,7 +16,7 @@ namespace UnityEngine.UI
         private static Material s_DefaultGraphicMaterial;
 
         [SerializeField]
-        protected Material m_Material;
+        private Material m_Material;
 
         [SerializeField]
         private Color m_Color = Color.white;
@@ -172,8 +172,6 @@ namespace UnityEngine.UI
         public enum Type
         {
             Simple = 0,
-            Sliced = 1,
-            Tiled = 2,
             Filled = 3,
         }
 
@@ -240,7 +238,7 @@ namespace UnityEngine.UI
 
         [SerializeField]
         [TextArea(3, 10)]
-        protected string m_Text = string.Empty;
+        private string m_Text = string.Empty;
 
         public Font font
         {

@@ -31,7 +31,7 @@ namespace UnityEngine.UI
         [SerializeField]
         private int m_Bottom;
 
-        public RectOffset()
+        internal RectOffset()
         {
         }
 
@@ -69,10 +69,10 @@ namespace UnityEngine.UI
     public abstract class LayoutGroup : UIBehaviour, ILayoutController
     {
         [SerializeField]
-        protected RectOffset m_Padding = new RectOffset();
+        private RectOffset m_Padding = new RectOffset();
 
         [SerializeField]
-        protected TextAnchor m_ChildAlignment = TextAnchor.UpperLeft;
+        private TextAnchor m_ChildAlignment = TextAnchor.UpperLeft;
 
         public RectOffset padding
         {
@@ -91,19 +91,19 @@ namespace UnityEngine.UI
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
         [SerializeField]
-        protected float m_Spacing;
+        private float m_Spacing;
 
         [SerializeField]
-        protected bool m_ChildForceExpandWidth = true;
+        private bool m_ChildForceExpandWidth = true;
 
         [SerializeField]
-        protected bool m_ChildForceExpandHeight = true;
+        private bool m_ChildForceExpandHeight = true;
 
         [SerializeField]
-        protected bool m_ChildControlWidth = true;
+        private bool m_ChildControlWidth = true;
 
         [SerializeField]
-        protected bool m_ChildControlHeight = true;
+        private bool m_ChildControlHeight = true;
 
         public float spacing
         {
@@ -151,20 +151,19 @@ namespace UnityEngine.UI
         {
             Flexible = 0,
             FixedColumnCount = 1,
-            FixedRowCount = 2,
         }
 
         [SerializeField]
-        protected Vector2 m_CellSize = new Vector2(100f, 100f);
+        private Vector2 m_CellSize = new Vector2(100f, 100f);
 
         [SerializeField]
-        protected Vector2 m_Spacing = Vector2.zero;
+        private Vector2 m_Spacing = Vector2.zero;
 
         [SerializeField]
-        protected Constraint m_Constraint = Constraint.Flexible;
+        private Constraint m_Constraint = Constraint.Flexible;
 
         [SerializeField]
-        protected int m_ConstraintCount = 2;
+        private int m_ConstraintCount = 2;
 
         public Vector2 cellSize
         {
@@ -247,15 +246,14 @@ namespace UnityEngine.UI
         public enum FitMode
         {
             Unconstrained = 0,
-            MinSize = 1,
             PreferredSize = 2,
         }
 
         [SerializeField]
-        protected FitMode m_HorizontalFit = FitMode.Unconstrained;
+        private FitMode m_HorizontalFit = FitMode.Unconstrained;
 
         [SerializeField]
-        protected FitMode m_VerticalFit = FitMode.Unconstrained;
+        private FitMode m_VerticalFit = FitMode.Unconstrained;
 
         public FitMode horizontalFit
         {

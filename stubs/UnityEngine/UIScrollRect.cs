@@ -38,7 +38,7 @@ namespace UnityEngine.UI
             set => m_Viewport = value;
         }
 
-        public float horizontalNormalizedPosition
+        private float horizontalNormalizedPosition
         {
             get => GetNormalizedPosition(0);
             set => SetNormalizedPosition(value, 0);

@@ -254,7 +254,6 @@ namespace UnityEngine.UI
         {
             LeftToRight = 0,
             RightToLeft = 1,
-            BottomToTop = 2,
             TopToBottom = 3,
         }
 
@@ -282,7 +281,7 @@ namespace UnityEngine.UI
         private bool m_WholeNumbers;
 
         [SerializeField]
-        protected float m_Value;
+        private float m_Value;
 
         [SerializeField]
         private SliderEvent m_OnValueChanged = new SliderEvent();

@@ -13,7 +13,6 @@ namespace UnityEngine
         public float y;
 
         internal const float kEpsilon = 0.00001f;
-        internal const float kEpsilonNormalSqrt = 1e-15f;
 
         public Vector2(float x, float y)
         {
@@ -39,7 +38,6 @@ namespace UnityEngine
         public static Vector2 right => new Vector2(1f, 0f);
         public static Vector2 left => new Vector2(-1f, 0f);
         public static Vector2 down => new Vector2(0f, -1f);
-        internal static Vector2 up => new Vector2(0f, 1f);
 
         public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
 
@@ -54,22 +52,7 @@ namespace UnityEngine
             return vector;
         }
 
-        internal static Vector2 Lerp(Vector2 a, Vector2 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
-
-        internal static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) =>
-            new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
-
         internal static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
-
-        internal static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
-        {
-            Vector2 d = target - current;
-            float sqr = d.sqrMagnitude;
-            if (sqr == 0f || (maxDistanceDelta >= 0f && sqr <= maxDistanceDelta * maxDistanceDelta))
-                return target;
-            float dist = (float)Math.Sqrt(sqr);
-            return current + d / dist * maxDistanceDelta;
-        }
 
         internal static Vector2 Scale(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
 

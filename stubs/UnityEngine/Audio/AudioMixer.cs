@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Audio.AudioMixer and AudioMixerGroup (Unity engine, audio module).
-// A mixer is a table of exposed float parameters: SetFloat stores a value and GetFloat reads it back.
+// A mixer is a table of exposed float parameters: SetFloat stores a value.
 // Nothing is mixed or heard. A group only points at its mixer. The constructors are for the host and
 // tests, which stand in for the mixer asset that a scene would reference.
 using System.Collections.Generic;
@@ -16,9 +16,6 @@ namespace UnityEngine.Audio
             m_Parameters[name] = value;
             return true;
         }
-
-        /// <summary>Reads an exposed parameter back; false when it was never set.</summary>
-        public bool GetFloat(string name, out float value) => m_Parameters.TryGetValue(name, out value);
     }
 
     public class AudioMixerGroup : Object
