@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Steamworks;
 using UnityEngine;
 
 /// <summary>
@@ -71,7 +72,10 @@ public static class AchieveManager
         if (!SteamManager.Initialized)
         {
             Debug.Log($"成就达成 {achieveName}: Steam is not available, not unlocked there.");
+            return;
         }
+        SteamUserStats.SetAchievement(achieveName);
+        SteamUserStats.StoreStats();
     }
 
     /// <summary>

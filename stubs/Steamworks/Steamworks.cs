@@ -1,7 +1,8 @@
 // Stand-in for Steamworks.NET (Steamworks namespace) and the global SteamManager script.
 // What it does: reports that Steam is not available - no Steam client runs here. SteamManager.Initialized
 // is false; SteamRemoteStorage has no files (FileExists false, GetFileSize 0, FileRead 0 bytes,
-// FileWrite false); SteamFriends.ActivateGameOverlayToStore logs that there is no overlay.
+// FileWrite false); SteamUserStats unlocks nothing (false); SteamFriends.ActivateGameOverlayToStore logs
+// that there is no overlay.
 // What it does not do: no Steam API, cloud storage, overlay, achievements or callbacks.
 using UnityEngine;
 
@@ -28,6 +29,13 @@ namespace Steamworks
     public enum EOverlayToStoreFlag
     {
         k_EOverlayToStoreFlag_None = 0,
+    }
+
+    /// <summary>Steam achievements API: nothing is unlocked here, every call answers false.</summary>
+    public static class SteamUserStats
+    {
+        public static bool SetAchievement(string pchName) => false;
+        public static bool StoreStats() => false;
     }
 
     /// <summary>Steam friends/overlay API: no overlay exists here.</summary>
