@@ -53,6 +53,40 @@ public class BattleItemTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    [Fact]
+    public void PressingRCastsTheWeaponSkillWhichRaisesAttackUntilItEndsAndTheSkillBarCountsDownTheCooldown()
+    {
+        BagScene.Battle();
+        // The hero swings the weapon meanwhile: its effects' sprites carry a material, as their assets do.
+        foreach (EffectPool.Pool pool in EffectPool.Instance.pools) pool.Prefab.GetComponent<SpriteRenderer>().sharedMaterial = new Material((Shader)null);
+        Step();
+        WeaponData weapon = WeaponFactory.CreateWeapon(WeaponFactory.CreateSwordHilt(-1), new() { 0, 1, 2, 3, 4 });
+        weapon.Skills[0].SkillId = 1;
+        PlayerBagGrid.Instance.AddItem(weapon);
+        Step();
+        var stats = PlayerManager.Instance.CharacterStats;
+        float attack = stats.GetStatsFinalValue(WeaponAffixesType.Attack), interval = stats.GetStatsFinalValue(WeaponAffixesType.AttackInterval);
+        var skill = SkillManager.Instance;
+
+        Keyboard.current.Press(Key.R);
+        Step();
+        Assert.True(Assert.IsType<Skill1>(skill.curSkill).isSkilling);
+        Assert.Equal(1, skill.castTimes);
+        Assert.Equal(attack * (1 + weapon.Skills[0].QualityBonus), stats.GetStatsFinalValue(WeaponAffixesType.Attack), 3);
+        Assert.Equal(interval * (1 + weapon.Skills[0].QualityBonusEx), stats.GetStatsFinalValue(WeaponAffixesType.AttackInterval), 3);
+
+        Seconds(6);
+        Assert.False(skill.curSkill.isSkilling);
+        Assert.Equal(attack, stats.GetStatsFinalValue(WeaponAffixesType.Attack), 3);
+        Assert.InRange(skill.currentCooldown, 19, 20);
+        Assert.Equal("19", UISkillBar.Instance.transform.Find("txtCoolDown").GetComponent<TMPro.TextMeshProUGUI>().text);
+        Keyboard.current.Release(Key.R);
+        Keyboard.current.Press(Key.R);
+        Step();
+        Assert.Equal(1, skill.castTimes);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     static CharaterStatsItem Row(WeaponAffixesType type) =>
         CharaterStatsPanel.Instance.content.GetComponentsInChildren<CharaterStatsItem>(true).Single(r => r.type == type);
 

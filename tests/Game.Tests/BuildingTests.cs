@@ -7,23 +7,30 @@ using Xunit;
 public class BuildingTests : GameTest
 {
     /// <summary>A building as its prefab holds it at pos: the range marker (with its progress and finish parts) and the
-    /// action prompt as children, blank sprites for its serialized parts; the hero stands at the origin.</summary>
-    static T Building<T>(Vector3 pos, bool timed = false) where T : MapBuildingBase
+    /// action prompt as children, blank sprites for its serialized parts; the hero stands at the origin. As an asset,
+    /// it is a prefab that the game instantiates.</summary>
+    static T Building<T>(Vector3 pos, bool timed = false) where T : MapBuildingBase => (T)Building(typeof(T), pos, timed);
+
+    static MapBuildingBase Building(System.Type type, Vector3 pos, bool timed = false, bool asset = false)
     {
-        var go = new GameObject(typeof(T).Name);
+        var go = new GameObject(type.Name);
         go.SetActive(false);
+        if (asset) EngineLoop.MarkAsPrefab(go);
         go.transform.position = pos;
         var range = new GameObject("Range", typeof(SpriteRenderer)).transform;
         range.SetParent(go.transform, false);
         foreach (string part in new[] { "Progress", "Finish" }) new GameObject(part, typeof(SpriteRenderer)).transform.SetParent(range, false);
         new GameObject("Icon_F", typeof(SpriteRenderer)).transform.SetParent(go.transform, false);
-        T building = go.AddComponent<T>();
+        var building = (MapBuildingBase)go.AddComponent(type);
         building.isNeedTime = timed;
         building.needTime = 1;
         BagScene.Fill(building);
         go.SetActive(true);
         return building;
     }
+
+    /// <summary>The building class of a buildings row: MapBuilding{id}, the exit MapBuildingTeleport100.</summary>
+    static System.Type Type(int id) => typeof(MapBuildingBase).Assembly.GetType(id == 100 ? "MapBuildingTeleport100" : "MapBuilding" + id);
 
     static void PressF()
     {
@@ -61,39 +68,87 @@ public class BuildingTests : GameTest
     }
 
     [Theory]
+    [InlineData(1)]
     [InlineData(3)]
+    [InlineData(5)]
     [InlineData(6)]
     [InlineData(7)]
+    [InlineData(10)]
+    [InlineData(11)]
+    [InlineData(12)]
+    [InlineData(15)]
     [InlineData(100)]
     public void EachBuildingGivesItsOwnOutcome(int id)
     {
-        BagScene.Battle();
+        GameManager gm = BagScene.Battle();
         var dialog = BagScene.Screen<ModalDialog>();
         BagScene.Ui<UITask>();
-        MapBuildingBase building = id switch
-        {
-            3 => Building<MapBuilding3>(Vector3.zero),
-            6 => Building<MapBuilding6>(Vector3.zero),
-            7 => Building<MapBuilding7>(Vector3.zero),
-            _ => Building<MapBuildingTeleport100>(Vector3.zero),
-        };
+        MapBuildingBase building = Building(Type(id), Vector3.zero);
         building.gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
+        var drops = new System.Collections.Generic.List<GameObject>();
+        switch (id)
+        {
+            case 5: // the converter's screen and grid
+                BagScene.Grid<ConverterBagGrid>();
+                BagScene.Screen<UIConverter>(typeof(ChoicesButton));
+                break;
+            case 10: // a spike under the trap
+                new GameObject("Spike", typeof(Animator), typeof(SpikeScript)).transform.SetParent(building.transform, false);
+                break;
+            case 12: // the boss's drops (a grave's here) kept in the chest with a crystal, and the exit it opens where the boss was summoned
+                foreach (CurrencyType money in System.Enum.GetValues(typeof(CurrencyType)))
+                    UISingleton<EffectPool>.Instance.pools.First(p => p.EffectTag.ToString() == money + "_Drop").Prefab.AddComponent<GoldDrop>().currencyType = money;
+                drops = DropGroupManager.GetAllDropItems(building.transform, DropSourceType.Grave);
+                ((MapBuilding12)building).SetDropObjs(drops);
+                Resources.Register("Prefabs/Map/Map_Building_Teleport_100", Building(Type(100), default, asset: true).gameObject);
+                ScenePlayerData.curBossPoint = new Vector3(5, 0, 0);
+                break;
+            case 15: // the gift level's progress bar and the forge's result screen
+                gm.uiGiftProgress = BagScene.Ui<UIGiftProgress>();
+                BagScene.Screen<WeaponGiftForgeStats>();
+                break;
+        }
         Step();
         PressF();
-        Seconds(1);
+        Seconds(id == 10 ? 2.5f : 1);
 
         switch (id)
         {
+            case 1: // grave: its drops fall around it
+            case 7: // chest: its drop group falls around it
+            case 11: // boss chest: the super chest's drop group
+                Assert.NotEmpty(gm.effectLayer.GetComponentsInChildren<BaseDrop>());
+                Assert.Equal(id == 1 ? 1 : 0, AppData.saveData.gravesOpenedTotal);
+                Assert.Equal(id == 11 ? 1 : 0, AppData.saveData.chestsOpenedTotal);
+                break;
             case 3: // altar: one stat bonus for the run, told in the message list
                 Assert.Single(ScenePlayerData.altarAttrList);
                 Assert.Single(MessageManager.Instance.GetComponentsInChildren<TMPro.TextMeshProUGUI>(), t => t.text.StartsWith("Altar: "));
+                break;
+            case 5: // converter: opens its screen, which knows the building; a use counts only once something is converted
+                Assert.Same(UISingleton<UIConverter>.Instance.gameObject, UIManager.Instance.GetCurrentUI());
+                Assert.Same(building, ConverterBagGrid.Instance.mapBuilding5);
                 break;
             case 6: // blood pool: a prop dropped for 10 HP
                 Assert.Equal(90, PlayerManager.Instance.CharacterStats.CurrentHp);
                 Assert.Single(ScenePlayerData.dropItems);
                 break;
-            case 7: // chest: its drop group falls around it
-                Assert.NotEmpty(GameManager.Instance.effectLayer.GetComponentsInChildren<BaseDrop>());
+            case 10: // spikes: they strike every 1.5 s, 10 damage to the hero standing on them as the window opens (and, here,
+                     // again from the trigger that the opening collider raises)
+                Assert.InRange(PlayerManager.Instance.CharacterStats.CurrentHp, 80, 90);
+                break;
+            case 12: // boss chest: the kept drops come out and the exit opens where the boss was summoned
+                Assert.All(drops, d => Assert.True(d.activeSelf));
+                var exit = gm.effectLayer.GetComponentInChildren<MapBuildingTeleport100>();
+                Assert.True(exit.isAvailable && exit.skipEarlyLeaveConfirm);
+                Assert.Equal(new Vector3(5, 0, 0), exit.transform.position);
+                break;
+            case 15: // gift forge: leaving early offers the weaker hilt, taken into the bag
+                var forge = UISingleton<WeaponGiftForgeStats>.Instance;
+                Assert.Same(forge.gameObject, UIManager.Instance.GetCurrentUI());
+                forge.OnClickTake();
+                Assert.IsType<SwordHiltData>(PlayerBagGrid.Instance.itemDatas.SelectMany(p => p).Single().BagItemBase);
+                Assert.Null(UIManager.Instance.GetCurrentUI());
                 break;
             case 100: // exit, found on touch: before the goal is met it pauses and asks whether to leave early
                 Assert.True(building.isAvailable);
@@ -101,7 +156,46 @@ public class BuildingTests : GameTest
                 Assert.Equal(0, Time.timeScale);
                 break;
         }
-        Assert.Equal(id == 100 ? 0 : 1, building.usageTimes);
+        Assert.Equal(id is 5 or 100 ? 0 : 1, building.usageTimes);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Theory]
+    [InlineData(4)]
+    [InlineData(9)]
+    [InlineData(13)]
+    [InlineData(14)]
+    public void ABattleBuildingActsOnTheFightOnceTheHeroWaitsInIt(int id)
+    {
+        CombatScene.Build(armed: false);
+        GameManager gm = UISingleton<GameManager>.Instance;
+        PlayerManager.Instance.chatIconSprites.AddRange(new[] { BagScene.Icon, BagScene.Icon });
+        UISingleton<EffectPool>.Instance.pools.First(p => p.EffectTag == EffectType.Arrow_Fire).Prefab.AddComponent<BallistaArrowCollision>();
+        EnemyManager enemy = id == 9 ? CombatScene.Enemy(1, new Vector2(2, 0)) : null;
+        var octopus = UISingleton<EnemyPool>.Instance.pools.First(p => p.EnemyId == 1001).Prefab.GetComponent<EnemyBoss1001>();
+        octopus.levelConfig = octopus.gameObject.AddComponent<EnemyBoss1001Config>(); // the second boss's prefab holds its levels (one here)
+        octopus.levelConfig.LevelConfigs.Add(new Boss1001LevelConfig { hp = 1000, damage = 10, skillCooldown = 3 });
+        ScenePlayerData.curBossPoint = new Vector3(9, 9, 0);
+        MapBuildingBase building = Building(Type(id), Vector3.zero, timed: true);
+        Seconds(4);
+
+        switch (id)
+        {
+            case 4: // magnet house: an upgrade pick
+                Assert.Same(UISingleton<UIUpgradeChoices>.Instance.gameObject, UIManager.Instance.GetCurrentUI());
+                break;
+            case 9: // ballista: shoots the enemy in reach
+                Assert.True(enemy.EnemyStats.Hp < enemy.EnemyStats.MaxHP);
+                break;
+            default: // boss altars: the boss comes out where the altar stood, inside a ring of fire, and the altar goes
+                Assert.Contains(ScenePlayerData.enemies, e => e.Id == (id == 13 ? 1000 : 1001) && e.IsAlive);
+                Assert.InRange(ScenePlayerData.curBossPoint.y, -0.3f, 0); // at the altar (the second boss a little below it)
+                Assert.NotEmpty(gm.enemyLayer.GetComponentsInChildren<Transform>().Where(t => t.name.StartsWith("Range_Fire")));
+                Assert.False(building.gameObject.activeSelf);
+                Assert.False(CameraManager.instance.IsStopFollow || PlayerManager.Instance.IgnoreMovement);
+                break;
+        }
+        Assert.Equal(1, building.usageTimes);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
