@@ -48,9 +48,11 @@ public static class BagScene
         gm.uIItemTimerManager = Ui<UIItemTimerManager>(t => BattleScene.Set(t, "itemPrefab", Prefab<UIItemTimer>().gameObject));
         var pool = Blank("EffectPool", null, false).AddComponent<EffectPool>();
         pool.pools = new System.Collections.Generic.List<EffectPool.Pool>();
+        var material = new Material((Shader)null);
         foreach (EffectType type in Enum.GetValues(typeof(EffectType)))
         {
             GameObject prefab = BattleScene.Prefab(type.ToString(), typeof(SpriteRenderer));
+            prefab.GetComponent<SpriteRenderer>().sharedMaterial = material;
             if (type.ToString().StartsWith("Item_Drop")) prefab.AddComponent<ItemDrop>();
             if (type == EffectType.Damage_Number) Fill(prefab.AddComponent<DamageNumber>());
             var entry = new EffectPool.Pool();

@@ -57,8 +57,6 @@ public class BattleItemTests : GameTest
     public void PressingRCastsTheWeaponSkillWhichRaisesAttackUntilItEndsAndTheSkillBarCountsDownTheCooldown()
     {
         BagScene.Battle();
-        // The hero swings the weapon meanwhile: its effects' sprites carry a material, as their assets do.
-        foreach (EffectPool.Pool pool in EffectPool.Instance.pools) pool.Prefab.GetComponent<SpriteRenderer>().sharedMaterial = new Material((Shader)null);
         Step();
         WeaponData weapon = WeaponFactory.CreateWeapon(WeaponFactory.CreateSwordHilt(-1), new() { 0, 1, 2, 3, 4 });
         weapon.Skills[0].SkillId = 1;
