@@ -347,7 +347,7 @@ public class GameManager : UISingleton<GameManager>
         Color _showColor = Color.white;
         if (type == DamageNumberType.Enemy)
         {
-            //玩家受伤-让伤害数字与主角回血/扣血状态同步，展示复合
+            //敌人受击-让伤害数字与主角这一击的增伤/减伤状态（道具45）同步，展示复合
             if (Singleton<PlayerManager>.Instance.DamageFloatType == -1)
             {
                 _showColor = Color.green;

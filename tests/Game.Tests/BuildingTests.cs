@@ -172,9 +172,6 @@ public class BuildingTests : GameTest
         PlayerManager.Instance.chatIconSprites.AddRange(new[] { BagScene.Icon, BagScene.Icon });
         UISingleton<EffectPool>.Instance.pools.First(p => p.EffectTag == EffectType.Arrow_Fire).Prefab.AddComponent<BallistaArrowCollision>();
         EnemyManager enemy = id == 9 ? CombatScene.Enemy(1, new Vector2(2, 0)) : null;
-        var octopus = UISingleton<EnemyPool>.Instance.pools.First(p => p.EnemyId == 1001).Prefab.GetComponent<EnemyBoss1001>();
-        octopus.levelConfig = octopus.gameObject.AddComponent<EnemyBoss1001Config>(); // the second boss's prefab holds its levels (one here)
-        octopus.levelConfig.LevelConfigs.Add(new Boss1001LevelConfig { hp = 1000, damage = 10, skillCooldown = 3 });
         ScenePlayerData.curBossPoint = new Vector3(9, 9, 0);
         MapBuildingBase building = Building(Type(id), Vector3.zero, timed: true);
         Seconds(4);

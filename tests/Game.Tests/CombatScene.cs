@@ -160,8 +160,9 @@ public static class CombatScene
     }
 
     /// <summary>An enemy as the pool's prefab holds it: body (sprite, animator, rigidbody, collider), "HurtBox" trigger,
-    /// "Shadow" and "Center", and the enemy's own script (Enemy{id}, EnemyBoss{id}) with its parts; a boss also its level
-    /// config (one level: its data's HP and attack, a 3 s skill cooldown, every skill 10 damage over 3 s). EnemyCreate
+    /// "Shadow" and "Center", and the enemy's own script (Enemy{id}, EnemyBoss{id}, the second boss's tentacles Boss1001Cs,
+    /// 1003 the locking one) with its parts; a boss also its level config (one level: its data's HP and attack, a 3 s
+    /// skill cooldown, every skill 10 damage over 3 s). EnemyCreate
     /// adds the EnemyManager and BuffManager to the others.</summary>
     static GameObject EnemyPrefab(EnemyData row)
     {
@@ -169,9 +170,10 @@ public static class CombatScene
         Object(enemy.transform, "HurtBox", true, typeof(CircleCollider2D)).GetComponent<CircleCollider2D>().isTrigger = true;
         Object(enemy.transform, "Shadow", true);
         Object(enemy.transform, "Center", true);
-        Type script = typeof(EnemyManager).Assembly.GetType((row.IsBoss ? "EnemyBoss" : "Enemy") + row.Id);
+        Type script = row.Id is 1002 or 1003 ? typeof(Boss1001Cs) : typeof(EnemyManager).Assembly.GetType((row.IsBoss ? "EnemyBoss" : "Enemy") + row.Id);
         if (script == null) return enemy;
         var manager = (EnemyManager)Blank(enemy.AddComponent(script));
+        if (row.Id == 1003) Set(manager, "isLock", true);
         if (manager is EnemyBoss1000 boss)
         {
             var config = enemy.AddComponent<EnemyBoss1000Config>();
@@ -182,6 +184,13 @@ public static class CombatScene
                 level.skillLevels.Add(new Boss1000SkillConfig { tag = skill, damage = 10, duration = 3 });
             config.LevelConfigs.Add(level);
             Set(boss, "levelConfig", config);
+        }
+        if (manager is EnemyBoss1001 octopus)
+        {
+            var level = new Boss1001LevelConfig { hp = row.Hp, damage = row.Attack, skillCooldown = 3 };
+            foreach (Boss1001Skill skill in Enum.GetValues(typeof(Boss1001Skill)))
+                level.skillLevels.Add(new Boss1001SkillConfig { tag = skill, damage = 10, duration = 3 });
+            (octopus.levelConfig = enemy.AddComponent<EnemyBoss1001Config>()).LevelConfigs.Add(level);
         }
         return enemy;
     }

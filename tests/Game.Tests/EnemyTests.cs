@@ -41,4 +41,20 @@ public class EnemyTests : GameTest
         Assert.True(hero.CharacterStats.CurrentHp < hero.CharacterStats.Hp);
         Assert.Empty(EngineLoop.Exceptions);
     }
+
+    [Fact]
+    public void SecondBossRaisesTentaclesAroundTheHeroAndOnceTheyAreCutDownItsEnragedSweepHurtsHim()
+    {
+        var boss = (EnemyBoss1001)CombatScene.Enemy(1001, new Vector2(0, 4f));
+        Seconds(1f);
+        Assert.Same(boss, UISingleton<GameManager>.Instance.uIBossHud.bossManager);
+        Assert.True(UISingleton<GameManager>.Instance.uIBossHud.gameObject.activeSelf);
+        var tentacles = ScenePlayerData.enemies.Where(e => e.Id == 1002 && e.IsAlive).ToList();
+        Assert.Equal(boss.levelConfig.maxTentacles, tentacles.Count);
+        Assert.All(tentacles, t => Assert.InRange(Vector2.Distance(t.transform.position, hero.transform.position), 1.3f, 3.3f));
+        foreach (EnemyManager t in tentacles) t.TakeDamage(new DamageResult(100, false));
+        Assert.True(CombatScene.Until(() => hero.CharacterStats.CurrentHp < hero.CharacterStats.Hp, 8f));
+        Assert.Equal(EnemyBoss1001.BossState.Enraged, boss.curState);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
 }
