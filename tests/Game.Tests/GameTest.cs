@@ -9,7 +9,7 @@ using Xunit;
 
 /// <summary>
 /// Base of the job tests: a fresh engine, a save folder of the test's own, the project's layers, and the
-/// game's static state (singletons, AppData's save, the run's ScenePlayerData) back to how a new session starts.
+/// game's static state (singletons, AppData's save and session flags, static event handlers, drop counters) back to how a new session starts.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
