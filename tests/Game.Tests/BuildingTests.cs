@@ -187,7 +187,7 @@ public class BuildingTests : GameTest
             default: // boss altars: the boss comes out where the altar stood, inside a ring of fire, and the altar goes
                 Assert.Contains(ScenePlayerData.enemies, e => e.Id == (id == 13 ? 1000 : 1001) && e.IsAlive);
                 Assert.InRange(ScenePlayerData.curBossPoint.y, -0.3f, 0); // at the altar (the second boss a little below it)
-                Assert.NotEmpty(gm.enemyLayer.GetComponentsInChildren<Transform>().Where(t => t.name.StartsWith("Range_Fire")));
+                Assert.Contains(gm.enemyLayer.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("Range_Fire"));
                 Assert.False(building.gameObject.activeSelf);
                 Assert.False(CameraManager.instance.IsStopFollow || PlayerManager.Instance.IgnoreMovement);
                 break;

@@ -52,7 +52,7 @@ static class MenuScene
         typeof(BattleScene).GetMethod(builder, BindingFlags.Static | BindingFlags.Public).Invoke(null, new object[] { parent });
 
     /// <summary>The title menu, shown by the village root that starts the village when the menu reports OnStart.</summary>
-    public static UIMain Main()
+    public static UIMain TitleMenu()
     {
         GameObject go = BattleScene.UI(null, "UIMain", typeof(Image));
         go.SetActive(false);

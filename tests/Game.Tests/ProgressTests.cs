@@ -76,7 +76,7 @@ public class ProgressTests : GameTest
     {
         AppData.saveData.isGuideFinish1 = guideDone;
         PlayerManager player = MenuScene.Managers();
-        UIMain menu = MenuScene.Main();
+        UIMain menu = MenuScene.TitleMenu();
         BattleScene.Set(AudioHash.BGM_Village, "audioClip", new AudioClip());
         Step(60);
         Assert.True(player.IgnoreMovement);

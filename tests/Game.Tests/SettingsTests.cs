@@ -19,7 +19,7 @@ public class SettingsTests : GameTest
     {
         MenuScene.Managers();
         UISetting setting = MenuScene.Setting();
-        UIMain menu = MenuScene.Main();
+        UIMain menu = MenuScene.TitleMenu();
         Step();
 
         menu.OnClickSet();
