@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using static ForgeScene;
+using static VillageScene;
 
 /// <summary>Issue 12, converter screen: switching between bag and temp bag keeps both grids' clicks working.</summary>
 public class ConverterTests : GameTest

@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using static ForgeScene;
+using static VillageScene;
 
 /// <summary>Jobs 12-13: craft a prop from a recipe; tailor two bag shards into a bag cell and open a locked cell with it.</summary>
 public class CraftTests : GameTest

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
@@ -110,13 +109,6 @@ public static class ForgeScene
     /// <summary>Art indexed by quality: seven blank sprites, or seven colours.</summary>
     static List<Sprite> Sprites => new(new Sprite[7]);
     static List<Color> Colors => Enumerable.Repeat(Color.white, 7).ToList();
-
-    /// <summary>Opens a screen as the village does.</summary>
-    public static void Open<T>() where T : MonoBehaviour => UISingleton<UIManager>.Instance.OpenUI(UnityEngine.Object.FindObjectOfType<T>(true).gameObject);
-
-    /// <summary>A left click on an item, as the pointer gives it.</summary>
-    public static void Click(BagItem item) => ExecuteEvents.Execute(item.gameObject,
-        new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left }, ExecuteEvents.pointerClickHandler);
 
     /// <summary>The text of a panel's private text field (the prompt's message, a gauge's label...).</summary>
     public static string Text(Component c, string field) => ((TMPro.TMP_Text)c.GetType()

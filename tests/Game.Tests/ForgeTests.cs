@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using static ForgeScene;
+using static VillageScene;
 
 /// <summary>Jobs 9-11 on the forge screen: forge a weapon, smelt it into a hilt, reforge its affixes with locks.</summary>
 public class ForgeTests : GameTest

@@ -29,7 +29,7 @@ public class HudTests : GameTest
             Resources.Register("Prefabs/Map/Map_Tile_Building_0", cart.gameObject);
         }
         GameObject icon = UISingleton<EffectPool>.Instance.pools.Single(p => p.EffectTag == EffectType.Min_Map_Icon).Prefab;
-        if (!icon.GetComponent<MinMapIcon>()) T4Scene.Fill(icon.AddComponent<MinMapIcon>());
+        if (!icon.GetComponent<MinMapIcon>()) VillageScene.Fill(icon.AddComponent<MinMapIcon>());
         return (player, T4Scene.Panel<UIHud>(canvas), gold, T4Scene.Panel<UIMinMap>(canvas), T4Scene.Panel<MapLevelEventTips>(canvas, active: false));
     }
 

@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using static ForgeScene;
+using static VillageScene;
 
 /// <summary>Job 18: the village mine cart's screen moves items by click between the cart, the bag and storage.</summary>
 public class MineCartTests : GameTest

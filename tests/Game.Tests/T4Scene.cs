@@ -17,24 +17,7 @@ public static class T4Scene
     {
         GameObject go = BattleScene.UI(parent, name ?? typeof(T).Name);
         if (!active) go.SetActive(false);
-        return Fill(go.AddComponent<T>());
-    }
-
-    /// <summary>As the inspector would: every unset serialized field that holds a scene object of the engine's kind
-    /// (GameObject, Transform, Image, text, ScrollRect, CanvasGroup...) gets a blank UI child named after the field.</summary>
-    public static T Fill<T>(T c) where T : Component
-    {
-        for (Type t = c.GetType(); t != null && t.Assembly != typeof(MonoBehaviour).Assembly; t = t.BaseType)
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
-            {
-                if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null || f.GetValue(c) as UnityEngine.Object != null) continue;
-                Type ft = f.FieldType == typeof(TMP_Text) ? typeof(TextMeshProUGUI) : f.FieldType;
-                if (ft == typeof(GameObject)) f.SetValue(c, BattleScene.UI(c.transform, f.Name));
-                else if (ft == typeof(Transform) || ft == typeof(RectTransform)) f.SetValue(c, BattleScene.UI(c.transform, f.Name).transform);
-                else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft.Namespace != null && (ft.Namespace.StartsWith("UnityEngine") || ft.Namespace == "TMPro"))
-                    f.SetValue(c, BattleScene.UI(c.transform, f.Name).AddComponent(ft));
-            }
-        return c;
+        return VillageScene.Fill(go.AddComponent<T>());
     }
 
     /// <summary>A serialized field's value (public or private, declared on the type or a base).</summary>
@@ -67,7 +50,7 @@ public static class T4Scene
     public static T UIPrefab<T>(string name = null) where T : Component
     {
         GameObject go = EngineLoop.MarkAsPrefab(new GameObject(name ?? typeof(T).Name, typeof(RectTransform)));
-        return Fill(go.AddComponent<T>());
+        return VillageScene.Fill(go.AddComponent<T>());
     }
 
     /// <summary>The player's click on a UI object.</summary>
