@@ -50,7 +50,7 @@ public class MessageManager : UISingleton<MessageManager>
     /// </summary>
     public void ShowMessage(BagItemBase item, BagGridType gridType)
     {
-        string text = GetItemName(item);
+        string text = item.GetName();
         string gridName = GetGridTypeName(gridType);
         if (!string.IsNullOrEmpty(gridName))
         {
@@ -219,26 +219,5 @@ public class MessageManager : UISingleton<MessageManager>
             return Color.white;
         }
         return qualityColors[index];
-    }
-
-    private static string GetItemName(BagItemBase item)
-    {
-        if (item is MaterialData material)
-        {
-            return material.Name;
-        }
-        if (item is PropData prop)
-        {
-            return prop.Name;
-        }
-        if (item is SwordHiltData swordHilt)
-        {
-            return swordHilt.Name;
-        }
-        if (item is WeaponData weapon)
-        {
-            return weapon.Name;
-        }
-        return item.Title;
     }
 }
