@@ -311,6 +311,10 @@ public class UIForge : UISingleton<UIForge>, IGamepadNorthPrimaryAction
             ForgeBagGrid.Instance.Show(new Vector2(135, -37));
             ForgeBagGrid.Instance.OnItemMouseLeftDown = (bagItem) =>
             {
+                if (ForgeBagGrid.Instance.isDragDisabled)
+                {
+                    return;
+                }
                 if (isShowStorage)
                 {
                     MoveItem(bagItem, ForgeBagGrid.Instance, StorageBagGrid.Instance, true);

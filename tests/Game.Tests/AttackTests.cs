@@ -41,6 +41,25 @@ public class AttackTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    /// <summary>With the strikes stopped, shape 4's last effect stays on the target and hits it again every 0.5 s;
+    /// shape 0's hits once.</summary>
+    [Theory]
+    [InlineData(0, false)]
+    [InlineData(4, true)]
+    public void AnAreaShapeKeepsHittingAnEnemyThatStaysInItsEffect(int shape, bool hitAgain)
+    {
+        ((WeaponData)AppData.GetPrimaryWeaponItem().BagItemBase).ShapeId = shape;
+        hero.Character.MountWeapon();
+        Step();
+        EnemyManager enemy = CombatScene.Enemy(3, new Vector2(1.2f, 0.3f));
+        Assert.True(CombatScene.Until(() => enemy.EnemyStats.Hp < enemy.EnemyStats.MaxHP, 2f));
+        hero.Character.playerWeaponAttackBase.enabled = false;
+        Seconds(0.6f);
+        float hp = enemy.EnemyStats.Hp;
+        Seconds(1f);
+        Assert.Equal(hitAgain, enemy.EnemyStats.Hp < hp);
+    }
+
     [Fact]
     public void WithTwoAttacksASwingHitsTheTwoNearestEnemies()
     {

@@ -22,7 +22,7 @@ public class ForgeTests : GameTest
     }
 
     /// <summary>The player clicks the materials and a hilt from the bag into the forge, clicks Forge and hammers
-    /// until the weapon is done; returns the new weapon.</summary>
+    /// until the weapon is done, clicking a forge material on the way (it stays while the hammer works); returns the new weapon.</summary>
     static WeaponData ForgeWeapon(params int[] materials)
     {
         BagItem[] before = Bag;
@@ -31,7 +31,9 @@ public class ForgeTests : GameTest
         foreach (var item in Bag.Except(before).ToList()) Click(item);
         var progress = ForgeBagGrid.Instance.GetComponent<ForgeProgress>();
         progress.OnForgeClick();
-        for (int i = 0; i < 7; i++) progress.OnForgeHit();
+        progress.OnForgeHit();
+        Click(ForgeBagGrid.Instance.itemDatas[0][0]);
+        for (int i = 0; i < 6; i++) progress.OnForgeHit();
         Seconds(1f);
         return (WeaponData)Bag.Except(before).Single().BagItemBase;
     }
