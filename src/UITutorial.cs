@@ -163,6 +163,11 @@ public class UITutorial : UISingleton<UITutorial>
         curSelectTabIndex = clickedItem.index;
         clickedItem.IsSelect = true;
         txtContents[curSelectTabIndex].SetActive(true);
+        if (curSelectTabIndex == 3)
+        {
+            synthContent.gameObject.SetActive(true);
+            UpdateSynthContent();
+        }
         // 显式刷新激活态的翻译文本
         var localizedText = txtContents[curSelectTabIndex].GetComponent<LocalizedTextMeshProGui>()
             ?? txtContents[curSelectTabIndex].GetComponentInChildren<LocalizedTextMeshProGui>(true);

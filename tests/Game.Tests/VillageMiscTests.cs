@@ -128,27 +128,37 @@ public class VillageMiscTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    /// <summary>E turns the tutorial's pages up to the last; the crafting page (tab 3) lists each recipe, Q hides it.</summary>
     [Fact]
     public void TheTutorialsEKeyTurnsToTheNextPageAndStopsAtTheLast()
     {
+        T4Scene.Boot();
         var tutorial = T4Scene.Panel<UITutorial>(null, active: false);
-        var tabs = Enumerable.Range(0, 2).Select(_ => Tab(tutorial.transform)).ToList();
+        var tabs = Enumerable.Range(0, 4).Select(_ => Tab(tutorial.transform)).ToList();
         BattleScene.Set(tutorial, "tabItems", tabs);
         var pages = tabs.Select(t => BattleScene.Object(tutorial.transform, "Page", false, typeof(TextMeshProUGUI))).ToList();
         BattleScene.Set(tutorial, "txtContents", pages);
+        BattleScene.Set(tutorial, "itemPrefab", BattleScene.Prefab("Recipe", typeof(RectTransform), typeof(TextMeshProUGUI)));
+        var recipes = (Transform)T4Scene.Field(tutorial, "synthContent");
+        recipes.gameObject.SetActive(false);
         tutorial.gameObject.SetActive(true);
         Step();
 
-        for (int i = 0; i < 2; i++)
+        for (int i = 0; i < 4; i++)
         {
             Keyboard.current.Press(Key.E);
             Step();
             Keyboard.current.Release(Key.E);
             Step();
         }
+        Assert.True(tabs[3].IsSelect && !tabs[0].IsSelect);
+        Assert.True(pages[3].activeSelf && !pages[2].activeSelf);
+        Assert.True(recipes.gameObject.activeSelf);
+        Assert.Equal(DataSource.Instance.propsDatabase.GetCraftItems().Count, recipes.childCount);
 
-        Assert.True(tabs[1].IsSelect && !tabs[0].IsSelect);
-        Assert.True(pages[1].activeSelf && !pages[0].activeSelf);
+        Keyboard.current.Press(Key.Q);
+        Step();
+        Assert.False(recipes.gameObject.activeSelf);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
