@@ -1,12 +1,16 @@
 // Stand-in for UnityEngine.Resources (Unity engine core).
 // There are no asset bundles: Load<T>(path) reads "<folder of the running program>/Resources/<path>.json"
-// into a new ScriptableObject of type T with JsonUtility (cached: the same path gives the same object),
+// into a new ScriptableObject of type T with JsonUtility (cached: the same path gives the same object);
+// a Sprite field of that asset or of its rows (lists) that the JSON leaves empty gets one shared blank
+// sprite, as the asset would reference art.
 // LoadAll<T>(folder) does so for every .json file under that folder. Prefabs, sprites, fonts and
 // materials have no files here: such a request gives what the host/tests put there with
 // Resources.Register, else null (as Unity does for a missing path).
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -14,6 +18,7 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, Object> s_Registered = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
         private static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
+        private static readonly Sprite s_BlankArt = Sprite.Create(new Texture2D(16, 16), new Rect(0, 0, 16, 16), new Vector2(0.5f, 0.5f));
 
         /// <summary>The folder the data files are read from: "Resources" beside the running program.</summary>
         internal static string RootFolder => Path.Combine(AppContext.BaseDirectory, "Resources");
@@ -93,9 +98,25 @@ namespace UnityEngine
             var so = (ScriptableObject)Activator.CreateInstance(make, true);
             so.name = Path.GetFileNameWithoutExtension(file);
             JsonUtility.FromJsonOverwrite(File.ReadAllText(file), so);
+            FillArt(so);
             EngineLoop.RegisterScriptableObject(so);
             s_Loaded[path] = so;
             return so;
+        }
+
+        /// <summary>The blank sprite in each serialized Sprite field left empty, of the asset and of the rows of its lists.</summary>
+        private static void FillArt(object data)
+        {
+            for (Type t = data.GetType(); t != null && t != typeof(Object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
+                    object value = f.GetValue(data);
+                    if (f.FieldType == typeof(Sprite) && !Object.IsAlive((Object)value)) f.SetValue(data, s_BlankArt);
+                    else if (value is IList rows)
+                        foreach (object row in rows)
+                            if (row != null && row.GetType().Assembly == data.GetType().Assembly) FillArt(row);
+                }
         }
 
         private static Object Match(Object asset, Type type)

@@ -27,9 +27,8 @@ public static class BagScene
     /// layers and HUD parts the bag, drops and buildings reach (building chat, indicators, item timers), the effect
     /// pool (one blank prefab per EffectType, the item drops with their ItemDrop, the damage number with its
     /// DamageNumber), the map's obstacle grid, the dash HUD, the message list (rows of one line of text, history
-    /// closed), the spell manager, the quick bar, the skill bar with its three keys, and a blank icon on each prop (the
-    /// art its asset holds). GameManager stays inactive: its battle start (job 22) is not run here; UISingleton finds
-    /// it all the same.</summary>
+    /// closed), the spell manager, the quick bar and the skill bar with its three keys. GameManager stays inactive:
+    /// its battle start (job 22) is not run here; UISingleton finds it all the same.</summary>
     public static GameManager Battle()
     {
         Village();
@@ -69,7 +68,6 @@ public static class BagScene
         var keys = new Image[3];
         Ui<UISkillBar>(bar => BattleScene.Set(bar, "keyIcons", keys));
         for (int i = 0; i < 3; i++) keys[i] = Blank("Key" + (i + 1), UISkillBar.Instance.transform).GetComponent<Image>();
-        foreach (PropData prop in DataSource.Instance.propsDatabase.datas) BattleScene.Set(prop, "icon", Icon);
         return gm;
     }
 

@@ -14,8 +14,6 @@ public class StorageTests : GameTest
     {
         AppData.saveData.StorageItems.Add(Saved(BagItemType.Prop, 29, 0, 0));
         VillageScene.Build(typeof(UIStorage));
-        // The quick bar's key shows the prop's icon: blank art.
-        BattleScene.Set(DataSource.Instance.propsDatabase.GetData(29), "icon", Sprite.Create(new Texture2D(16, 16), new Rect(0, 0, 16, 16), Vector2.zero));
         Step();
         VillageScene.Open<UIStorage>();
         StorageBagGrid storage = StorageBagGrid.Instance;
