@@ -43,6 +43,9 @@ public static class BattleScene
         throw new MissingFieldException(target.GetType().Name, field);
     }
 
+    /// <summary>A manager that the scene marks to persist across scenes (its inspector's persistAcrossScenes).</summary>
+    public static T Persistent<T>(T manager) where T : Component => Set(manager, "persistAcrossScenes", true);
+
     /// <summary>A GameObject under parent (null: a scene root) with the given components; inactive ones stay inactive until the game activates them.</summary>
     public static GameObject Object(Transform parent, string name, bool active, params Type[] components)
     {
@@ -69,8 +72,8 @@ public static class BattleScene
     public static GameObject Build()
     {
         var root = Object(null, "GameInitializer", false);
-        LoadDatabases(Child(root.transform, "DataSource", typeof(DataSource)).GetComponent<DataSource>());
-        Child(root.transform, "SkillManager", typeof(SkillManager));
+        LoadDatabases(Persistent(Child(root.transform, "DataSource", typeof(DataSource)).GetComponent<DataSource>()));
+        Persistent(Child(root.transform, "SkillManager", typeof(SkillManager)).GetComponent<SkillManager>());
         BuildAudioManager(root.transform);
         Child(root.transform, "UIManager", typeof(UIManager));
         BuildPlayer(root.transform);
@@ -211,6 +214,7 @@ public static class BattleScene
         var player = Child(parent, "Player", typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(BagItemTimerManager), typeof(PlayerManager), typeof(PlayerCollector));
         player.layer = (int)LayerTag.Player;
         player.tag = "Player";
+        Persistent(player.GetComponent<PlayerManager>());
         var character = Object(player.transform, "Character", true, typeof(SpriteRenderer), typeof(Animator), typeof(CharacterManager)).GetComponent<CharacterManager>();
         character.animator = character.GetComponent<Animator>();
         Set(character, "weaponPoint", Object(character.transform, "WeaponPoint", true).transform);

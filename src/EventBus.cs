@@ -121,8 +121,8 @@ public static class EventBus
     #endregion
 
     /// <summary>
-    /// Stats, MaxHp and PrimaryWeapon have no Remove method, so their subscribers stay registered
-    /// for the lifetime of the program.
+    /// Stats and MaxHp have no Remove method, so their subscribers stay registered for the lifetime
+    /// of the program.
     /// </summary>
     public static void AddStatsEvent(Action handler)
     {
@@ -148,6 +148,11 @@ public static class EventBus
     {
         OnPrimaryWeaponChanged -= handler;
         OnPrimaryWeaponChanged += handler;
+    }
+
+    public static void RemovePrimaryWeaponEvent(Action<BagItem> handler)
+    {
+        OnPrimaryWeaponChanged -= handler;
     }
 
     /// <summary>

@@ -75,7 +75,7 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
         }
     }
     
-    private void OnDestroy()
+    protected virtual void OnDestroy()
     {
         // Any non-persistent singleton's destruction, including a scene unload, sets the flag,
         // after which Instance returns null for this T.

@@ -46,6 +46,12 @@ public class SkillManager : Singleton<SkillManager>
         EventBus.AddPrimaryWeaponEvent(SetSkill);
     }
 
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        EventBus.RemovePrimaryWeaponEvent(SetSkill);
+    }
+
     /// <summary>
     /// Picks up the weapon already in the bag; later changes arrive through PrimaryWeaponChanged.
     /// </summary>

@@ -26,7 +26,7 @@ static class MenuScene
         go.SetActive(true);
     }
 
-    /// <summary>DataSource, AudioManager, UIManager and the player.</summary>
+    /// <summary>DataSource, AudioManager, UIManager and the player (under the scene's root object, as in the scene).</summary>
     public static PlayerManager Managers()
     {
         Data();
@@ -37,7 +37,7 @@ static class MenuScene
             BattleScene.Set(audio, group, new AudioMixerGroup(mixer));
         audio.gameObject.SetActive(true);
         BattleScene.Object(null, "UIManager", true, typeof(UIManager));
-        var player = (GameObject)Host("BuildPlayer", null);
+        var player = (GameObject)Host("BuildPlayer", BattleScene.Object(null, "GameInitializer", true).transform);
         BattleScene.Set(player.GetComponent<PlayerManager>().CharacterStats.characterData, "moveSpeed", 5f);
         player.SetActive(true);
         GameObject canvas = BattleScene.UI(null, "Canvas", typeof(Canvas));

@@ -100,11 +100,20 @@ public class ProgressTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    /// <summary>The battle goes to the village and back through the loading scene; each new scene's scripts find the
+    /// data, the hero and the skill manager and run.</summary>
     [Fact]
     public void LeavingTheBattleForTheVillagePassesThroughTheLoadingScene()
     {
-        EngineLoop.SceneBuilder = scene => { if (scene == "LoadingScene") new GameObject("LoadingManager", typeof(LoadingManager)); };
+        EngineLoop.SceneBuilder = scene =>
+        {
+            if (scene == "LoadingScene") new GameObject("LoadingManager", typeof(LoadingManager));
+            if (scene == "VillageScene") VillageScene.Build();
+            if (scene == "GameScene") BattleScene.Build();
+        };
         SceneManager.SetActiveSceneName(SceneName.GameScene.ToString());
+        BattleScene.Build();
+        Step();
         var battleObject = new GameObject("Enemy");
         AppData.isInBattle = true;
 
@@ -119,6 +128,15 @@ public class ProgressTests : GameTest
         Assert.Equal("VillageScene", SceneManager.GetActiveScene().name);
         Assert.False(AppData.isLoadingScene);
         Assert.Null(Object.FindObjectOfType<LoadingManager>());
+        Step(3);
+        Assert.True(DataSource.Instance && PlayerManager.Instance && SkillManager.Instance);
+        Assert.Same(PlayerManager.Instance.transform.parent, DataSource.Instance.transform.parent);
+        Assert.NotEmpty(PlayerBagGrid.Instance.itemDatas[0]);
+
+        AppData.LoadingScene(SceneName.GameScene);
+        Step(4);
+        Assert.Equal("GameScene", SceneManager.GetActiveScene().name);
+        Assert.True(DataSource.Instance && PlayerManager.Instance && SkillManager.Instance.curSkill);
         Assert.Empty(EngineLoop.Exceptions);
     }
 }

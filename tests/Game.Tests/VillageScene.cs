@@ -20,8 +20,8 @@ public static class VillageScene
     public static GameObject Build(params Type[] screens)
     {
         GameObject root = BattleScene.Object(null, "GameInitializer", false);
-        BattleScene.LoadDatabases(BattleScene.Child(root.transform, "DataSource", typeof(DataSource)).GetComponent<DataSource>());
-        BattleScene.Child(root.transform, "SkillManager", typeof(SkillManager));
+        BattleScene.LoadDatabases(BattleScene.Persistent(BattleScene.Child(root.transform, "DataSource", typeof(DataSource)).GetComponent<DataSource>()));
+        BattleScene.Persistent(BattleScene.Child(root.transform, "SkillManager", typeof(SkillManager)).GetComponent<SkillManager>());
         BattleScene.Child(root.transform, "UIManager", typeof(UIManager));
         foreach (string builder in new[] { "BuildAudioManager", "BuildPlayer" })
             typeof(BattleScene).GetMethod(builder, BindingFlags.Public | BindingFlags.Static).Invoke(null, new object[] { root.transform });
