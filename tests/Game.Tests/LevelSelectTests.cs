@@ -36,4 +36,34 @@ public class LevelSelectTests : GameTest
         Assert.Equal(SceneName.LoadingScene.ToString(), SceneManager.GetActiveScene().name);
         Assert.Empty(EngineLoop.Exceptions);
     }
+
+    /// <summary>Every mode of map 0, map 1's modes and map 2's one level can be chosen; a locked level answers with
+    /// its prompt, and an unlocked one other than level 1 starts the run on that level's rows.</summary>
+    [Fact]
+    public void PlayerChoosesEachMapAndModeAndStartsAnUnlockedLevel()
+    {
+        VillageScene.Build(typeof(UISelectLevel));
+        Transform screen = UnityEngine.Object.FindObjectOfType<UISelectLevel>(true).transform;
+        VillageScene.Fill(BattleScene.UI(screen, "EnemyAttack").AddComponent(typeof(UISelectLevel).Assembly.GetType("UISelectLevelParams")));
+        Step();
+        AppData.saveData.levelRecords[6].unlocked = true;
+        UISelectLevel select = VillageScene.Open<UISelectLevel>();
+
+        select.SetMode(1);
+        select.SetMode(2);
+        select.NextLevel();
+        select.SetMode(1);
+        select.SetMode(2);
+        Assert.Equal(6, AppData.curMapLevel);
+        select.GameStart();
+        Assert.Equal("未解锁", ForgeScene.Prompt);
+        select.NextLevel();
+        select.GameStart();
+        Assert.Equal(7, AppData.GetCurLevelData().Level);   // the row the battle's GameManager and level manager read
+        Seconds(0.5f);
+
+        Assert.Equal(SceneName.GameScene, AppData.nextLoadingScene);
+        Assert.Equal(SceneName.LoadingScene.ToString(), SceneManager.GetActiveScene().name);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
 }
