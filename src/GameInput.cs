@@ -15,7 +15,7 @@ public static class GameInput
     private static int _inputModeFrame = -1;
 
     // 输入模式：本帧键鼠有按下则切到键鼠，手柄有按键或摇杆出死区则切到手柄（每帧只判一次）
-    private static void PollInputMode()
+    public static void PollInputMode()
     {
         if (_inputModeFrame == Time.frameCount) return;
         _inputModeFrame = Time.frameCount;
@@ -381,7 +381,6 @@ public static class GameInput
     // 返回单轴方向
     public static Vector2Int NavigateDirPressedThisFrame()
     {
-        PollInputMode();
         // 鼠标键盘独立路径 — 避免手柄默认值吞掉键盘输入
         if (InputModeState.IsMouseKeyboard)
         {
@@ -421,7 +420,6 @@ public static class GameInput
 
     public static Vector2 Move()
     {
-        PollInputMode();
         float deadzone = StickDeadzone * StickDeadzone;
 
         // 鼠标键盘独立路径 — 避免手柄默认值吞掉键盘输入

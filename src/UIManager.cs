@@ -7,7 +7,8 @@ using UnityEngine;
 /// resumes it. RegisterUI / UnregisterTopUI only track an overlay that shows and hides itself, such
 /// as the modal dialog, without touching the pause. The top of the stack decides which screen reacts
 /// to input; disableKeydown blocks keyboard and gamepad shortcuts while a guide or an animation
-/// runs. It also owns the gamepad virtual cursor that the forge hammer and the stats panels read.
+/// runs. It also owns the gamepad virtual cursor that the forge hammer and the stats panels read,
+/// and polls the input mode each frame, whichever screen is open.
 /// </summary>
 public class UIManager : UISingleton<UIManager>
 {
@@ -54,6 +55,7 @@ public class UIManager : UISingleton<UIManager>
 
     private void Update()
     {
+        GameInput.PollInputMode();
         if (InputModeState.IsMouseKeyboard)
         {
             virtualCursorScreenPosition = Input.mousePosition;

@@ -5,8 +5,8 @@ using UnityEngine.InputSystem.Controls;
 using UnityEngine.InputSystem.UI;
 using Xunit;
 
-/// <summary>Job 40: the input mode follows the device last used (polled by the player's movement) and the UI input
-/// module is set up when a scene loads.</summary>
+/// <summary>Job 40: the input mode follows the device last used (polled each frame by UIManager, a screen open or not)
+/// and the UI input module is set up when a scene loads.</summary>
 public class InputModeTests : GameTest
 {
     PlayerManager player;
@@ -54,9 +54,11 @@ public class InputModeTests : GameTest
     [InlineData("buttonSouth", true)]
     [InlineData("leftShoulder", true)]
     [InlineData("leftStick", false)]
-    public void APadButtonSwitchesToGamepadModeButAStickInsideTheDeadzoneDoesNot(string control, bool gamepad)
+    public void WithTheSettingsOpenAPadButtonSwitchesToGamepadModeButAStickInsideTheDeadzoneDoesNotAndAKeySwitchesBack(string control, bool gamepad)
     {
         Scene();
+        UIManager.Instance.OpenUI(MenuScene.Setting().gameObject);
+        Step();
         object c = typeof(Gamepad).GetProperty(control).GetValue(Gamepad.current);
         if (c is ButtonControl button) button.Press();
         else ((StickControl)c).SetValue(new Vector2(0.2f, 0f));
@@ -64,5 +66,10 @@ public class InputModeTests : GameTest
 
         Assert.Equal(gamepad, InputModeState.IsGamepad);
         Assert.Equal(gamepad, gamepadIcon.activeSelf);
+
+        Keyboard.current.Press(Key.A);
+        Step();
+        Assert.True(InputModeState.IsMouseKeyboard && keyboardIcon.activeSelf);
+        Assert.Empty(EngineLoop.Exceptions);
     }
 }
