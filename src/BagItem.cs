@@ -627,7 +627,8 @@ public class BagItem : MonoBehaviour, IPointerClickHandler, IPointerDownHandler,
 
     /// <summary>
     /// The data's price; an item offered by the shop is free when tagged free, discounted when
-    /// tagged (BagItemTag keeps the price multiplier), and lowered by the shop price talent.
+    /// tagged (BagItemTag keeps the price multiplier), and lowered by the shop price talent; any other
+    /// item's price is raised by the sell price talent (its rate added to 1).
     /// </summary>
     public long GetRealPrice()
     {
@@ -646,6 +647,10 @@ public class BagItem : MonoBehaviour, IPointerClickHandler, IPointerDownHandler,
             }
             factor *= 1 - TalentManager.talentBonus.shopPriceReduction;
             price = (long)System.Math.Round(price * factor);
+        }
+        else
+        {
+            price = (long)System.Math.Round(price * (1 + (double)TalentManager.talentBonus.itemSellPriceRate));
         }
         return price;
     }

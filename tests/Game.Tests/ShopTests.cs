@@ -17,20 +17,25 @@ public class ShopTests : GameTest
         VillageScene.Open<UIShop>();
     }
 
-    [Fact]
-    public void PlayerBuysSellsBuysBackAndRefreshesTheStock()
+    /// <summary>Issue 23: the sell price talent (503) raises what a sale pays by its rate.</summary>
+    [Theory]
+    [InlineData(0, 1.0)]
+    [InlineData(2, 1.2)]
+    public void PlayerBuysSellsBuysBackAndRefreshesTheStock(int sellTalentLevel, double sellFactor)
     {
         OpenShop(1000);
+        if (sellTalentLevel > 0) TalentManager.ApplyTalent(503, sellTalentLevel);
         BagItem offer = Stock.First(i => i.BagItemBase is MaterialData);
         BagItemBase data = offer.BagItemBase;
         long price = offer.GetRealPrice();
+        long sale = (long)System.Math.Round(data.Price * sellFactor);
 
         VillageScene.Click(offer);
         Assert.Equal(1000 - price, Gold);
         Assert.Contains(AppData.saveData.BagItems, s => s.itemId == ((MaterialData)data).Id && s.itemType == BagItemType.Materail);
 
         VillageScene.Click(PlayerBagGrid.Instance.itemDatas[0].Single(i => i.BagItemBase == data));
-        Assert.Equal(1000, Gold);
+        Assert.Equal(1000 - price + sale, Gold);
         Assert.Single(AppData.saveData.BagItems);
 
         VillageScene.Click(ShopSellBagGrid.Instance.itemDatas[0].Single());
