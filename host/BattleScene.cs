@@ -222,9 +222,8 @@ public static class BattleScene
         GameObject weapon = Object(player.transform, "Weapon", true, typeof(SpriteRenderer), typeof(PlayerWeapon));
         Set(weapon.GetComponent<PlayerWeapon>(), "spriteRenderer", weapon.GetComponent<SpriteRenderer>());
         player.GetComponent<PlayerManager>().center = Object(player.transform, "Center", true).transform;
+        // The body is what enemy shots and skills hit (Player tag and layer); the hurt trigger only takes contact damage.
         var hurt = Object(player.transform, "HurtCollision", true, typeof(CircleCollider2D), typeof(PlayerHurtCollision));
-        hurt.layer = (int)LayerTag.Player;
-        hurt.tag = "Player";
         hurt.GetComponent<CircleCollider2D>().isTrigger = true;
         return player;
     }

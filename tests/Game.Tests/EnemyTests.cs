@@ -8,6 +8,7 @@ public class EnemyTests : GameTest
     readonly PlayerManager hero;
     public EnemyTests() { hero = CombatScene.Build(armed: false); }
 
+    /// <summary>The first hit takes one attack's damage (attack 4 less the defence: 2.4), once.</summary>
     [Theory]
     [InlineData(2, true)]
     [InlineData(22, true)]
@@ -18,6 +19,7 @@ public class EnemyTests : GameTest
         EnemyManager enemy = CombatScene.Enemy(id, new Vector2(9f, 0));
         float range = enemy.EnemyStats.enemyData.AttackDistance;
         Assert.True(CombatScene.Until(() => hero.CharacterStats.CurrentHp < hero.CharacterStats.Hp, 10f));
+        Assert.Equal(2.4f, hero.CharacterStats.Hp - hero.CharacterStats.CurrentHp, 3);
         if (fromAfar) Assert.True(Vector2.Distance(enemy.transform.position, hero.transform.position) > range - 0.5f);
         Assert.Empty(EngineLoop.Exceptions);
     }
@@ -25,7 +27,7 @@ public class EnemyTests : GameTest
     [Fact]
     public void BossTakesOverTheHudStopsTheTimerAndItsSpikesHurtTheHero()
     {
-        EnemyManager boss = CombatScene.Enemy(1000, new Vector2(4f, 0));
+        EnemyManager boss = CombatScene.Enemy(1000, new Vector2(8f, 0));
         Step();
         GameManager gm = UISingleton<GameManager>.Instance;
         Assert.True(ScenePlayerData.isStopTimer);
@@ -36,9 +38,11 @@ public class EnemyTests : GameTest
         Seconds(4f);
         var spikes = Object.FindObjectsOfType<BossSkillCollision>().Where(s => s.gameObject.activeInHierarchy).ToList();
         Assert.NotEmpty(spikes);
+        foreach (BossSkillCollision other in spikes.Skip(1)) other.gameObject.SetActive(false);
+        float hp = hero.CharacterStats.CurrentHp;
         hero.transform.position = spikes[0].transform.position;
         Step(2);
-        Assert.True(hero.CharacterStats.CurrentHp < hero.CharacterStats.Hp);
+        Assert.Equal(10f, hp - hero.CharacterStats.CurrentHp, 3);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -54,6 +58,7 @@ public class EnemyTests : GameTest
         Assert.All(tentacles, t => Assert.InRange(Vector2.Distance(t.transform.position, hero.transform.position), 1.3f, 3.3f));
         foreach (EnemyManager t in tentacles) t.TakeDamage(new DamageResult(100, false));
         Assert.True(CombatScene.Until(() => hero.CharacterStats.CurrentHp < hero.CharacterStats.Hp, 8f));
+        Assert.Equal(15f, hero.CharacterStats.Hp - hero.CharacterStats.CurrentHp, 3);   // a boss skill deals at least 15
         Assert.Equal(EnemyBoss1001.BossState.Enraged, boss.curState);
         Assert.Empty(EngineLoop.Exceptions);
     }
