@@ -1,5 +1,6 @@
-// The engine's part of loading the battle scene: the objects the scene asset would hold, as far as the
-// game's own bootstrap (GameInitializer) needs them, with blank art. The game's code does the rest.
+// The engine's part of loading the battle scene: the objects the scene asset would hold, with blank art: the
+// game's own bootstrap (GameInitializer) and what the battle's scripts reach (GameManager with its level manager,
+// map, HUD and screens, the effect and enemy pools, the spell manager). The game's code does the rest.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -7,6 +8,7 @@ using Fungus;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;
+using UnityEngine.Tilemaps;
 using UnityEngine.UI;
 
 public static class BattleScene
@@ -90,8 +92,49 @@ public static class BattleScene
         Set(guide.GetComponent<GuideManager>(), "flowchart", guide.GetComponent<Flowchart>());
         Set(guide.GetComponent<GuideManager>(), "localization", guide.GetComponent<Fungus.Localization>());
         GameObject gameManager = BuildGameManager(canvas.transform);
-        foreach (GameObject go in new[] { BuildEffectPool(), camera, canvas, guide, gameManager }) go.SetActive(true);
+        BuildBattleScreens(canvas.transform);
+        GameObject map = BuildMap(gameManager.GetComponent<GameManager>());
+        GameObject enemies = BuildEnemyPool();
+        GameObject magic = Object(null, "MagicManger", false, typeof(MagicManger));
+        foreach (GameObject go in new[] { BuildEffectPool(), camera, canvas, guide, gameManager, map, enemies, magic }) go.SetActive(true);
         return root;
+    }
+
+    /// <summary>The map: its obstacle tilemap and the flow field enemies walk by.</summary>
+    public static GameObject BuildMap(GameManager gm)
+    {
+        var map = Object(null, "Map", false, typeof(MapManager), typeof(FlowFieldManager)).GetComponent<MapManager>();
+        map.obstacleTilemap = Object(map.transform, "Obstacle", true, typeof(Tilemap)).GetComponent<Tilemap>();
+        map.flowFieldManager = map.GetComponent<FlowFieldManager>();
+        gm.mapManager = map;
+        return map.gameObject;
+    }
+
+    /// <summary>The enemy pool: a prefab per enemy row of the data.</summary>
+    public static GameObject BuildEnemyPool()
+    {
+        var enemies = Object(null, "EnemyPool", false, typeof(EnemyPool)).GetComponent<EnemyPool>();
+        enemies.pools = new List<EnemyPool.Pool>();
+        var rows = (List<EnemyData>)typeof(EnemiesDatabase).GetField("datas", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(DataSource.Instance.enemiesDatabase);
+        foreach (EnemyData row in rows)
+            enemies.pools.Add(Set(Set(new EnemyPool.Pool(), "enemyId", row.Id), "prefab", EnemyPrefab(row)));
+        return enemies.gameObject;
+    }
+
+    /// <summary>The battle's HUD parts and screens under the canvas: the dash HUD, the notices, the task list, the stats
+    /// panel, and the game-over and upgrade-choice screens (inactive until opened).</summary>
+    public static void BuildBattleScreens(Transform canvas)
+    {
+        Set(Object(canvas, "Dash", true, typeof(PlayerDash)).GetComponent<PlayerDash>(), "iconPrefab", Prefab("DashIcon", typeof(RectTransform), typeof(Image)));
+        Set(Screen<MessageManager>(canvas), "messageItemPrefab", Prefab("Message", typeof(RectTransform), typeof(TextMeshProUGUI))).gameObject.SetActive(true);
+        Screen<UIGuideTask>(canvas);
+        Screen<CharaterStatsPanel>(canvas);
+        Screen<UIGameOver>(canvas);
+        var choices = Screen<UIUpgradeChoices>(canvas);
+        var cards = new List<UpgradeChoicesItem>();
+        for (int i = 0; i < 3; i++)
+            cards.Add(Blank(UI(choices.transform, "Item" + i, typeof(Image)).AddComponent<UpgradeChoicesItem>()));
+        Set(choices, "items", cards);
     }
 
     /// <summary>A UI object (RectTransform) under parent with the given components.</summary>
@@ -103,7 +146,7 @@ public static class BattleScene
     }
 
     /// <summary>The effect pools, one per EffectType, each a blank sprite prefab; weapon effects are triggers on the
-    /// AttackEffect layer with the WeaponExchant that tints them.</summary>
+    /// AttackEffect layer with the WeaponExchant that tints them; the rest as CompleteEffect gives them.</summary>
     public static GameObject BuildEffectPool()
     {
         GameObject go = Object(null, "EffectPool", false);
@@ -121,6 +164,7 @@ public static class BattleScene
                 prefab.AddComponent<BoxCollider2D>().isTrigger = true;
                 prefab.AddComponent<WeaponExchant>();
             }
+            CompleteEffect(type, prefab);
             var entry = new EffectPool.Pool();
             Set(entry, "name", type.ToString());
             Set(entry, "effectTag", type);
@@ -131,7 +175,9 @@ public static class BattleScene
     }
 
     /// <summary>The battle controller with the HUD parts its Awake and Start reach: the progress bars, the first-battle
-    /// cover and guide mask, the key prompt, the minimap camera and the layers effects and enemies go into.</summary>
+    /// cover and guide mask, the key prompt, the minimap camera and the layers effects and enemies go into; and what
+    /// the battle's scripts reach through it: the enemy materials, the level manager, the indicator manager, the boss
+    /// HUD and the item timers.</summary>
     public static GameObject BuildGameManager(Transform canvas)
     {
         GameObject go = Object(null, "GameManager", false);
@@ -141,6 +187,13 @@ public static class BattleScene
         gm.damageLayer = Object(go.transform, "DamageLayer", true).transform;
         gm.effectLayer = Object(go.transform, "EffectLayer", true).transform;
         gm.miniMapCamera = Object(go.transform, "MiniMapCamera", true, typeof(Camera)).GetComponent<Camera>();
+        gm.matEnemy = gm.matEnemyElite = gm.matEnemyDead = new Material((Shader)null);
+        gm.mapLevelManager = Object(go.transform, "MapLevelManager", true, typeof(MapLevelManager)).GetComponent<MapLevelManager>();
+        gm.targetIndicatorManager = Object(go.transform, "Indicators", true, typeof(TargetIndicatorManager)).GetComponent<TargetIndicatorManager>();
+        gm.uIBossHud = Screen<UIBossHud>(canvas);
+        var timers = UI(canvas, "UIItemTimerManager");
+        gm.uIItemTimerManager = Blank(timers.AddComponent<UIItemTimerManager>());
+        Set(gm.uIItemTimerManager, "itemPrefab", Blank(Prefab("UIItemTimer", typeof(RectTransform)).AddComponent<UIItemTimer>()).gameObject);
 
         var battle = UI(canvas, "UIBattleProgress");
         battle.SetActive(false);
@@ -151,7 +204,7 @@ public static class BattleScene
             Set(bar, mark, UI(battle.transform, mark, typeof(Image)).transform);
         Sprite blank = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
         Set(bar, "bossSprites", new List<Sprite> { blank, blank });
-        gm.uIBattleProgress = bar;
+        gm.uIBattleProgress = Blank(bar);
         var gift = UI(canvas, "UIGiftProgress");
         gift.SetActive(false);
         gm.uiGiftProgress = gift.AddComponent<UIGiftProgress>();
@@ -207,7 +260,7 @@ public static class BattleScene
             Set(audio, group, new AudioMixerGroup(mixer));
     }
 
-    /// <summary>The hero: PlayerManager and its body on the root, the animated character (where the weapon's attack
+    /// <summary>The hero: PlayerManager (with the hero's base values) and its body on the root, the animated character (where the weapon's attack
     /// script is mounted), the weapon sprite, the centre point and the trigger that takes enemy contact damage.</summary>
     public static GameObject BuildPlayer(Transform parent)
     {
@@ -215,6 +268,7 @@ public static class BattleScene
         player.layer = (int)LayerTag.Player;
         player.tag = "Player";
         Persistent(player.GetComponent<PlayerManager>());
+        JsonUtility.FromJsonOverwrite("{\"hp\":100,\"critDamage\":1.5,\"moveSpeed\":3,\"pickupRange\":1.5}", player.GetComponent<PlayerManager>().CharacterStats.characterData);
         var character = Object(player.transform, "Character", true, typeof(SpriteRenderer), typeof(Animator), typeof(CharacterManager)).GetComponent<CharacterManager>();
         character.animator = character.GetComponent<Animator>();
         Set(character, "weaponPoint", Object(character.transform, "WeaponPoint", true).transform);
@@ -226,5 +280,116 @@ public static class BattleScene
         var hurt = Object(player.transform, "HurtCollision", true, typeof(CircleCollider2D), typeof(PlayerHurtCollision));
         hurt.GetComponent<CircleCollider2D>().isTrigger = true;
         return player;
+    }
+
+    /// <summary>An inactive screen under the canvas with its serialized parts made blank.</summary>
+    static T Screen<T>(Transform canvas) where T : Component
+    {
+        var go = UI(canvas, typeof(T).Name);
+        go.SetActive(false);
+        return Blank(go.AddComponent<T>());
+    }
+
+    /// <summary>Fills a screen's or enemy's unset serialized fields with blank parts as its prefab holds them: a child for
+    /// each GameObject or Transform field, a child with the engine component (image, text, animator...) of each such
+    /// field, six empty sprites (one per quality) for each sprite list.</summary>
+    static T Blank<T>(T screen) where T : Component
+    {
+        GameObject Part(string name) => screen.transform is RectTransform ? UI(screen.transform, name) : Object(screen.transform, name, true);
+        for (Type t = screen.GetType(); t != typeof(MonoBehaviour) && t != typeof(EnemyManager); t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+            {
+                object v = f.GetValue(screen);
+                if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null || v is UnityEngine.Object o && o) continue;
+                Type ft = f.FieldType;
+                if (ft == typeof(List<Sprite>) && (v as List<Sprite>)?.Count is null or 0) f.SetValue(screen, new List<Sprite>(new Sprite[6]));
+                else if (ft == typeof(GameObject)) f.SetValue(screen, Part(f.Name));
+                else if (ft == typeof(Transform) || ft == typeof(RectTransform)) f.SetValue(screen, Part(f.Name).transform);
+                else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft.Namespace is "UnityEngine" or "UnityEngine.UI" or "TMPro")
+                    f.SetValue(screen, Part(f.Name).AddComponent(ft));
+            }
+        return screen;
+    }
+
+    /// <summary>Gives a pooled effect's prefab what the code looks up on it: drops their pickup script (worth 1) and a
+    /// trigger on the Gold layer, the damage number its text, spells and bullets a trigger and an animated "Effect" child.</summary>
+    static void CompleteEffect(EffectType type, GameObject prefab)
+    {
+        string name = type.ToString();
+        if (type == EffectType.Damage_Number)
+        {
+            var number = prefab.GetOrAddComponent<DamageNumber>();
+            if (!number.text) number.text = prefab.GetOrAddComponent<TextMeshPro>();
+            return;
+        }
+        if (name.EndsWith("_Drop") || name.StartsWith("Item_Drop_"))
+        {
+            if (name.StartsWith("Item_Drop_")) prefab.GetOrAddComponent<ItemDrop>();
+            else if (type == EffectType.Magnet_Drop) prefab.GetOrAddComponent<MagnetDrop>();
+            else if (name.StartsWith("Exp")) prefab.GetOrAddComponent<ExpDrop>().dropExp = 1;
+            else if (prefab.GetOrAddComponent<GoldDrop>() is GoldDrop gold && gold.dropGold == 0)
+            {
+                gold.dropGold = 1;
+                gold.currencyType = (CurrencyType)Enum.Parse(typeof(CurrencyType), name.Substring(0, name.Length - 5));
+            }
+        }
+        else if (name.StartsWith("Weapon_Effect_")) return;
+        if (!prefab.GetComponent<Collider2D>()) prefab.AddComponent<CircleCollider2D>().isTrigger = true;
+        if (!prefab.GetComponent<Animator>()) prefab.AddComponent<Animator>();
+        if (!prefab.transform.Find("Effect")) Object(prefab.transform, "Effect", true, typeof(SpriteRenderer), typeof(Animator));
+        if (name.StartsWith("Skill_Warning_") && !prefab.GetComponent<BossSkillWarning>())
+        {
+            var warning = Set(prefab.AddComponent<BossSkillWarning>(), "spriteRenderer", prefab.transform.Find("Effect").GetComponent<SpriteRenderer>());
+            Set(warning, "skillWarningType", name.EndsWith("_0") ? SkillWarningType.Circle : name.EndsWith("_1") ? SkillWarningType.Sector : SkillWarningType.Rect);
+        }
+        // Enemy shots: the bubble is a unit circle, the burst (scaled by its radius) a circle of radius 1, the beam
+        // (scaled by its length) a unit-long bar up from where it starts.
+        if (type == EffectType.Enemy2_Bullet || type == EffectType.Enemy22_1) prefab.GetOrAddComponent<EnemyBulletCollision>();
+        if (type == EffectType.Enemy22_1) prefab.GetComponent<CircleCollider2D>().radius = 1;
+        if (type == EffectType.Enemy7_Bullet && !prefab.GetComponent<EnemyBulletCollision>())
+        {
+            UnityEngine.Object.DestroyImmediate(prefab.GetComponent<Collider2D>());
+            var beam = prefab.AddComponent<BoxCollider2D>();
+            beam.isTrigger = true;
+            beam.size = new Vector2(0.2f, 1);
+            beam.offset = new Vector2(0, 0.5f);
+            prefab.AddComponent<EnemyBulletCollision>();
+        }
+    }
+
+    /// <summary>An enemy as the pool's prefab holds it: body (sprite, animator, rigidbody, collider), "HurtBox" trigger,
+    /// "Shadow" and "Center", and the enemy's own script (Enemy{id}, EnemyBoss{id}, the second boss's tentacles Boss1001Cs,
+    /// 1003 the locking one) with its parts; a boss also its level config (one level: its data's HP and attack, a 3 s
+    /// skill cooldown, every skill 10 damage over 3 s). EnemyCreate
+    /// adds the EnemyManager and BuffManager to the others.</summary>
+    static GameObject EnemyPrefab(EnemyData row)
+    {
+        var enemy = Prefab("Enemy" + row.Id, typeof(SpriteRenderer), typeof(Animator), typeof(Rigidbody2D), typeof(CircleCollider2D));
+        Object(enemy.transform, "HurtBox", true, typeof(CircleCollider2D)).GetComponent<CircleCollider2D>().isTrigger = true;
+        Object(enemy.transform, "Shadow", true);
+        Object(enemy.transform, "Center", true);
+        Type script = row.Id is 1002 or 1003 ? typeof(Boss1001Cs) : typeof(EnemyManager).Assembly.GetType((row.IsBoss ? "EnemyBoss" : "Enemy") + row.Id);
+        if (script == null) return enemy;
+        var manager = (EnemyManager)Blank(enemy.AddComponent(script));
+        if (row.Id == 1003) Set(manager, "isLock", true);
+        if (manager is EnemyBoss1000 boss)
+        {
+            var config = enemy.AddComponent<EnemyBoss1000Config>();
+            config.fullScreenThornNum = 10;
+            config.circleLayers = 3;
+            var level = new Boss1000LevelConfig { hp = row.Hp, damage = row.Attack, skillCooldown = 3 };
+            foreach (Boss1000Skill skill in Enum.GetValues(typeof(Boss1000Skill)))
+                level.skillLevels.Add(new Boss1000SkillConfig { tag = skill, damage = 10, duration = 3 });
+            config.LevelConfigs.Add(level);
+            Set(boss, "levelConfig", config);
+        }
+        if (manager is EnemyBoss1001 octopus)
+        {
+            var level = new Boss1001LevelConfig { hp = row.Hp, damage = row.Attack, skillCooldown = 3 };
+            foreach (Boss1001Skill skill in Enum.GetValues(typeof(Boss1001Skill)))
+                level.skillLevels.Add(new Boss1001SkillConfig { tag = skill, damage = 10, duration = 3 });
+            (octopus.levelConfig = enemy.AddComponent<EnemyBoss1001Config>()).LevelConfigs.Add(level);
+        }
+        return enemy;
     }
 }

@@ -11,7 +11,7 @@ public class BattleStartTests : GameTest
     [Fact]
     public void EnteringTheBattleShowsTheProgressBarPlaysBattleMusicAndMountsTheStartingWeapon()
     {
-        PlayerManager player = T4Scene.Combat();
+        PlayerManager player = CombatScene.Build();
 
         var weapon = (WeaponData)AppData.GetPrimaryWeaponItem().BagItemBase;
         Assert.Equal($"Weapon{weapon.ShapeId}Attack", player.Character.playerWeaponAttackBase.GetType().Name);
@@ -28,7 +28,6 @@ public class BattleStartTests : GameTest
     public void TheStartingWeaponsShapeGivesItsStrikesTheirInitialStatus(int shape, BuffType strikes)
     {
         BattleScene.Build();
-        new GameObject("Art").AddComponent<T4SceneArt>();
         AppData.saveData.isGuideFinish1 = true;
         ScenePlayerData.attackBuffType = BuffType.None;
         ((WeaponData)AppData.saveData.BagItems.Single().itemData).ShapeId = shape;
@@ -45,7 +44,7 @@ public class BattleStartTests : GameTest
     [InlineData(3, true)]    // an elite is brought back to the spawn ring instead
     public void AnEnemyFiveSecondsOffScreenIsRecycled(int id, bool keptInFight)
     {
-        PlayerManager player = T4Scene.Combat();
+        PlayerManager player = CombatScene.Build();
         Game.mapLevelManager.spawnRadius = 10;
         EnemyManager enemy = CombatScene.Enemy(id, new Vector2(40, 0));
 
@@ -59,7 +58,7 @@ public class BattleStartTests : GameTest
     [Fact]
     public void OnceTheLevelStartsEnemiesSpawnAtFullHealthJustOffScreenAndWalkToThePlayer()
     {
-        PlayerManager player = T4Scene.Combat();
+        PlayerManager player = CombatScene.Build();
         Game.mapLevelManager.gameObject.SetActive(true);
 
         Seconds(3.5f);
@@ -83,7 +82,7 @@ public class BattleStartTests : GameTest
     [Fact]
     public void AGhoulWalksAroundAWallToThePlayerInsteadOfIntoIt()
     {
-        PlayerManager player = T4Scene.Combat();
+        PlayerManager player = CombatScene.Build();
         Tilemap wall = Game.mapManager.obstacleTilemap;
         for (int y = -3; y <= 3; y++) wall.SetTile(new Vector3Int(3, y, 0), ScriptableObject.CreateInstance<TileBase>());
         Game.mapManager.flowFieldManager.RequestRecalculate();
@@ -104,7 +103,7 @@ public class BattleStartTests : GameTest
     [Fact]
     public void AMinuteIntoTheLevelARandomEventIsAnnouncedAndItsEnemiesArrive()
     {
-        T4Scene.Combat();
+        CombatScene.Build();
         var tips = T4Scene.Panel<MapLevelEventTips>(Game.mainCanvas, active: false);
         ScenePlayerData.isStopAllEnemy = true;   // the horde holds still: only the level's spawning runs, no fight
         Game.mapLevelManager.gameObject.SetActive(true);

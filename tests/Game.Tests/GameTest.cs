@@ -66,7 +66,11 @@ public abstract class GameTest : IDisposable
     /// per-frame input caches (frame numbers restart with the engine), no settings loaded (AudioSave keeps the folder
     /// it first saw: its file there is removed), no language chosen, no handlers on the static
     /// events (EventBus...) left by the destroyed objects of earlier tests, out of battle with no item carried and no
-    /// talent bonus applied.</summary>
+    /// talent bonus applied, and no run's state (ScenePlayerData as a new process holds it).</summary>
+    /// <summary>ScenePlayerData's fields as the process started them.</summary>
+    static readonly (FieldInfo, object)[] RunStart = typeof(ScenePlayerData).GetFields(BindingFlags.Static | BindingFlags.Public)
+        .Where(f => !f.IsLiteral).Select(f => (f, f.GetValue(null))).ToArray();
+
     static void ResetSessionStatics()
     {
         const BindingFlags S = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
@@ -85,6 +89,9 @@ public abstract class GameTest : IDisposable
         AppData.isInBattle = false;
         AppData.curDropingBagItem = null;
         TalentManager.talentBonus.InitData();
+        foreach (var (f, value) in RunStart)
+            if (f.GetValue(null) is System.Collections.IList list) list.Clear();
+            else f.SetValue(null, value);
         DropTracker.lastDropTime.Clear();
         ((System.Collections.IDictionary)typeof(DropTracker).GetField("killCounters", S).GetValue(null)).Clear();
     }

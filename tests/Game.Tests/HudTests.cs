@@ -13,7 +13,7 @@ public class HudTests : GameTest
     /// <summary>The battle scene with its HUD panels, the map's builder and the mine cart prefab it places.</summary>
     static (PlayerManager, UIHud, UIGold, UIMinMap, MapLevelEventTips) Hud()
     {
-        PlayerManager player = T4Scene.Combat();
+        PlayerManager player = CombatScene.Build();
         T4Scene.Entries(player, "chatIconSprites", 2);
         Transform canvas = Game.mainCanvas;
         var gold = T4Scene.Panel<UIGold>(canvas, active: false);

@@ -57,14 +57,6 @@ public static class T4Scene
     public static void Click(Component target) =>
         ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 
-    /// <summary>The battle scene of CombatScene (first guide done), its first frame run.</summary>
-    public static PlayerManager Combat()
-    {
-        ScenePlayerData.isStopAllEnemy = false;
-        new GameObject("SceneArt").AddComponent<T4SceneArt>();
-        return CombatScene.Build();
-    }
-
     /// <summary>The data and sound the village's panels reach for, as the game's start leaves them.</summary>
     public static void Boot()
     {
@@ -77,18 +69,5 @@ public static class T4Scene
         foreach (string group in new[] { "masterGroup", "musicGroup", "sfxGroup" })
             BattleScene.Set(audio.GetComponent<AudioManager>(), group, new UnityEngine.Audio.AudioMixerGroup(mixer));
         audio.SetActive(true);
-    }
-}
-
-/// <summary>Art the scene asset holds and the host's battle scene does not yet: the progress bar's two boss marks.
-/// Its Start runs before every other script's.</summary>
-[DefaultExecutionOrder(-32000)]
-public class T4SceneArt : MonoBehaviour
-{
-    void Start()
-    {
-        foreach (UIBattleProgress bar in FindObjectsOfType<UIBattleProgress>(true))
-            if (((System.Collections.IList)typeof(UIBattleProgress).GetField("bossSprites", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bar)).Count == 0)
-                T4Scene.Entries(bar, "bossSprites", 2);
     }
 }

@@ -10,7 +10,7 @@ public class VictoryTests : GameTest
     static UIGameWin Win(int difficulty)
     {
         AppData.SetLevelInfo(1, difficulty);
-        T4Scene.Combat();
+        CombatScene.Build();
         Transform canvas = UISingleton<GameManager>.Instance.mainCanvas;
         GameObject bags = BattleScene.UI(canvas, "Bags");
         bags.SetActive(false);

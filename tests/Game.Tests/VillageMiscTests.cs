@@ -166,9 +166,7 @@ public class VillageMiscTests : GameTest
     public void TheFirstBattleOpensWithTheGuideAndTheEndOfItsDialogueStartsTheLevel()
     {
         BattleScene.Build();   // a new save: the first guide is not done
-        new GameObject("Art").AddComponent<T4SceneArt>();
         GameManager game = UISingleton<GameManager>.Instance;
-        game.mapLevelManager = BattleScene.Object(game.transform, "MapLevelManager", true, typeof(MapLevelManager)).GetComponent<MapLevelManager>();
         var ui = UISingleton<UIManager>.Instance;
 
         Seconds(4);   // the first-battle cover shows 2 s and fades 1 s; 0.6 s later the guide's block "Chat1" runs
