@@ -38,7 +38,7 @@ public class LevelSelectTests : GameTest
     }
 
     /// <summary>Every mode of map 0, map 1's modes and map 2's one level can be chosen; a locked level answers with
-    /// its prompt, and an unlocked one other than level 1 starts the run on that level's rows.</summary>
+    /// its prompt, and an unlocked one other than level 1 starts the battle on that level's rows.</summary>
     [Fact]
     public void PlayerChoosesEachMapAndModeAndStartsAnUnlockedLevel()
     {
@@ -57,13 +57,17 @@ public class LevelSelectTests : GameTest
         Assert.Equal(6, AppData.curMapLevel);
         select.GameStart();
         Assert.Equal("未解锁", ForgeScene.Prompt);
+        EngineLoop.SceneBuilder = scene =>
+        {
+            if (scene == "LoadingScene") new GameObject("LoadingManager", typeof(LoadingManager));
+            if (scene == "GameScene") BattleScene.Build();
+        };
         select.NextLevel();
         select.GameStart();
-        Assert.Equal(7, AppData.GetCurLevelData().Level);   // the row the battle's GameManager and level manager read
-        Seconds(0.5f);
+        Seconds(1f);
 
-        Assert.Equal(SceneName.GameScene, AppData.nextLoadingScene);
-        Assert.Equal(SceneName.LoadingScene.ToString(), SceneManager.GetActiveScene().name);
+        Assert.Equal(SceneName.GameScene.ToString(), SceneManager.GetActiveScene().name);
+        Assert.Equal(7, ((MapLevelData)T4Scene.Field(UISingleton<GameManager>.Instance.mapLevelManager, "mapLevelData")).Level);
         Assert.Empty(EngineLoop.Exceptions);
     }
 }
