@@ -115,8 +115,7 @@ public static class BattleScene
     {
         var enemies = Object(null, "EnemyPool", false, typeof(EnemyPool)).GetComponent<EnemyPool>();
         enemies.pools = new List<EnemyPool.Pool>();
-        var rows = (List<EnemyData>)typeof(EnemiesDatabase).GetField("datas", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(DataSource.Instance.enemiesDatabase);
-        foreach (EnemyData row in rows)
+        foreach (EnemyData row in DataSource.Instance.enemiesDatabase.GetDatas())
             enemies.pools.Add(Set(Set(new EnemyPool.Pool(), "enemyId", row.Id), "prefab", EnemyPrefab(row)));
         return enemies.gameObject;
     }
@@ -311,50 +310,45 @@ public static class BattleScene
         return screen;
     }
 
-    /// <summary>Gives a pooled effect's prefab what the code looks up on it: drops their pickup script (worth 1) and a
+    /// <summary>Gives a new pooled effect's prefab what the code looks up on it: drops their pickup script (worth 1) and a
     /// trigger on the Gold layer, the damage number its text, spells and bullets a trigger and an animated "Effect" child.</summary>
     static void CompleteEffect(EffectType type, GameObject prefab)
     {
         string name = type.ToString();
         if (type == EffectType.Damage_Number)
         {
-            var number = prefab.GetOrAddComponent<DamageNumber>();
-            if (!number.text) number.text = prefab.GetOrAddComponent<TextMeshPro>();
+            prefab.AddComponent<DamageNumber>().text = prefab.AddComponent<TextMeshPro>();
             return;
         }
-        if (name.EndsWith("_Drop") || name.StartsWith("Item_Drop_"))
+        if (name.StartsWith("Item_Drop_")) prefab.AddComponent<ItemDrop>();
+        else if (type == EffectType.Magnet_Drop) prefab.AddComponent<MagnetDrop>();
+        else if (name.EndsWith("_Drop") && name.StartsWith("Exp")) prefab.AddComponent<ExpDrop>().dropExp = 1;
+        else if (name.EndsWith("_Drop"))
         {
-            if (name.StartsWith("Item_Drop_")) prefab.GetOrAddComponent<ItemDrop>();
-            else if (type == EffectType.Magnet_Drop) prefab.GetOrAddComponent<MagnetDrop>();
-            else if (name.StartsWith("Exp")) prefab.GetOrAddComponent<ExpDrop>().dropExp = 1;
-            else if (prefab.GetOrAddComponent<GoldDrop>() is GoldDrop gold && gold.dropGold == 0)
-            {
-                gold.dropGold = 1;
-                gold.currencyType = (CurrencyType)Enum.Parse(typeof(CurrencyType), name.Substring(0, name.Length - 5));
-            }
+            var gold = prefab.AddComponent<GoldDrop>();
+            gold.dropGold = 1;
+            gold.currencyType = (CurrencyType)Enum.Parse(typeof(CurrencyType), name.Substring(0, name.Length - 5));
         }
         else if (name.StartsWith("Weapon_Effect_")) return;
-        if (!prefab.GetComponent<Collider2D>()) prefab.AddComponent<CircleCollider2D>().isTrigger = true;
-        if (!prefab.GetComponent<Animator>()) prefab.AddComponent<Animator>();
-        if (!prefab.transform.Find("Effect")) Object(prefab.transform, "Effect", true, typeof(SpriteRenderer), typeof(Animator));
-        if (name.StartsWith("Skill_Warning_") && !prefab.GetComponent<BossSkillWarning>())
-        {
-            var warning = Set(prefab.AddComponent<BossSkillWarning>(), "spriteRenderer", prefab.transform.Find("Effect").GetComponent<SpriteRenderer>());
-            Set(warning, "skillWarningType", name.EndsWith("_0") ? SkillWarningType.Circle : name.EndsWith("_1") ? SkillWarningType.Sector : SkillWarningType.Rect);
-        }
         // Enemy shots: the bubble is a unit circle, the burst (scaled by its radius) a circle of radius 1, the beam
         // (scaled by its length) a unit-long bar up from where it starts.
-        if (type == EffectType.Enemy2_Bullet || type == EffectType.Enemy22_1) prefab.GetOrAddComponent<EnemyBulletCollision>();
-        if (type == EffectType.Enemy22_1) prefab.GetComponent<CircleCollider2D>().radius = 1;
-        if (type == EffectType.Enemy7_Bullet && !prefab.GetComponent<EnemyBulletCollision>())
+        if (type == EffectType.Enemy7_Bullet)
         {
-            UnityEngine.Object.DestroyImmediate(prefab.GetComponent<Collider2D>());
             var beam = prefab.AddComponent<BoxCollider2D>();
             beam.isTrigger = true;
             beam.size = new Vector2(0.2f, 1);
             beam.offset = new Vector2(0, 0.5f);
-            prefab.AddComponent<EnemyBulletCollision>();
         }
+        else prefab.AddComponent<CircleCollider2D>().isTrigger = true;
+        prefab.AddComponent<Animator>();
+        var effect = Object(prefab.transform, "Effect", true, typeof(SpriteRenderer), typeof(Animator));
+        if (name.StartsWith("Skill_Warning_"))
+        {
+            var warning = Set(prefab.AddComponent<BossSkillWarning>(), "spriteRenderer", effect.GetComponent<SpriteRenderer>());
+            Set(warning, "skillWarningType", name.EndsWith("_0") ? SkillWarningType.Circle : name.EndsWith("_1") ? SkillWarningType.Sector : SkillWarningType.Rect);
+        }
+        if (type == EffectType.Enemy2_Bullet || type == EffectType.Enemy7_Bullet || type == EffectType.Enemy22_1) prefab.AddComponent<EnemyBulletCollision>();
+        if (type == EffectType.Enemy22_1) prefab.GetComponent<CircleCollider2D>().radius = 1;
     }
 
     /// <summary>An enemy as the pool's prefab holds it: body (sprite, animator, rigidbody, collider), "HurtBox" trigger,

@@ -71,16 +71,11 @@ public static class BagScene
         return gm;
     }
 
-    /// <summary>A new run's lists empty (statics outlive a test), then DataSource with the shipped data, SkillManager,
-    /// AudioManager, UIManager and the Player (a body with a collider on the Player layer, the animated character, the
-    /// item timers, the centre point, the keyboard and pad prompt icons, 100 HP and 10 attack set on the hero as its
-    /// inspector would).</summary>
+    /// <summary>DataSource with the shipped data, SkillManager, AudioManager, UIManager and the Player (a body with a
+    /// collider on the Player layer, the animated character, the item timers, the centre point, the keyboard and pad
+    /// prompt icons, 100 HP and 10 attack set on the hero as its inspector would).</summary>
     static void Core()
     {
-        foreach (System.Collections.IList run in new System.Collections.IList[] { ScenePlayerData.keepItems, ScenePlayerData.mineCarItems,
-                     ScenePlayerData.mineCarSaveItems, ScenePlayerData.altarAttrList, ScenePlayerData.dropItems, ScenePlayerData.teleportItems })
-            run.Clear();
-        ScenePlayerData.mineCarTransportTimes = 0;
         var ds = Blank("DataSource", null, false).AddComponent<DataSource>();
         BattleScene.LoadDatabases(ds);
         ds.gameObject.SetActive(true);

@@ -29,7 +29,6 @@ public class BattleStartTests : GameTest
     {
         BattleScene.Build();
         AppData.saveData.isGuideFinish1 = true;
-        ScenePlayerData.attackBuffType = BuffType.None;
         ((WeaponData)AppData.saveData.BagItems.Single().itemData).ShapeId = shape;
 
         Step();

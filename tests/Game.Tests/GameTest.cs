@@ -61,21 +61,21 @@ public abstract class GameTest : IDisposable
         AppData.isInBattle = AppData.isDeadBack = false;
     }
 
+    /// <summary>ScenePlayerData's fields as the process started them.</summary>
+    static readonly (FieldInfo, object)[] RunStart = typeof(ScenePlayerData).GetFields(BindingFlags.Static | BindingFlags.Public)
+        .Where(f => !f.IsLiteral).Select(f => (f, f.GetValue(null))).ToArray();
+
     /// <summary>The rest of a new process's state that plain statics carry from test to test: no scene builder, the
     /// session's flags (title menu not shown, not in battle or loading, no guide battle), the keyboard input mode, no
     /// per-frame input caches (frame numbers restart with the engine), no settings loaded (AudioSave keeps the folder
     /// it first saw: its file there is removed), no language chosen, no handlers on the static
     /// events (EventBus...) left by the destroyed objects of earlier tests, out of battle with no item carried and no
     /// talent bonus applied, and no run's state (ScenePlayerData as a new process holds it).</summary>
-    /// <summary>ScenePlayerData's fields as the process started them.</summary>
-    static readonly (FieldInfo, object)[] RunStart = typeof(ScenePlayerData).GetFields(BindingFlags.Static | BindingFlags.Public)
-        .Where(f => !f.IsLiteral).Select(f => (f, f.GetValue(null))).ToArray();
-
     static void ResetSessionStatics()
     {
         const BindingFlags S = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
         EngineLoop.SceneBuilder = null;
-        AppData.hasShownMain = AppData.isInBattle = AppData.isLoadingScene = ScenePlayerData.isBattleGuiding = false;
+        AppData.hasShownMain = AppData.isInBattle = AppData.isLoadingScene = false;
         foreach (Type t in typeof(GameInitializer).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
             foreach (FieldInfo f in t.GetFields(S))
                 if (f.FieldType == typeof(int) && f.Name.EndsWith("Frame") && !f.IsInitOnly && !f.IsLiteral) f.SetValue(null, -1);
