@@ -311,7 +311,8 @@ public static class BattleScene
     }
 
     /// <summary>Gives a new pooled effect's prefab what the code looks up on it: drops their pickup script (worth 1) and a
-    /// trigger on the Gold layer, the damage number its text, spells and bullets a trigger and an animated "Effect" child.</summary>
+    /// trigger on the Gold layer, the damage number its text, spells and bullets a trigger and an animated "Effect" child
+    /// whose sprite has the root sprite's material.</summary>
     static void CompleteEffect(EffectType type, GameObject prefab)
     {
         string name = type.ToString();
@@ -342,6 +343,7 @@ public static class BattleScene
         else prefab.AddComponent<CircleCollider2D>().isTrigger = true;
         prefab.AddComponent<Animator>();
         var effect = Object(prefab.transform, "Effect", true, typeof(SpriteRenderer), typeof(Animator));
+        effect.GetComponent<SpriteRenderer>().sharedMaterial = prefab.GetComponent<SpriteRenderer>().sharedMaterial;
         if (name.StartsWith("Skill_Warning_"))
         {
             var warning = Set(prefab.AddComponent<BossSkillWarning>(), "spriteRenderer", effect.GetComponent<SpriteRenderer>());
@@ -353,11 +355,14 @@ public static class BattleScene
 
     /// <summary>An enemy as the pool's prefab holds it: body (sprite, animator, rigidbody, collider), "HurtBox" trigger,
     /// "Shadow" and "Center", and the enemy's own script (Enemy{id}, EnemyBoss{id}, the second boss's tentacles Boss1001Cs,
-    /// 1003 the locking one) with its parts; a boss also its level config (one level: its data's HP and attack, a 3 s
-    /// skill cooldown, every skill 10 damage over 3 s). EnemyCreate
+    /// 1003 the locking one) with its parts; a boss also its level configs, one per bossLevel the level data names (level n:
+    /// n + 1 times its data's HP and attack, a 3 s skill cooldown, every skill 10 damage over 3 s). EnemyCreate
     /// adds the EnemyManager and BuffManager to the others.</summary>
     static GameObject EnemyPrefab(EnemyData row)
     {
+        MapLevelDatabase levels = DataSource.Instance.mapLevelDatabase;
+        int bossLevels = 0;
+        for (int i = 0; i < levels.Count; i++) bossLevels = Math.Max(bossLevels, levels.GetDataAt(i).BossLevel + 1);
         var enemy = Prefab("Enemy" + row.Id, typeof(SpriteRenderer), typeof(Animator), typeof(Rigidbody2D), typeof(CircleCollider2D));
         Object(enemy.transform, "HurtBox", true, typeof(CircleCollider2D)).GetComponent<CircleCollider2D>().isTrigger = true;
         Object(enemy.transform, "Shadow", true);
@@ -371,18 +376,25 @@ public static class BattleScene
             var config = enemy.AddComponent<EnemyBoss1000Config>();
             config.fullScreenThornNum = 10;
             config.circleLayers = 3;
-            var level = new Boss1000LevelConfig { hp = row.Hp, damage = row.Attack, skillCooldown = 3 };
-            foreach (Boss1000Skill skill in Enum.GetValues(typeof(Boss1000Skill)))
-                level.skillLevels.Add(new Boss1000SkillConfig { tag = skill, damage = 10, duration = 3 });
-            config.LevelConfigs.Add(level);
+            for (int n = 1; n <= bossLevels; n++)
+            {
+                var level = new Boss1000LevelConfig { hp = row.Hp * n, damage = row.Attack * n, skillCooldown = 3 };
+                foreach (Boss1000Skill skill in Enum.GetValues(typeof(Boss1000Skill)))
+                    level.skillLevels.Add(new Boss1000SkillConfig { tag = skill, damage = 10, duration = 3 });
+                config.LevelConfigs.Add(level);
+            }
             Set(boss, "levelConfig", config);
         }
         if (manager is EnemyBoss1001 octopus)
         {
-            var level = new Boss1001LevelConfig { hp = row.Hp, damage = row.Attack, skillCooldown = 3 };
-            foreach (Boss1001Skill skill in Enum.GetValues(typeof(Boss1001Skill)))
-                level.skillLevels.Add(new Boss1001SkillConfig { tag = skill, damage = 10, duration = 3 });
-            (octopus.levelConfig = enemy.AddComponent<EnemyBoss1001Config>()).LevelConfigs.Add(level);
+            octopus.levelConfig = enemy.AddComponent<EnemyBoss1001Config>();
+            for (int n = 1; n <= bossLevels; n++)
+            {
+                var level = new Boss1001LevelConfig { hp = row.Hp * n, damage = row.Attack * n, skillCooldown = 3 };
+                foreach (Boss1001Skill skill in Enum.GetValues(typeof(Boss1001Skill)))
+                    level.skillLevels.Add(new Boss1001SkillConfig { tag = skill, damage = 10, duration = 3 });
+                octopus.levelConfig.LevelConfigs.Add(level);
+            }
         }
         return enemy;
     }
