@@ -92,6 +92,8 @@ public static class BattleScene
         Set(guide.GetComponent<GuideManager>(), "flowchart", guide.GetComponent<Flowchart>());
         Set(guide.GetComponent<GuideManager>(), "localization", guide.GetComponent<Fungus.Localization>());
         GameObject gameManager = BuildGameManager(canvas.transform);
+        BuildBattleBags(canvas.transform);
+        BuildHud(canvas.transform, gameManager.GetComponent<GameManager>());
         BuildBattleScreens(canvas.transform);
         GameObject map = BuildMap(gameManager.GetComponent<GameManager>());
         GameObject enemies = BuildEnemyPool();
@@ -100,14 +102,33 @@ public static class BattleScene
         return root;
     }
 
-    /// <summary>The map: its obstacle tilemap and the flow field enemies walk by.</summary>
+    /// <summary>The map: its obstacle tilemap, the flow field enemies walk by, its builder with the building prefabs the
+    /// battle loads (the mine cart, the boss's chest, the exit), and map 0's altar that summons the boss, away from where
+    /// the hero starts.</summary>
     public static GameObject BuildMap(GameManager gm)
     {
-        var map = Object(null, "Map", false, typeof(MapManager), typeof(FlowFieldManager)).GetComponent<MapManager>();
+        var map = Object(null, "Map", false, typeof(MapManager), typeof(FlowFieldManager), typeof(MapCreate)).GetComponent<MapManager>();
         map.obstacleTilemap = Object(map.transform, "Obstacle", true, typeof(Tilemap)).GetComponent<Tilemap>();
         map.flowFieldManager = map.GetComponent<FlowFieldManager>();
+        map.mapCreate = map.GetComponent<MapCreate>();
         gm.mapManager = map;
+        Resources.Register("Prefabs/Map/Map_Tile_Building_0", Building(Prefab("Map_Tile_Building_0"), typeof(MapBuilding0)).gameObject);
+        Resources.Register("Prefabs/Map/Map_Tile_Building_12", Building(Prefab("Map_Tile_Building_12"), typeof(MapBuilding12)).gameObject);
+        Resources.Register("Prefabs/Map/Map_Building_Teleport_100", Building(Prefab("Map_Building_Teleport_100"), typeof(MapBuildingTeleport100)).gameObject);
+        Building(Object(map.transform, "Map_Tile_Building_13", true), typeof(MapBuilding13)).transform.position = new Vector3(12, 8, 0);
         return map.gameObject;
+    }
+
+    /// <summary>A map building on go as its prefab holds it: the range marker (with its progress and finish parts) and the
+    /// action prompt as children, its map tile, the trigger the hero touches, and blank parts for its serialized fields.</summary>
+    public static MapBuildingBase Building(GameObject go, Type type)
+    {
+        var range = Object(go.transform, "Range", true, typeof(SpriteRenderer));
+        foreach (string part in new[] { "Progress", "Finish" }) Object(range.transform, part, true, typeof(SpriteRenderer));
+        Object(go.transform, "Icon_F", true, typeof(SpriteRenderer));
+        go.AddComponent<MapTile>();
+        go.AddComponent<CircleCollider2D>().isTrigger = true;
+        return (MapBuildingBase)Blank(go.AddComponent(type));
     }
 
     /// <summary>The enemy pool: a prefab per enemy row of the data.</summary>
@@ -120,20 +141,108 @@ public static class BattleScene
         return enemies.gameObject;
     }
 
-    /// <summary>The battle's HUD parts and screens under the canvas: the dash HUD, the notices, the task list, the stats
-    /// panel, and the game-over and upgrade-choice screens (inactive until opened).</summary>
+    /// <summary>The battle's HUD parts and screens under the canvas: the dash HUD, the notices (history closed), the guide's and the level's
+    /// task lists, the prompt line, the stats panel, and the screens (inactive until opened): game over and victory with
+    /// their result rows, the confirm dialog, the mine cart's (with its cart grid prefab, 5x5) and the upgrade choices with
+    /// their three cards and three tool buttons (reroll, memory, delete).</summary>
     public static void BuildBattleScreens(Transform canvas)
     {
         Set(Object(canvas, "Dash", true, typeof(PlayerDash)).GetComponent<PlayerDash>(), "iconPrefab", Prefab("DashIcon", typeof(RectTransform), typeof(Image)));
-        Set(Screen<MessageManager>(canvas), "messageItemPrefab", Prefab("Message", typeof(RectTransform), typeof(TextMeshProUGUI))).gameObject.SetActive(true);
+        var messages = Set(Screen<MessageManager>(canvas), "messageItemPrefab", Prefab("Message", typeof(RectTransform), typeof(TextMeshProUGUI)));
+        messages.transform.Find("historyPanel").gameObject.SetActive(false);
+        messages.gameObject.SetActive(true);
         Screen<UIGuideTask>(canvas);
-        Screen<CharaterStatsPanel>(canvas);
-        Screen<UIGameOver>(canvas);
+        BuildStatsPanel(canvas);
+        Blank(UI(canvas, "UITask").AddComponent<UITask>());
+        Blank(UI(canvas, "InfoPromptManager", typeof(CanvasGroup)).AddComponent<InfoPromptManager>());
+        var gameOver = Screen<UIGameOver>(canvas);
+        Set(gameOver, "rows", Rows(gameOver.transform));
+        Set(gameOver, "itemPrefab", Blank(Prefab("ObtainedItem", typeof(RectTransform), typeof(Image)).AddComponent<ObtainedItem>()).gameObject);
+        Set(Screen<UIGameWin>(canvas), "rows", Rows(canvas.Find("UIGameWin")));
+        Screen<ModalDialog>(canvas);
+        var cart = Screen<UITempMineCart>(canvas);
+        foreach (string button in new[] { "switchStorage", "switchBag" })
+            Set(cart, button, Blank(UI(cart.transform, button, typeof(Image)).AddComponent<ChoicesButton>()));
+        var cartGrid = Grid<TempMineCartBagGrid>(Prefab("TempMineCartBagGrid", typeof(RectTransform), typeof(Image)));
+        cartGrid.maxSize = new Vector2Int(5, 5);
+        cartGrid.isTempLoad = true;
+        Set(cart, "tempMineCartPrefab", Blank(cartGrid).gameObject);
+
         var choices = Screen<UIUpgradeChoices>(canvas);
         var cards = new List<UpgradeChoicesItem>();
         for (int i = 0; i < 3; i++)
             cards.Add(Blank(UI(choices.transform, "Item" + i, typeof(Image)).AddComponent<UpgradeChoicesItem>()));
         Set(choices, "items", cards);
+        var tools = new List<UpgradeChoicesButton>();
+        foreach (TempFunctionType3 tool in new[] { TempFunctionType3.Reset, TempFunctionType3.Memory, TempFunctionType3.Delete })
+        {
+            GameObject button = UI(choices.transform, tool.ToString(), typeof(Image));
+            UI(button.transform, "Lock", typeof(Image)).SetActive(false);
+            tools.Add(Blank(Set(button.AddComponent<UpgradeChoicesButton>(), "functionType", tool)));
+        }
+        Set(choices, "choicesButtons", tools);
+    }
+
+    /// <summary>The character stats panel (inactive until shown) with its arrows, eight buff rows (chance and effect of four
+    /// elements), three drop rows, and five rows each under the weapon and spell sections.</summary>
+    public static CharaterStatsPanel BuildStatsPanel(Transform canvas)
+    {
+        var panel = Screen<CharaterStatsPanel>(canvas);
+        foreach (string arrow in new[] { "btnLeft", "btnRight" })
+            Set(panel, arrow, Blank(UI(panel.transform, arrow, typeof(Image)).AddComponent<CharaterStatsArrow>()));
+        List<CharaterStatsItem> Rows(Transform parent, int count)
+        {
+            var rows = new List<CharaterStatsItem>();
+            for (int i = 0; i < count; i++) rows.Add(Blank(UI(parent, "Row" + i).AddComponent<CharaterStatsItem>()));
+            return rows;
+        }
+        Set(panel, "buffStatsItems", Rows(panel.transform, 8));
+        Set(panel, "dropStatsItems", Rows(panel.transform, 3));
+        foreach (string section in new[] { "weaponPannel", "magicPannel" })
+            Rows(panel.transform.Find(section), 5);
+        return panel;
+    }
+
+    /// <summary>The four result rows of an end screen.</summary>
+    static List<GameObject> Rows(Transform screen)
+    {
+        var rows = new List<GameObject>();
+        for (int i = 0; i < 4; i++) rows.Add(UI(screen, "Row" + i));
+        return rows;
+    }
+
+    /// <summary>The battle's bags under the canvas: the quick bar (three cells), the temp bag with its drop and delete
+    /// zones, the fail cart, the skill bar with its three key icons (Key1-Key3), the character screen and the HUD's bag
+    /// button.</summary>
+    public static void BuildBattleBags(Transform canvas)
+    {
+        Grid<QuickBagGrid>(UI(canvas, "QuickBagGrid", typeof(Image))).maxSize = new Vector2Int(3, 1);
+        var temp = Grid<TempBagGrid>(UI(canvas, "TempBagGrid", typeof(Image)));
+        Set(temp, "btnDrop", Blank(UI(temp.transform, "BtnDrop", typeof(Image)).AddComponent<TempBagDrop>()).gameObject);
+        Set(temp, "btnDelete", Blank(UI(temp.transform, "BtnDelete", typeof(Image)).AddComponent<TempBagDelete>()).gameObject);
+        Blank(temp);
+        Grid<FailCartBagGrid>(UI(canvas, "FailCartBagGrid", typeof(Image)));
+        var bar = UI(canvas, "UISkillBar").AddComponent<UISkillBar>();
+        var keys = new Image[3];
+        for (int i = 0; i < 3; i++) keys[i] = UI(bar.transform, "Key" + (i + 1), typeof(Image)).GetComponent<Image>();
+        Blank(Set(bar, "keyIcons", keys));
+        Screen<UICharacter>(canvas);
+        UI(canvas, "BtnBag", typeof(Image), typeof(Button), typeof(BtnBag));
+    }
+
+    /// <summary>The battle HUD under the canvas: the clock and currencies (UIGold, its timer white, then red once the
+    /// time is up), the hero's health and level, the minimap, the event banner (hidden until an event) and the
+    /// buildings' speech bubble.</summary>
+    public static void BuildHud(Transform canvas, GameManager gm)
+    {
+        var gold = Screen<UIGold>(canvas);
+        Set(gold, "timerColors", new List<Color> { Color.white, Color.red });
+        gold.gameObject.SetActive(true);
+        Blank(UI(canvas, "UIHud").AddComponent<UIHud>());
+        Blank(UI(canvas, "UIMinMap").AddComponent<UIMinMap>());
+        Blank(UI(canvas, "MapLevelEventTips", typeof(CanvasGroup)).AddComponent<MapLevelEventTips>()).gameObject.SetActive(false);
+        gm.buildingChat = Blank(UI(canvas, "BuildingChat").AddComponent<BuildingChat>());
+        gm.buildingChat.target = null;
     }
 
     /// <summary>A UI object (RectTransform) under parent with the given components.</summary>
@@ -227,26 +336,32 @@ public static class BattleScene
         return go;
     }
 
-    /// <summary>The player's bag: its cells and items go into slotContent after the layer anchors.</summary>
+    /// <summary>The player's bag (see Grid).</summary>
     public static PlayerBagGrid BuildPlayerBagGrid(Transform canvas)
+    {
+        var grid = Grid<PlayerBagGrid>(UI(canvas, "PlayerBagGrid", typeof(Image)));
+        Set(grid, "bgImage", UI(grid.transform, "Bg", typeof(Image)).GetComponent<Image>());
+        Set(grid, "skillIcon", UI(grid.transform, "SkillIcon", typeof(Image)).GetComponent<Image>());
+        Set(grid, "txtCoin", UI(grid.transform, "TxtCoin", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+        Set(grid, "shopContent", UI(grid.transform, "ShopContent"));
+        return grid;
+    }
+
+    /// <summary>A bag grid of type T on go: its cells and items go into slotContent after the layer anchors, made from
+    /// blank slot and item prefabs.</summary>
+    public static T Grid<T>(GameObject go) where T : BaseBagGrid
     {
         GameObject slot = Prefab("BagGridSlot", typeof(RectTransform), typeof(Image), typeof(BagGridSlot));
         foreach (string mask in new[] { "itemBg", "unopenMask", "canPlaceMask", "unReplaceMask", "occupiedMask", "openMask" })
             Set(slot.GetComponent<BagGridSlot>(), mask, UI(slot.transform, mask, typeof(Image)));
-        GameObject item = Prefab("BagItem", typeof(RectTransform), typeof(Image), typeof(BagItem));
-
-        var grid = UI(canvas, "PlayerBagGrid", typeof(Image)).AddComponent<PlayerBagGrid>();
+        var grid = go.AddComponent<T>();
         grid.slotContent = UI(grid.transform, "SlotContent").transform;
         grid.GroundAnchor = UI(grid.slotContent, "GroundAnchor").transform;
         grid.LowestAnchor = UI(grid.slotContent, "LowestAnchor").transform;
         grid.MiddleAnchor = UI(grid.slotContent, "MiddleAnchor").transform;
         grid.TopAnchor = UI(grid.slotContent, "TopAnchor").transform;
         grid.bagGridSlotPrefab = slot;
-        grid.itemPrefab = item;
-        Set(grid, "bgImage", UI(grid.transform, "Bg", typeof(Image)).GetComponent<Image>());
-        Set(grid, "skillIcon", UI(grid.transform, "SkillIcon", typeof(Image)).GetComponent<Image>());
-        Set(grid, "txtCoin", UI(grid.transform, "TxtCoin", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
-        Set(grid, "shopContent", UI(grid.transform, "ShopContent"));
+        grid.itemPrefab = Prefab("BagItem", typeof(RectTransform), typeof(Image), typeof(BagItem));
         return grid;
     }
 
@@ -260,13 +375,16 @@ public static class BattleScene
     }
 
     /// <summary>The hero: PlayerManager (with the hero's base values) and its body on the root, the animated character (where the weapon's attack
-    /// script is mounted), the weapon sprite, the centre point and the trigger that takes enemy contact damage.</summary>
+    /// script is mounted), the weapon sprite, the centre point, the trigger that takes enemy contact damage and the key and
+    /// pad prompt icons buildings show.</summary>
     public static GameObject BuildPlayer(Transform parent)
     {
         var player = Child(parent, "Player", typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(BagItemTimerManager), typeof(PlayerManager), typeof(PlayerCollector));
         player.layer = (int)LayerTag.Player;
         player.tag = "Player";
         Persistent(player.GetComponent<PlayerManager>());
+        Sprite blank = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
+        player.GetComponent<PlayerManager>().chatIconSprites.AddRange(new[] { blank, blank });
         JsonUtility.FromJsonOverwrite("{\"hp\":100,\"critDamage\":1.5,\"moveSpeed\":3,\"pickupRange\":1.5}", player.GetComponent<PlayerManager>().CharacterStats.characterData);
         var character = Object(player.transform, "Character", true, typeof(SpriteRenderer), typeof(Animator), typeof(CharacterManager)).GetComponent<CharacterManager>();
         character.animator = character.GetComponent<Animator>();
@@ -311,7 +429,7 @@ public static class BattleScene
     }
 
     /// <summary>Gives a new pooled effect's prefab what the code looks up on it: drops their pickup script (worth 1) and a
-    /// trigger on the Gold layer, the damage number its text, spells and bullets a trigger and an animated "Effect" child
+    /// trigger on the Gold layer, the damage number its text, the minimap icon its image, spells and bullets a trigger and an animated "Effect" child
     /// whose sprite has the root sprite's material.</summary>
     static void CompleteEffect(EffectType type, GameObject prefab)
     {
@@ -319,6 +437,11 @@ public static class BattleScene
         if (type == EffectType.Damage_Number)
         {
             prefab.AddComponent<DamageNumber>().text = prefab.AddComponent<TextMeshPro>();
+            return;
+        }
+        if (type == EffectType.Min_Map_Icon)
+        {
+            Blank(prefab.AddComponent<MinMapIcon>()).target = null;
             return;
         }
         if (name.StartsWith("Item_Drop_")) prefab.AddComponent<ItemDrop>();

@@ -23,54 +23,6 @@ public static class BagScene
         Ui(new GameObject("Canvas", typeof(RectTransform), typeof(Canvas)).transform);
     }
 
-    /// <summary>The battle's side: Village, then the battle flag GameManager.Start sets, the GameManager with the
-    /// layers and HUD parts the bag, drops and buildings reach (building chat, indicators, item timers), the effect
-    /// pool (one blank prefab per EffectType, the item drops with their ItemDrop, the damage number with its
-    /// DamageNumber), the map's obstacle grid, the dash HUD, the message list (rows of one line of text, history
-    /// closed), the spell manager, the quick bar and the skill bar with its three keys. GameManager stays inactive:
-    /// its battle start (job 22) is not run here; UISingleton finds it all the same.</summary>
-    public static GameManager Battle()
-    {
-        Village();
-        AppData.isInBattle = true;
-        var gm = Blank("GameManager", null, false).AddComponent<GameManager>();
-        gm.mainCanvas = Canvas;
-        gm.enemyLayer = Blank("EnemyLayer", null).transform;
-        gm.effectLayer = Blank("EffectLayer", null).transform;
-        gm.damageLayer = Blank("DamageLayer", null).transform;
-        gm.mapManager = Fill(Blank("Map", null, false).AddComponent<MapManager>(), typeof(FlowFieldManager));
-        gm.mapManager.gameObject.SetActive(true);
-        gm.buildingChat = Ui<BuildingChat>();
-        gm.buildingChat.target = null;
-        new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
-        gm.targetIndicatorManager = Ui<TargetIndicatorManager>();
-        gm.uIItemTimerManager = Ui<UIItemTimerManager>(t => BattleScene.Set(t, "itemPrefab", Prefab<UIItemTimer>().gameObject));
-        var pool = Blank("EffectPool", null, false).AddComponent<EffectPool>();
-        pool.pools = new System.Collections.Generic.List<EffectPool.Pool>();
-        var material = new Material((Shader)null);
-        foreach (EffectType type in Enum.GetValues(typeof(EffectType)))
-        {
-            GameObject prefab = BattleScene.Prefab(type.ToString(), typeof(SpriteRenderer));
-            prefab.GetComponent<SpriteRenderer>().sharedMaterial = material;
-            if (type.ToString().StartsWith("Item_Drop")) prefab.AddComponent<ItemDrop>();
-            if (type == EffectType.Damage_Number) Fill(prefab.AddComponent<DamageNumber>());
-            var entry = new EffectPool.Pool();
-            BattleScene.Set(entry, "effectTag", type);
-            BattleScene.Set(entry, "prefab", prefab);
-            pool.pools.Add(entry);
-        }
-        pool.gameObject.SetActive(true);
-        Ui<PlayerDash>();
-        Ui<MessageManager>(m => BattleScene.Set(BattleScene.Set(m, "messageItemPrefab", Prefab<TMPro.TextMeshProUGUI>().gameObject),
-            "historyPanel", Blank("historyPanel", m.transform, false)));
-        new GameObject("MagicManger").AddComponent<MagicManger>();
-        Grid<QuickBagGrid>(g => g.maxSize = new Vector2Int(3, 1));
-        var keys = new Image[3];
-        Ui<UISkillBar>(bar => BattleScene.Set(bar, "keyIcons", keys));
-        for (int i = 0; i < 3; i++) keys[i] = Blank("Key" + (i + 1), UISkillBar.Instance.transform).GetComponent<Image>();
-        return gm;
-    }
-
     /// <summary>DataSource with the shipped data, SkillManager, AudioManager, UIManager and the Player (a body with a
     /// collider on the Player layer, the animated character, the item timers, the centre point, the keyboard and pad
     /// prompt icons, 100 HP and 10 attack set on the hero as its inspector would).</summary>
@@ -135,32 +87,15 @@ public static class BagScene
         Rows(parent, new WeaponAffixesType[count]);
 
     /// <summary>A screen or panel under the canvas: T on a blank UI object, set up, its serialized UI fields
-    /// filled (and fields of the game's own component types listed), then activated (or, for GridPrefab, kept as an
-    /// inactive prefab).</summary>
+    /// filled (and fields of the game's own component types listed), then activated.</summary>
     public static T Ui<T>(Action<T> setup = null, params Type[] ownTypes) where T : Component
     {
         T c = Blank(typeof(T).Name, Canvas, false).AddComponent<T>();
         setup?.Invoke(c);
         Fill(c, ownTypes);
-        if (!asPrefab) c.gameObject.SetActive(true);
-        else EngineLoop.MarkAsPrefab(c.gameObject);
+        c.gameObject.SetActive(true);
         return c;
     }
-
-    static bool asPrefab;
-
-    /// <summary>A grid saved as an inactive prefab that a screen instantiates and activates (the mine cart's).</summary>
-    public static T GridPrefab<T>(Action<T> setup = null) where T : BaseBagGrid
-    {
-        asPrefab = true;
-        try { return Grid(setup); }
-        finally { asPrefab = false; }
-    }
-
-    /// <summary>A screen that the scene holds inactive until the UIManager opens it: T on a blank UI object under the
-    /// canvas, its serialized UI fields filled.</summary>
-    public static T Screen<T>(params Type[] ownTypes) where T : Component =>
-        Fill(Blank(typeof(T).Name, Canvas, false).AddComponent<T>(), ownTypes);
 
     /// <summary>A blank prefab (an asset Instantiate copies) with T and its filled fields.</summary>
     public static T Prefab<T>(params Type[] ownTypes) where T : Component =>

@@ -85,8 +85,7 @@ public class BagTests : GameTest
     [Fact]
     public void ARewindPropWhoseStarTouchesAnItemCopiesItWhenItsTimerRunsOut()
     {
-        BagScene.Battle();
-        Step();
+        CombatScene.Build(armed: false);
         var bag = PlayerBagGrid.Instance;
         BagItem rewind = bag.AddItem(DataSource.Instance.propsDatabase.GetData(14));
         BagItem bone = bag.AddItem(Material(3));
@@ -124,30 +123,22 @@ public class BagTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    /// <summary>The battle scene with the quick bar, the temp bag (drop and delete zones under it), the character
-    /// screen and the HUD's bag button, which is pressed with the prop in the bag.</summary>
+    /// <summary>The battle scene with the temp bag's drop and delete zones placed below it, and the HUD's bag button
+    /// pressed with the prop in the bag.</summary>
     static BagItem CharacterScreenWith(int propId)
     {
-        BagScene.Battle();
-        BagScene.Grid<TempBagGrid>(g =>
-        {
-            BattleScene.Set(g, "btnDrop", Zone<TempBagDrop>(g, -50).gameObject);
-            BattleScene.Set(g, "btnDelete", Zone<TempBagDelete>(g, 50).gameObject);
-        });
-        BagScene.Screen<UICharacter>();
-        var button = BagScene.Ui<BtnBag>();
-        Step();
+        CombatScene.Build(armed: false);
+        Place(Object.FindObjectOfType<TempBagDrop>(true), -50);
+        Place(Object.FindObjectOfType<TempBagDelete>(true), 50);
         BagItem item = PlayerBagGrid.Instance.AddItem(DataSource.Instance.propsDatabase.GetData(propId));
-        button.OnClick();
+        Object.FindObjectOfType<BtnBag>().OnClick();
         return item;
     }
 
-    static T Zone<T>(BaseBagGrid grid, float x) where T : Component
+    static void Place(Component zone, float x)
     {
-        var zone = BagScene.Fill(BagScene.Blank(typeof(T).Name, grid.transform).AddComponent<T>());
         ((RectTransform)zone.transform).anchoredPosition = new Vector2(x, -140);
         ((RectTransform)zone.transform).sizeDelta = new Vector2(40, 40);
-        return zone;
     }
 
     static void Click(BagItem item) =>

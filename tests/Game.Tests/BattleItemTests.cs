@@ -11,7 +11,7 @@ public class BattleItemTests : GameTest
 
     static QuickBagGrid QuickBarWith(int propId)
     {
-        BagScene.Battle();
+        CombatScene.Build(armed: false);
         var quick = QuickBagGrid.Instance;
         Step();
         quick.AddItem(Prop(propId));
@@ -43,7 +43,7 @@ public class BattleItemTests : GameTest
     public void AQuickItemKeyDoesNothingForAnEmptySlotOrWhileAScreenIsOpen(Key key, bool screenOpen)
     {
         QuickBagGrid quick = QuickBarWith(29);
-        if (screenOpen) UIManager.Instance.OpenUI(BagScene.Screen<UICharacter>().gameObject);
+        if (screenOpen) UIManager.Instance.OpenUI(UICharacter.Instance.gameObject);
 
         Keyboard.current.Press(key);
         Step();
@@ -56,8 +56,7 @@ public class BattleItemTests : GameTest
     [Fact]
     public void PressingRCastsTheWeaponSkillWhichRaisesAttackUntilItEndsAndTheSkillBarCountsDownTheCooldown()
     {
-        BagScene.Battle();
-        Step();
+        CombatScene.Build(armed: false);
         WeaponData weapon = WeaponFactory.CreateWeapon(WeaponFactory.CreateSwordHilt(-1), new() { 0, 1, 2, 3, 4 });
         weapon.Skills[0].SkillId = 1;
         PlayerBagGrid.Instance.AddItem(weapon);
@@ -119,13 +118,8 @@ public class BattleItemTests : GameTest
     [Fact]
     public void AfterDeathTheChosenItemsGoHomeWithTheRunsGoldAndTheVillageLoads()
     {
-        BagScene.Battle();
-        BagScene.Grid<TempBagGrid>();
-        var cart = BagScene.Grid<FailCartBagGrid>();
-        var gameOver = BagScene.Screen<UIGameOver>();
-        BattleScene.Set(gameOver, "rows", Enumerable.Range(0, 4).Select(i => BagScene.Blank("Row" + i, gameOver.transform)).ToList());
-        BattleScene.Set(gameOver, "itemPrefab", BagScene.Prefab<ObtainedItem>().gameObject);
-        Step();
+        CombatScene.Build(armed: false);
+        var gameOver = UISingleton<UIGameOver>.Instance;
         var bag = PlayerBagGrid.Instance;
         BagItem[] items = new[] { 29, 30, 44, 12 }.Select(id => bag.AddItem(Prop(id))).ToArray();
         ScenePlayerData.goinNum = 40;

@@ -103,7 +103,7 @@ public class BattleStartTests : GameTest
     public void AMinuteIntoTheLevelARandomEventIsAnnouncedAndItsEnemiesArrive()
     {
         CombatScene.Build();
-        var tips = T4Scene.Panel<MapLevelEventTips>(Game.mainCanvas, active: false);
+        var tips = UISingleton<MapLevelEventTips>.Instance;
         ScenePlayerData.isStopAllEnemy = true;   // the horde holds still: only the level's spawning runs, no fight
         Game.mapLevelManager.gameObject.SetActive(true);
 

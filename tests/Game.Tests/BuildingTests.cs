@@ -6,25 +6,18 @@ using Xunit;
 /// <summary>Map buildings (job 30) and sending the mine cart to the village (job 37).</summary>
 public class BuildingTests : GameTest
 {
-    /// <summary>A building as its prefab holds it at pos: the range marker (with its progress and finish parts) and the
-    /// action prompt as children, blank sprites for its serialized parts; the hero stands at the origin. As an asset,
-    /// it is a prefab that the game instantiates.</summary>
+    /// <summary>A building as its prefab holds it (BattleScene.Building) at pos, its use timed or not; the hero stands at
+    /// the origin.</summary>
     static T Building<T>(Vector3 pos, bool timed = false) where T : MapBuildingBase => (T)Building(typeof(T), pos, timed);
 
-    static MapBuildingBase Building(System.Type type, Vector3 pos, bool timed = false, bool asset = false)
+    static MapBuildingBase Building(System.Type type, Vector3 pos, bool timed = false)
     {
         var go = new GameObject(type.Name);
         go.SetActive(false);
-        if (asset) EngineLoop.MarkAsPrefab(go);
         go.transform.position = pos;
-        var range = new GameObject("Range", typeof(SpriteRenderer)).transform;
-        range.SetParent(go.transform, false);
-        foreach (string part in new[] { "Progress", "Finish" }) new GameObject(part, typeof(SpriteRenderer)).transform.SetParent(range, false);
-        new GameObject("Icon_F", typeof(SpriteRenderer)).transform.SetParent(go.transform, false);
-        var building = (MapBuildingBase)go.AddComponent(type);
+        MapBuildingBase building = BattleScene.Building(go, type);
         building.isNeedTime = timed;
         building.needTime = 1;
-        BagScene.Fill(building);
         go.SetActive(true);
         return building;
     }
@@ -45,7 +38,7 @@ public class BuildingTests : GameTest
     [InlineData(true)]
     public void ASpringHealsTheHeroOnceWhenHeStandsInItsRangeAndPressesFOrWaitsItsTime(bool timed)
     {
-        BagScene.Battle();
+        CombatScene.Build(armed: false);
         var spring = Building<MapBuilding2>(new Vector3(3, 0, 0), timed);
         var hero = PlayerManager.Instance.CharacterStats;
         hero.CurrentHp = 20;
@@ -80,32 +73,29 @@ public class BuildingTests : GameTest
     [InlineData(100)]
     public void EachBuildingGivesItsOwnOutcome(int id)
     {
-        GameManager gm = BagScene.Battle();
-        var dialog = BagScene.Screen<ModalDialog>();
-        BagScene.Ui<UITask>();
+        CombatScene.Build(armed: false);
+        GameManager gm = UISingleton<GameManager>.Instance;
         MapBuildingBase building = Building(Type(id), Vector3.zero);
-        building.gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
         var drops = new System.Collections.Generic.List<GameObject>();
         switch (id)
         {
             case 5: // the converter's screen and grid
-                BagScene.Grid<ConverterBagGrid>();
-                BagScene.Screen<UIConverter>(typeof(ChoicesButton));
+                BagScene.Fill(BattleScene.Grid<ConverterBagGrid>(BagScene.Blank("ConverterBagGrid", gm.mainCanvas, false))).gameObject.SetActive(true);
+                GameObject screen = BattleScene.UI(gm.mainCanvas, "UIConverter");
+                screen.SetActive(false);
+                BagScene.Fill(screen.AddComponent<UIConverter>(), typeof(ChoicesButton));
                 break;
             case 10: // a spike under the trap
                 new GameObject("Spike", typeof(Animator), typeof(SpikeScript)).transform.SetParent(building.transform, false);
                 break;
             case 12: // the boss's drops (a grave's here) kept in the chest with a crystal, and the exit it opens where the boss was summoned
-                foreach (CurrencyType money in System.Enum.GetValues(typeof(CurrencyType)))
-                    UISingleton<EffectPool>.Instance.pools.First(p => p.EffectTag.ToString() == money + "_Drop").Prefab.AddComponent<GoldDrop>().currencyType = money;
                 drops = DropGroupManager.GetAllDropItems(building.transform, DropSourceType.Grave);
                 ((MapBuilding12)building).SetDropObjs(drops);
-                Resources.Register("Prefabs/Map/Map_Building_Teleport_100", Building(Type(100), default, asset: true).gameObject);
                 ScenePlayerData.curBossPoint = new Vector3(5, 0, 0);
                 break;
             case 15: // the gift level's progress bar and the forge's result screen
-                gm.uiGiftProgress = BagScene.Ui<UIGiftProgress>();
-                BagScene.Screen<WeaponGiftForgeStats>();
+                gm.uiGiftProgress.gameObject.SetActive(true);
+                T4Scene.Panel<WeaponGiftForgeStats>(gm.mainCanvas, active: false);
                 break;
         }
         Step();
@@ -134,8 +124,8 @@ public class BuildingTests : GameTest
                 Assert.Single(ScenePlayerData.dropItems);
                 break;
             case 10: // spikes: they strike every 1.5 s, 10 damage to the hero standing on them as the window opens (and, here,
-                     // again from the trigger that the opening collider raises)
-                Assert.InRange(PlayerManager.Instance.CharacterStats.CurrentHp, 80, 90);
+                     // again from the trigger that the opening collider raises with each of the hero's two colliders)
+                Assert.InRange(PlayerManager.Instance.CharacterStats.CurrentHp, 70, 90);
                 break;
             case 12: // boss chest: the kept drops come out and the exit opens where the boss was summoned
                 Assert.All(drops, d => Assert.True(d.activeSelf));
@@ -152,7 +142,7 @@ public class BuildingTests : GameTest
                 break;
             case 100: // exit, found on touch: before the goal is met it pauses and asks whether to leave early
                 Assert.True(building.isAvailable);
-                Assert.Same(dialog.gameObject, UIManager.Instance.GetCurrentUI());
+                Assert.Same(UISingleton<ModalDialog>.Instance.gameObject, UIManager.Instance.GetCurrentUI());
                 Assert.Equal(0, Time.timeScale);
                 break;
         }
@@ -169,7 +159,6 @@ public class BuildingTests : GameTest
     {
         CombatScene.Build(armed: false);
         GameManager gm = UISingleton<GameManager>.Instance;
-        PlayerManager.Instance.chatIconSprites.AddRange(new[] { BagScene.Icon, BagScene.Icon });
         UISingleton<EffectPool>.Instance.pools.First(p => p.EffectTag == EffectType.Arrow_Fire).Prefab.AddComponent<BallistaArrowCollision>();
         EnemyManager enemy = id == 9 ? CombatScene.Enemy(1, new Vector2(2, 0)) : null;
         ScenePlayerData.curBossPoint = new Vector3(9, 9, 0);
@@ -199,14 +188,7 @@ public class BuildingTests : GameTest
     [Fact]
     public void AnItemPutInTheMineCartIsSentToTheVillageAndTheCartLeaves()
     {
-        BagScene.Battle();
-        BagScene.Grid<TempBagGrid>();
-        BagScene.Screen<UITempMineCart>(typeof(ChoicesButton));
-        BattleScene.Set(UITempMineCart.Instance, "tempMineCartPrefab", BagScene.GridPrefab<TempMineCartBagGrid>(g =>
-        {
-            g.maxSize = new Vector2Int(5, 5);
-            g.isTempLoad = true;
-        }).gameObject);
+        CombatScene.Build(armed: false);
         var cart = Building<MapBuilding0>(Vector3.zero);
         Step();
         BagItem bone = PlayerBagGrid.Instance.AddItem(DataSource.Instance.materialsDatabase.GetData(3));

@@ -10,34 +10,16 @@ public class HudTests : GameTest
 {
     static GameManager Game => UISingleton<GameManager>.Instance;
 
-    /// <summary>The battle scene with its HUD panels, the map's builder and the mine cart prefab it places.</summary>
-    static (PlayerManager, UIHud, UIGold, UIMinMap, MapLevelEventTips) Hud()
-    {
-        PlayerManager player = CombatScene.Build();
-        T4Scene.Entries(player, "chatIconSprites", 2);
-        Transform canvas = Game.mainCanvas;
-        var gold = T4Scene.Panel<UIGold>(canvas, active: false);
-        T4Scene.Entries(gold, "timerColors", 2);
-        gold.gameObject.SetActive(true);
-        if (!Game.buildingChat) Game.buildingChat = T4Scene.Panel<BuildingChat>(canvas);
-        if (!Game.mapManager.mapCreate) Game.mapManager.mapCreate = Game.mapManager.gameObject.AddComponent<MapCreate>();
-        if (!Game.mapManager.mapCreate.BuildingPrefab(MapBuildingType.MineCart))
-        {
-            var cart = T4Scene.UIPrefab<MapBuilding0>("Map_Tile_Building_0");
-            cart.gameObject.AddComponent<MapTile>();
-            foreach (string child in new[] { "Range", "Icon_F" }) BattleScene.UI(cart.transform, child, typeof(SpriteRenderer));
-            Resources.Register("Prefabs/Map/Map_Tile_Building_0", cart.gameObject);
-        }
-        GameObject icon = UISingleton<EffectPool>.Instance.pools.Single(p => p.EffectTag == EffectType.Min_Map_Icon).Prefab;
-        if (!icon.GetComponent<MinMapIcon>()) VillageScene.Fill(icon.AddComponent<MinMapIcon>());
-        return (player, T4Scene.Panel<UIHud>(canvas), gold, T4Scene.Panel<UIMinMap>(canvas), T4Scene.Panel<MapLevelEventTips>(canvas, active: false));
-    }
+    /// <summary>The battle scene and its HUD panels.</summary>
+    static (PlayerManager, UIHud, UIGold, UIMinMap, MapLevelEventTips) Hud() =>
+        (CombatScene.Build(), Object.FindObjectOfType<UIHud>(), Object.FindObjectOfType<UIGold>(), UISingleton<UIMinMap>.Instance, UISingleton<MapLevelEventTips>.Instance);
 
     [Fact]
     public void TheHudCountsDownAndAThirdOfTheRunBringsAMineCartBesideThePlayerOntoTheMinimap()
     {
         var (player, hud, gold, map, _) = Hud();
         ScenePlayerData.goinNum = 42;
+        EventBus.GoldChanged();   // as a pickup tells the HUD
 
         Seconds(2.1f);
 
@@ -67,7 +49,6 @@ public class HudTests : GameTest
     {
         var (_, _, _, _, tips) = Hud();
         AppData.saveData.isGuideFinish2 = tutorialDone;
-        ScenePlayerData.exitBuilding = new GameObject("Exit");   // as the map's exit registers itself
         ScenePlayerData.fightDuration = 299;
 
         Seconds(1.05f);
@@ -83,7 +64,6 @@ public class HudTests : GameTest
     {
         var (_, _, _, _, tips) = Hud();
         AppData.saveData.isGuideFinish2 = true;
-        ScenePlayerData.exitBuilding = new GameObject("Exit");
         DataSource.Instance.promptsDatabase = ScriptableObject.CreateInstance<PromptsDatabase>();
         ScenePlayerData.fightDuration = 299;
 

@@ -6,19 +6,12 @@ using Xunit;
 /// <summary>Job 39: the victory screen pays the run's loot, records the clear, unlocks what it opens and goes home.</summary>
 public class VictoryTests : GameTest
 {
-    /// <summary>A run of level 1 at the difficulty, with the bags the screen saves and its blank result rows.</summary>
+    /// <summary>A run of level 1 at the difficulty, with loot picked up.</summary>
     static UIGameWin Win(int difficulty)
     {
         AppData.SetLevelInfo(1, difficulty);
         CombatScene.Build();
-        Transform canvas = UISingleton<GameManager>.Instance.mainCanvas;
-        GameObject bags = BattleScene.UI(canvas, "Bags");
-        bags.SetActive(false);
-        if (!QuickBagGrid.Instance) VillageScene.Grid<QuickBagGrid>(bags.transform);
-        if (!TempBagGrid.Instance) VillageScene.Grid<TempBagGrid>(bags.transform);
-        bags.SetActive(true);
-        var win = T4Scene.Panel<UIGameWin>(canvas, active: false);
-        BattleScene.Set(win, "rows", Enumerable.Range(0, 4).Select(i => BattleScene.UI(win.transform, "Row" + i)).ToList());
+        var win = UISingleton<UIGameWin>.Instance;
         ScenePlayerData.goinNum = 100;
         ScenePlayerData.SoulDust = 3;
         ScenePlayerData.killEnemyNum = 7;
