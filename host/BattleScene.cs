@@ -455,7 +455,8 @@ public static class BattleScene
         }
         else if (name.StartsWith("Weapon_Effect_")) return;
         // Enemy shots: the bubble is a unit circle, the burst (scaled by its radius) a circle of radius 1, the beam
-        // (scaled by its length) a unit-long bar up from where it starts.
+        // (scaled by its length) a unit-long bar up from where it starts. The chain and lunge spells (Magic11, Magic14)
+        // grow a box along their reach, the chain from its links; the freeze (Magic17) spins a tick, then bursts.
         if (type == EffectType.Enemy7_Bullet)
         {
             var beam = prefab.AddComponent<BoxCollider2D>();
@@ -463,10 +464,17 @@ public static class BattleScene
             beam.size = new Vector2(0.2f, 1);
             beam.offset = new Vector2(0, 0.5f);
         }
+        else if (type == EffectType.Magic11_0 || type == EffectType.Magic14_0) prefab.AddComponent<BoxCollider2D>().isTrigger = true;
         else prefab.AddComponent<CircleCollider2D>().isTrigger = true;
         prefab.AddComponent<Animator>();
         var effect = Object(prefab.transform, "Effect", true, typeof(SpriteRenderer), typeof(Animator));
         effect.GetComponent<SpriteRenderer>().sharedMaterial = prefab.GetComponent<SpriteRenderer>().sharedMaterial;
+        if (type == EffectType.Magic11_0) Blank(prefab.AddComponent<Magic11Chain>());
+        if (type == EffectType.Magic17_0)
+        {
+            Object(effect.transform, "Tick", true, typeof(SpriteRenderer));
+            Object(prefab.transform, "Ps", true, typeof(ParticleSystem));
+        }
         if (name.StartsWith("Skill_Warning_"))
         {
             var warning = Set(prefab.AddComponent<BossSkillWarning>(), "spriteRenderer", effect.GetComponent<SpriteRenderer>());

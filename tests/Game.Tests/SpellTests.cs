@@ -17,6 +17,8 @@ public class SpellTests : GameTest
     [InlineData(71)]
     [InlineData(76)]
     [InlineData(81)]
+    [InlineData(104)]   // the chain
+    [InlineData(123)]   // the lunge
     [InlineData(161)]
     public void LearnedSpellCastsByItselfAndHurtsAnEnemyNearby(int id)
     {
@@ -24,6 +26,15 @@ public class SpellTests : GameTest
         UISingleton<MagicManger>.Instance.AddMagic(id);
         Assert.Null(hero.Character.playerWeaponAttackBase);
         Assert.True(CombatScene.Until(() => enemy.EnemyStats.Hp < enemy.EnemyStats.MaxHP, 2f));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void TheFreezeSpellSpinsItsTickThenFreezesTheEnemiesOnScreen()
+    {
+        EnemyManager enemy = CombatScene.Enemy(1, new Vector2(3f, 0));
+        UISingleton<MagicManger>.Instance.AddMagic(143);
+        Assert.True(CombatScene.Until(() => enemy.buffManager.isFrozen, 3f));
         Assert.Empty(EngineLoop.Exceptions);
     }
 
