@@ -79,23 +79,15 @@ public static class VillageScene
         ExecuteEvents.Execute(button, pointer, ExecuteEvents.pointerClickHandler);
     }
 
-    /// <summary>A bag grid of type T under parent as the scene holds it: its slot content with the four layer anchors,
-    /// the slot and item prefabs, and blank objects for its other fields. Inactive parents keep it from waking.</summary>
+    /// <summary>A bag grid of type T under parent as the scene holds it (BattleScene.Grid), its items tagged for the shop,
+    /// and blank objects for its other fields. Inactive parents keep it from waking.</summary>
     public static T Grid<T>(Transform parent) where T : BaseBagGrid => (T)Grid(typeof(T), parent);
 
     static BaseBagGrid Grid(Type type, Transform parent)
     {
-        var grid = (BaseBagGrid)Add(parent, type, typeof(Image));
-        grid.slotContent = BattleScene.UI(grid.transform, "SlotContent").transform;
-        grid.GroundAnchor = BattleScene.UI(grid.slotContent, "GroundAnchor").transform;
-        grid.LowestAnchor = BattleScene.UI(grid.slotContent, "LowestAnchor").transform;
-        grid.MiddleAnchor = BattleScene.UI(grid.slotContent, "MiddleAnchor").transform;
-        grid.TopAnchor = BattleScene.UI(grid.slotContent, "TopAnchor").transform;
-        GameObject slot = BattleScene.Prefab("BagGridSlot", typeof(RectTransform), typeof(Image), typeof(BagGridSlot));
-        foreach (string mask in new[] { "itemBg", "unopenMask", "canPlaceMask", "unReplaceMask", "occupiedMask", "openMask" })
-            BattleScene.Set(slot.GetComponent<BagGridSlot>(), mask, BattleScene.UI(slot.transform, mask, typeof(Image)));
-        grid.bagGridSlotPrefab = slot;
-        grid.itemPrefab = BattleScene.Prefab("BagItem", typeof(RectTransform), typeof(Image), typeof(BagItem), typeof(BagItemTag));
+        var grid = (BaseBagGrid)typeof(BattleScene).GetMethod(nameof(BattleScene.Grid)).MakeGenericMethod(type)
+            .Invoke(null, new object[] { BattleScene.UI(parent, type.Name, typeof(Image)) });
+        grid.itemPrefab.AddComponent<BagItemTag>();
         Fill(grid);
         return grid;
     }
