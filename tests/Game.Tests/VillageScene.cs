@@ -43,19 +43,8 @@ public static class VillageScene
         return canvas;
     }
 
-    /// <summary>The character stats panel with its rows: eight buff rows (chance and effect of four elements), three drop
-    /// rows, and five rows each under the weapon and spell sections.</summary>
-    static void StatsPanel(Transform canvas)
-    {
-        var panel = Fill((CharaterStatsPanel)Add(canvas, typeof(CharaterStatsPanel)));
-        BattleScene.Set(panel, "buffStatsItems", Rows(panel.transform, 8));
-        BattleScene.Set(panel, "dropStatsItems", Rows(panel.transform, 3));
-        foreach (string section in new[] { "weaponPannel", "magicPannel" })
-            Rows((Transform)typeof(CharaterStatsPanel).GetField(section, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel), 5);
-    }
-
-    static System.Collections.Generic.List<CharaterStatsItem> Rows(Transform parent, int count) =>
-        Enumerable.Range(0, count).Select(i => Fill((CharaterStatsItem)Add(parent, typeof(CharaterStatsItem)))).ToList();
+    /// <summary>The character stats panel with its rows (BattleScene.BuildStatsPanel), shown.</summary>
+    static void StatsPanel(Transform canvas) => Fill(BattleScene.BuildStatsPanel(canvas)).gameObject.SetActive(true);
 
     /// <summary>The player opens a screen (an NPC or a button hands it to UIManager).</summary>
     public static T Open<T>() where T : Component
