@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
@@ -90,6 +91,27 @@ public class PlayerTests : GameTest
         Assert.Contains(card.GetUpgradeData(), ScenePlayerData.upgradeChoiceDatas);
         Assert.False(screen.gameObject.activeSelf);
         Assert.Equal(1f, Time.timeScale);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Theory]
+    [InlineData(0)]   // no reroll talent: the button is locked and a press says so
+    [InlineData(1)]   // one reroll: a press deals the cards again and uses it up
+    public void TheRerollButtonOfTheUpgradeChoicesWorksOnlyWithATalentsRerolls(int rerolls)
+    {
+        TalentManager.talentBonus.resetSpellNum = rerolls;
+        hero.AddExp(5);
+        Step(2);
+        var reroll = UISingleton<UIUpgradeChoices>.Instance.GetComponentsInChildren<UpgradeChoicesButton>()
+            .Single(b => b.FunctionType == TempFunctionType3.Reset);
+        Assert.Equal(rerolls == 0, reroll.IsLocked);
+
+        ExecuteEvents.Execute(reroll.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        Step();
+
+        Assert.Equal(rerolls, UpgradeChoicesManager.GetResetUsedCount());
+        Assert.True(reroll.IsLocked);
+        Assert.Equal(rerolls == 0 ? "天赋未解锁" : "", ((TMPro.TMP_Text)T4Scene.Field(InfoPromptManager.Instance, "messageText")).text);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
