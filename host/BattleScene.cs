@@ -136,8 +136,11 @@ public static class BattleScene
     {
         var enemies = Object(null, "EnemyPool", false, typeof(EnemyPool)).GetComponent<EnemyPool>();
         enemies.pools = new List<EnemyPool.Pool>();
+        MapLevelDatabase levels = DataSource.Instance.mapLevelDatabase;
+        int bossLevels = 0;
+        for (int i = 0; i < levels.Count; i++) bossLevels = Math.Max(bossLevels, levels.GetDataAt(i).BossLevel + 1);
         foreach (EnemyData row in DataSource.Instance.enemiesDatabase.GetDatas())
-            enemies.pools.Add(Set(Set(new EnemyPool.Pool(), "enemyId", row.Id), "prefab", EnemyPrefab(row)));
+            enemies.pools.Add(Set(Set(new EnemyPool.Pool(), "enemyId", row.Id), "prefab", EnemyPrefab(row, bossLevels)));
         return enemies.gameObject;
     }
 
@@ -158,7 +161,8 @@ public static class BattleScene
         var gameOver = Screen<UIGameOver>(canvas);
         Set(gameOver, "rows", Rows(gameOver.transform));
         Set(gameOver, "itemPrefab", Blank(Prefab("ObtainedItem", typeof(RectTransform), typeof(Image)).AddComponent<ObtainedItem>()).gameObject);
-        Set(Screen<UIGameWin>(canvas), "rows", Rows(canvas.Find("UIGameWin")));
+        var win = Screen<UIGameWin>(canvas);
+        Set(win, "rows", Rows(win.transform));
         Screen<ModalDialog>(canvas);
         var cart = Screen<UITempMineCart>(canvas);
         foreach (string button in new[] { "switchStorage", "switchBag" })
@@ -310,8 +314,7 @@ public static class BattleScene
         Set(bar, "arrow", UI(battle.transform, "Arrow", typeof(Image)).transform);
         foreach (string mark in new[] { "mineCart1", "mineCart2", "mineCart3", "boss" })
             Set(bar, mark, UI(battle.transform, mark, typeof(Image)).transform);
-        Sprite blank = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
-        Set(bar, "bossSprites", new List<Sprite> { blank, blank });
+        Set(bar, "bossSprites", new List<Sprite> { BlankSprite(), BlankSprite() });
         gm.uIBattleProgress = Blank(bar);
         var gift = UI(canvas, "UIGiftProgress");
         gift.SetActive(false);
@@ -383,8 +386,7 @@ public static class BattleScene
         player.layer = (int)LayerTag.Player;
         player.tag = "Player";
         Persistent(player.GetComponent<PlayerManager>());
-        Sprite blank = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
-        player.GetComponent<PlayerManager>().chatIconSprites.AddRange(new[] { blank, blank });
+        player.GetComponent<PlayerManager>().chatIconSprites.AddRange(new[] { BlankSprite(), BlankSprite() });
         JsonUtility.FromJsonOverwrite("{\"hp\":100,\"critDamage\":1.5,\"moveSpeed\":3,\"pickupRange\":1.5}", player.GetComponent<PlayerManager>().CharacterStats.characterData);
         var character = Object(player.transform, "Character", true, typeof(SpriteRenderer), typeof(Animator), typeof(CharacterManager)).GetComponent<CharacterManager>();
         character.animator = character.GetComponent<Animator>();
@@ -398,6 +400,9 @@ public static class BattleScene
         hurt.GetComponent<CircleCollider2D>().isTrigger = true;
         return player;
     }
+
+    /// <summary>Blank art: a 1x1 sprite.</summary>
+    static Sprite BlankSprite() => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
 
     /// <summary>An inactive screen under the canvas with its serialized parts made blank.</summary>
     static T Screen<T>(Transform canvas) where T : Component
@@ -486,14 +491,12 @@ public static class BattleScene
 
     /// <summary>An enemy as the pool's prefab holds it: body (sprite, animator, rigidbody, collider), "HurtBox" trigger,
     /// "Shadow" and "Center", and the enemy's own script (Enemy{id}, EnemyBoss{id}, the second boss's tentacles Boss1001Cs,
-    /// 1003 the locking one) with its parts; a boss also its level configs, one per bossLevel the level data names (level n:
+    /// 1003 the locking one) with its parts; a boss also its level configs, one per bossLevel the level data names (bossLevels
+    /// of them; level n:
     /// n + 1 times its data's HP and attack, a 3 s skill cooldown, every skill 10 damage over 3 s). EnemyCreate
     /// adds the EnemyManager and BuffManager to the others.</summary>
-    static GameObject EnemyPrefab(EnemyData row)
+    static GameObject EnemyPrefab(EnemyData row, int bossLevels)
     {
-        MapLevelDatabase levels = DataSource.Instance.mapLevelDatabase;
-        int bossLevels = 0;
-        for (int i = 0; i < levels.Count; i++) bossLevels = Math.Max(bossLevels, levels.GetDataAt(i).BossLevel + 1);
         var enemy = Prefab("Enemy" + row.Id, typeof(SpriteRenderer), typeof(Animator), typeof(Rigidbody2D), typeof(CircleCollider2D));
         Object(enemy.transform, "HurtBox", true, typeof(CircleCollider2D)).GetComponent<CircleCollider2D>().isTrigger = true;
         Object(enemy.transform, "Shadow", true);
