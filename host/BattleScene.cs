@@ -163,12 +163,12 @@ public static class BattleScene
         Set(gameOver, "itemPrefab", Blank(Prefab("ObtainedItem", typeof(RectTransform), typeof(Image)).AddComponent<ObtainedItem>()).gameObject);
         var win = Screen<UIGameWin>(canvas);
         Set(win, "rows", Rows(win.transform));
+        win.transform.Find("btnGoBack").gameObject.SetActive(false);
         Screen<ModalDialog>(canvas);
         var cart = Screen<UITempMineCart>(canvas);
         foreach (string button in new[] { "switchStorage", "switchBag" })
             Set(cart, button, Blank(UI(cart.transform, button, typeof(Image)).AddComponent<ChoicesButton>()));
-        var cartGrid = Grid<TempMineCartBagGrid>(Prefab("TempMineCartBagGrid", typeof(RectTransform), typeof(Image)));
-        cartGrid.maxSize = new Vector2Int(5, 5);
+        var cartGrid = Grid<TempMineCartBagGrid>(Prefab("TempMineCartBagGrid", typeof(RectTransform), typeof(Image)), 5, 5);
         cartGrid.isTempLoad = true;
         Set(cart, "tempMineCartPrefab", Blank(cartGrid).gameObject);
 
@@ -220,7 +220,7 @@ public static class BattleScene
     /// button.</summary>
     public static void BuildBattleBags(Transform canvas)
     {
-        Grid<QuickBagGrid>(UI(canvas, "QuickBagGrid", typeof(Image))).maxSize = new Vector2Int(3, 1);
+        Grid<QuickBagGrid>(UI(canvas, "QuickBagGrid", typeof(Image)), 3, 1, 32);
         var temp = Grid<TempBagGrid>(UI(canvas, "TempBagGrid", typeof(Image)));
         Set(temp, "btnDrop", Blank(UI(temp.transform, "BtnDrop", typeof(Image)).AddComponent<TempBagDrop>()).gameObject);
         Set(temp, "btnDelete", Blank(UI(temp.transform, "BtnDelete", typeof(Image)).AddComponent<TempBagDelete>()).gameObject);
@@ -350,15 +350,19 @@ public static class BattleScene
         return grid;
     }
 
-    /// <summary>A bag grid of type T on go: its cells and items go into slotContent after the layer anchors, made from
-    /// blank slot and item prefabs.</summary>
-    public static T Grid<T>(GameObject go) where T : BaseBagGrid
+    /// <summary>A bag grid of type T on go, columns x rows cells that InitData lays out step apart: its rect covers them,
+    /// with the first cell's top-left at the rect's; cells and items go into slotContent after the layer anchors, made
+    /// from blank slot and item prefabs.</summary>
+    public static T Grid<T>(GameObject go, int columns = 12, int rows = 12, int step = 17) where T : BaseBagGrid
     {
         GameObject slot = Prefab("BagGridSlot", typeof(RectTransform), typeof(Image), typeof(BagGridSlot));
         foreach (string mask in new[] { "itemBg", "unopenMask", "canPlaceMask", "unReplaceMask", "occupiedMask", "openMask" })
             Set(slot.GetComponent<BagGridSlot>(), mask, UI(slot.transform, mask, typeof(Image)));
         var grid = go.AddComponent<T>();
+        grid.maxSize = new Vector2Int(columns, rows);
+        ((RectTransform)go.transform).sizeDelta = new Vector2(columns * step, rows * step);
         grid.slotContent = UI(grid.transform, "SlotContent").transform;
+        ((RectTransform)grid.slotContent).anchoredPosition = new Vector2(8 - columns * step / 2f, rows * step / 2f - 8);
         grid.GroundAnchor = UI(grid.slotContent, "GroundAnchor").transform;
         grid.LowestAnchor = UI(grid.slotContent, "LowestAnchor").transform;
         grid.MiddleAnchor = UI(grid.slotContent, "MiddleAnchor").transform;

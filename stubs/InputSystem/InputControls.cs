@@ -69,8 +69,8 @@ namespace UnityEngine.InputSystem.Controls
             SetValue(1f);
         }
 
-        /// <summary>Sets the value to 0 (released).</summary>
-        internal void Release()
+        /// <summary>Test-only: sets the value to 0 (released).</summary>
+        public void Release()
         {
             SetValue(0f);
         }

@@ -165,6 +165,28 @@ public class BagTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
+    [Fact]
+    public void OnTheCharacterScreenABoneDraggedOntoAnOpenCellFarFromTheBagsCentreLandsThereAndOntoALockedCellGoesBack()
+    {
+        CharacterScreenWith(0);
+        BagItem bone = PlayerBagGrid.Instance.AddItem(Material(3));
+        Vector2Int start = bone.positionInBag;
+
+        foreach (var cell in new[] { new Vector2Int(5, 3), new Vector2Int(2, 5) })
+        {
+            Drag(bone, PlayerBagGrid.Instance.slots[0][cell].transform.position);
+            Step();
+            Assert.Equal(cell, bone.positionInBag);
+        }
+        Drag(bone, PlayerBagGrid.Instance.slots[0][new Vector2Int(10, 10)].transform.position);
+        Step();
+
+        Assert.Equal(new Vector2Int(2, 5), bone.positionInBag);
+        Assert.Same(PlayerBagGrid.Instance, bone.curBagGrid);
+        Assert.Empty(ScenePlayerData.dropItems);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
     [Theory]
     [InlineData(false)]
     [InlineData(true)]

@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -19,13 +20,18 @@ public class VictoryTests : GameTest
     }
 
     [Fact]
-    public void WinningPaysTheLootRecordsTheClearAndTheButtonGoesHomeThroughTheLoadingScreen()
+    public void WinningPaysTheLootRecordsTheClearAndSouthGoesHomeThroughTheLoadingScreenOnlyOnceTheCountEnds()
     {
         UIGameWin win = Win(0);
         long gold = AppData.saveData.playerGold;
 
         UISingleton<UIManager>.Instance.OpenUI(win.gameObject);   // the exit or the boss's chest opens it
-        Seconds(6);
+        Seconds(1);
+        Gamepad.current.buttonSouth.Press();   // still counting: stays
+        Step(2);
+        Gamepad.current.buttonSouth.Release();
+        Assert.True(win.gameObject.activeInHierarchy);
+        Seconds(5);
 
         Assert.Equal("100", T4Scene.Text(win, "txtCoin"));
         AppData.saveData = new AppSaveData();
@@ -39,7 +45,7 @@ public class VictoryTests : GameTest
         Assert.True(AppData.saveData.levelRecords[0].difficultyRecords[1].unlocked);
 
         Assert.True(((GameObject)T4Scene.Field(win, "btnGoBack")).activeInHierarchy);
-        win.OnClickToVillage();
+        Gamepad.current.buttonSouth.Press();
         Step(2);
 
         Assert.Equal("LoadingScene", SceneManager.GetActiveScene().name);

@@ -75,7 +75,7 @@ public static class VillageScene
     static BaseBagGrid Grid(Type type, Transform parent)
     {
         var grid = (BaseBagGrid)typeof(BattleScene).GetMethod(nameof(BattleScene.Grid)).MakeGenericMethod(type)
-            .Invoke(null, new object[] { BattleScene.UI(parent, type.Name, typeof(Image)) });
+            .Invoke(null, new object[] { BattleScene.UI(parent, type.Name, typeof(Image)), 12, 12, 17 });
         grid.itemPrefab.AddComponent<BagItemTag>();
         Fill(grid);
         return grid;
