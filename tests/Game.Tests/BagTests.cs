@@ -170,7 +170,6 @@ public class BagTests : GameTest
     {
         CharacterScreenWith(0);
         BagItem bone = PlayerBagGrid.Instance.AddItem(Material(3));
-        Vector2Int start = bone.positionInBag;
 
         foreach (var cell in new[] { new Vector2Int(5, 3), new Vector2Int(2, 5) })
         {
