@@ -23,6 +23,11 @@ public class AnimFloatingMotion : MonoBehaviour
         startPos = transform.localPosition;
     }
 
+    void OnDisable()
+    {
+        transform.localPosition = startPos;
+    }
+
     void Update()
     {
         if (!isMoving || moveDuration <= 0)
