@@ -179,6 +179,8 @@ public class AudioManager : MonoBehaviour
     public void StopMusic(float fadeTime = 0.5f)
     {
         if (musicFadeCo != null) StopCoroutine(musicFadeCo);
+        var other = (activeMusic == musicA) ? musicB : musicA;
+        if (other.isPlaying) StartCoroutine(FadeOutAndStop(other, fadeTime));
         StartCoroutine(FadeOutAndStop(activeMusic, fadeTime));
     }
     
