@@ -85,7 +85,14 @@ public class AudioSave
         if (File.Exists(SavePath))
         {
             var json = File.ReadAllText(SavePath);
-            currentData = JsonUtility.FromJson<AudioSettingsData>(json);
+            try { currentData = JsonUtility.FromJson<AudioSettingsData>(json); }
+            catch (ArgumentException) { currentData = null; }
+            if (currentData == null)
+            {
+                currentData = new AudioSettingsData();
+                ApplyToAudioManager();
+                return;
+            }
             // Keys absent from older files get chosen values. Some of these differ from the class
             // defaults: enableBagItemSnap becomes true and bagItemSnapUseRightStick becomes false.
             MigrateGamepadSettings(json);

@@ -38,9 +38,17 @@ namespace UnityEngine
             if (typeof(Object).IsAssignableFrom(type))
                 throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
             object target = type.IsValueType ? Activator.CreateInstance(type) : Activator.CreateInstance(type, true);
-            if (type.IsValueType)
-                return JsonConvert.DeserializeObject(json, type, UnityJsonRules.Settings);
-            JsonConvert.PopulateObject(json, target, UnityJsonRules.Settings);
+            try
+            {
+                if (type.IsValueType)
+                    return JsonConvert.DeserializeObject(json, type, UnityJsonRules.Settings);
+                JsonConvert.PopulateObject(json, target, UnityJsonRules.Settings);
+            }
+            catch (JsonException e)
+            {
+                // Unity reports text it cannot parse as an ArgumentException.
+                throw new ArgumentException("JSON parse error: " + e.Message, e);
+            }
             return target;
         }
 
