@@ -247,6 +247,10 @@ public class BagItemTimerManager : MonoBehaviour
                         if (UISingleton<GameManager>.Instance)
                             item.itemTimerLabel = UISingleton<GameManager>.Instance.uIItemTimerManager.AddItem(propData.TimerIcon, bagItemEffect.duration);
                     }
+                    else if (itemTimers.TryGetValue(item, out BagItemEffect runningEffect))
+                    {
+                        runningEffect.targetItem = targetItem;
+                    }
                 }
                 else
                 {
