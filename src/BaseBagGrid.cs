@@ -533,7 +533,7 @@ public class BaseBagGrid : MonoBehaviour
             // ToList takes a snapshot because RemoveItem removes from this same list.
             foreach (var item in bagItems.ToList())
             {
-                RemoveItem(item);
+                DestroyItem(item);
             }
         }
     }
