@@ -24,8 +24,8 @@ public class BaseBuff
             if (data.Type == BuffType.Electric)
             {
                 // Adding to the timer keeps leftover time, so long frames do not drift. With the
-                // amp at 0.5, a 1 s interval becomes 1.5 s.
-                tickTimer += data.DamageInterval * (1 + TalentManager.talentBonus.lightningDebuffDmgAmp);
+                // amp at 0.5, a 1 s interval becomes about 0.67 s.
+                tickTimer += data.DamageInterval / (1 + TalentManager.talentBonus.lightningDebuffDmgAmp);
             }
             else
             {
