@@ -340,9 +340,9 @@ public class BaseMagic : MonoBehaviour {
         }
 
 
-        if (ScenePlayerData.advMagicDamageBonusTimeCount > 0)
+        if (ScenePlayerData.advMagicDamageBonusTimeCount > 0 && castspeedAdvNode2 != null)
         {
-            // Reads castspeedAdvNode2 without the null check used above.
+            // Applies castspeedAdvNode2 again while the timed bonus runs.
             damage *= (1 + castspeedAdvNode2.Bonus2);
         }
 
@@ -508,8 +508,8 @@ public class BaseMagic : MonoBehaviour {
     {
 
 
-        // Starts from DamageInterval, not DamagePerTick, despite the name.
-        float damagePerTick = magicData.DamageInterval;
+        // Starts from the spell's base per-tick damage.
+        float damagePerTick = magicData.DamagePerTick;
         float damageAdd = DamageAdd(magicData);
         damagePerTick *= (1 + damageAdd);
         if (magicData.DamageType != MagicDamageType.Physical)
@@ -664,9 +664,9 @@ public class BaseMagic : MonoBehaviour {
             }
         }
 
-        if (ScenePlayerData.advMagicDamageBonusTimeCount > 0)
+        if (ScenePlayerData.advMagicDamageBonusTimeCount > 0 && magicAdcanceAdvNode2 != null)
         {
-            // Reads magicAdcanceAdvNode2 without the null check used above.
+            // Adds magicAdcanceAdvNode2 again while the timed bonus runs.
             damage += magicAdcanceAdvNode2.Bonus2;
         }
 
