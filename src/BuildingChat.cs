@@ -35,6 +35,8 @@ public class BuildingChat : MonoBehaviour
     {
         content = content.Replace("\\n", "\n");
         txtDesc.text = content;
+        CancelInvoke("Hide");
+        transform.DOKill();
         transform.localScale = Vector3.zero;
         transform.DOScale(1f, 0.3f).SetEase(Ease.OutBack);
         gameObject.SetActive(true);

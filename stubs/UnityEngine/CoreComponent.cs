@@ -95,6 +95,9 @@ namespace UnityEngine
             if (repeatRate <= 0.00001f && repeatRate != 0f) throw new UnityException("Invoke repeat rate has to be larger than 0.00001F");
             InvokeScheduler.Add(this, methodName, time, repeatRate);
         }
+
+        /// <summary>Cancels this behaviour's pending Invoke calls of the named method.</summary>
+        public void CancelInvoke(string methodName) => InvokeScheduler.Cancel(this, methodName);
     }
 
     internal class UnityException : Exception
