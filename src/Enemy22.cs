@@ -44,6 +44,7 @@ public class Enemy22 : EnemyRanged
             // 自身回池
             UISingleton<EnemyPool>.Instance.ReturnToPool(this.gameObject, Id);
             curWarning = null;
+            curEffect = null;
         });
     }
 
