@@ -34,6 +34,7 @@ public class Pool
     public List<Pool> pools;
     private Dictionary<int, Queue<GameObject>> poolDictionary;    // 运行时使用的对象池字典，键为怪物ID
     Dictionary<int, Pool> dataDictionary = new Dictionary<int, Pool>();
+    Dictionary<GameObject, int> spawnIds = new Dictionary<GameObject, int>();    // 每个对象的生成次数
 
     /// <summary>
     /// 初始化对象池系统，根据配置创建所有需要的对象池
@@ -85,6 +86,8 @@ public class Pool
 
         // 从对象池取出对象并激活
         GameObject spawnObj = poolDictionary[tag].Dequeue();
+        spawnIds.TryGetValue(spawnObj, out int lastId);
+        spawnIds[spawnObj] = lastId + 1;
 
         spawnObj.SetActive(true);
 
@@ -112,7 +115,9 @@ public class Pool
     // 延迟回收的协程
     private IEnumerator ReturnToPoolAfter(GameObject obj,int tag, float delay)
     {
+        spawnIds.TryGetValue(obj, out int spawnId);
         yield return new WaitForSeconds(delay);
+        if (spawnIds.TryGetValue(obj, out int currentId) && currentId != spawnId) yield break;
         ReturnToPool(obj,tag);
     }
 
