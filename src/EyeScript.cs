@@ -11,6 +11,7 @@ public class EyeScript : MonoBehaviour
     private float stayDuration = 2f;
 
     private Sequence blinkSequence;
+    private Tween blinkDelay;
 
     void Start()
     {
@@ -41,7 +42,7 @@ public class EyeScript : MonoBehaviour
     {
         // The delay is random in 4 to 10 seconds, and true makes it ignore timeScale. Each call
         // schedules the next one, making the blinking self-perpetuating.
-        DOVirtual.DelayedCall(
+        blinkDelay = DOVirtual.DelayedCall(
             Random.Range(minBlinkInterval, maxBlinkInterval),
             () =>
             {
@@ -54,7 +55,8 @@ public class EyeScript : MonoBehaviour
 
     void OnDestroy()
     {
-        // Only the sequence is killed here.
+        // The pending delayed call and the sequence are killed here.
+        blinkDelay?.Kill();
         blinkSequence?.Kill();
     }
 }
