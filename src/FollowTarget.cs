@@ -41,7 +41,7 @@ public class FollowTarget : MonoBehaviour {
         Vector3 direction = (followTargetPos - transform.position).normalized;
 
         // 移动逻辑
-        transform.position += direction * moveSpeed * Time.deltaTime;
+        transform.position = Vector3.MoveTowards(transform.position, followTargetPos, moveSpeed * Time.deltaTime);
 
         // The object's right axis is rotated to face the direction of travel.
         transform.right = direction.normalized;

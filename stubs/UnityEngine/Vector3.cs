@@ -91,7 +91,7 @@ namespace UnityEngine
             return MoveTowards(current, target, maxMagnitudeDelta);
         }
 
-        internal static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
+        public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
         {
             Vector3 d = target - current;
             float sqr = d.sqrMagnitude;
