@@ -269,7 +269,7 @@ public class GuideManager : UISingleton<GuideManager>
       
       // Kills the bob loop and the earlier move, so the new DOMove is not fought by running
       // tweens.
-      DOTween.Kill(effect2);
+      DOTween.Kill(effect2.transform);
       yield return new WaitForSecondsRealtime(0.1f);
       effect2.transform.DOMove(item.transform.position + new Vector3(0, 0.298f, 0), 0.3f).SetEase(Ease.Linear).SetUpdate(true);
       
@@ -430,7 +430,9 @@ public class GuideManager : UISingleton<GuideManager>
       {
          yield return new WaitForSeconds(0.7f);
          //摄像头移动
-         cam.transform.DOMove(Singleton<PlayerManager>.Instance.transform.position, 0.3f).SetEase(Ease.OutQuad).SetUpdate(true).OnComplete(() =>
+         Vector3 back = Singleton<PlayerManager>.Instance.transform.position;
+         back.z = cam.transform.position.z;
+         cam.transform.DOMove(back, 0.3f).SetEase(Ease.OutQuad).SetUpdate(true).OnComplete(() =>
          {
             CameraManager.instance.IsStopFollow = false;
             ScenePlayerData.isStopAllEnemy = false;
