@@ -57,7 +57,7 @@ public class Magic0 : BaseMagic
         endTimeCount += Time.deltaTime;
         // Runs while inactive too; after a cast the trigger keeps firing on the old animator every
         // endTimer seconds.
-        if (endTimeCount >= endTimer)
+        if (animator != null && endTimeCount >= endTimer)
         {
             animator.SetTrigger("End");
             endTimeCount = 0;
