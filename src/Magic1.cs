@@ -69,11 +69,17 @@ public class Magic1:BaseMagic
 
 	/// <summary>
 	/// Each search asks for one enemy within 2 units, skipping the enemy just hit. If none is found
-	/// the loop body never runs, and the effect is not returned to the pool here.
+	/// the effect is returned to the pool.
 	/// </summary>
 	private void FindNextEnemy(EnemyHurtCollision centerEnemy,GameObject effect,int penTimes)
 	{
-		foreach (var enemy in EnemyFinder.GetNearestEnemy(centerEnemy.transform.position, 2f, 1,centerEnemy.enemyManager))
+		var nextEnemys = EnemyFinder.GetNearestEnemy(centerEnemy.transform.position, 2f, 1,centerEnemy.enemyManager);
+		if (nextEnemys.Count == 0)
+		{
+			UISingleton<EffectPool>.Instance.ReturnToPool(effect, EffectType.Magic1_0);
+			return;
+		}
+		foreach (var enemy in nextEnemys)
 		{
 			effect.GetOrAddComponent<FollowTarget>().StartFollow(enemy.transform, magicData.MoveSpeed, ()=>{}, ()=> 
 			{
