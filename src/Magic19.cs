@@ -60,7 +60,7 @@ public class Magic19 : BaseMagic
             if (magicHurtCollision.trackEnemy == null)
             {
                 magicHurtCollision.trackEnemy = enemy.enemyManager;
-                DOTween.Kill(magicHurtCollision.gameObject);
+                DOTween.Kill(magicHurtCollision.transform);
             }
         }
         else
