@@ -53,22 +53,25 @@ public class MagicScreenBounceMover : MonoBehaviour
         bool bounced = false;
         bool willBeDel = false;
 
-        // Both axes only flip the direction; being past an edge does not move the object back
-        // inside, so it can stay outside for a frame or two.
+        // Both axes flip the direction and put the object back on the edge it passed, so it
+        // does not stay outside.
         if (viewPos.x < 0f || viewPos.x > 1f)
         {
             direction.x = -direction.x;
+            viewPos.x = Mathf.Clamp01(viewPos.x);
             bounced = true;
         }
 
         if (viewPos.y < 0f || viewPos.y > 1f)
         {
             direction.y *= -1f;
+            viewPos.y = Mathf.Clamp01(viewPos.y);
             willBeDel = true;
         }
 
         if (bounced || willBeDel)
         {
+            transform.position = Camera.main.ViewportToWorldPoint(viewPos);
             direction = direction.normalized;
             //看装备，有装备允许分裂两次
             var item = AppData.HasItemById(33);

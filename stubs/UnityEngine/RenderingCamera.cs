@@ -58,7 +58,7 @@ namespace UnityEngine
             new Vector3(position.x / Screen.width, position.y / Screen.height, position.z);
 
         /// <summary>Viewport point to world, z being the distance in front of the camera.</summary>
-        internal Vector3 ViewportToWorldPoint(Vector3 position)
+        public Vector3 ViewportToWorldPoint(Vector3 position)
         {
             float h = m_OrthographicSize * 2f;
             float w = h * aspect;
