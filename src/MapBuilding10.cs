@@ -13,6 +13,7 @@ public class MapBuilding10 : MapBuildingBase
    private float attackInterval;
    private float timeCount = 0;
    private bool damageActive;
+   private bool damageDealt;
 
    public override void Start()
    {
@@ -70,6 +71,8 @@ public class MapBuilding10 : MapBuildingBase
    private void SetDamageActive(bool active)
    {
       damageActive = active;
+      if (active)
+         damageDealt = false;
       if (collider2d)
          collider2d.enabled = active;
    }
@@ -130,9 +133,10 @@ public class MapBuilding10 : MapBuildingBase
 
    private void ApplySpikeDamage()
    {
-      if (!PlayerManager.Instance)
+      if (!PlayerManager.Instance || damageDealt)
          return;
 
+      damageDealt = true;
       PlayerManager.Instance.TakeDamage(GetDamage(), gameObject);
    }
 }

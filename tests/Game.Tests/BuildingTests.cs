@@ -123,9 +123,9 @@ public class BuildingTests : GameTest
                 Assert.Equal(90, PlayerManager.Instance.CharacterStats.CurrentHp);
                 Assert.Single(ScenePlayerData.dropItems);
                 break;
-            case 10: // spikes: they strike every 1.5 s, 10 damage to the hero standing on them as the window opens (and, here,
-                     // again from the trigger that the opening collider raises with each of the hero's two colliders)
-                Assert.InRange(PlayerManager.Instance.CharacterStats.CurrentHp, 70, 90);
+            case 10: // spikes: they strike every 1.5 s, 10 damage to the hero standing on them as the window opens, once
+                     // (not again from the trigger that the opening collider raises with each of the hero's two colliders)
+                Assert.Equal(90, PlayerManager.Instance.CharacterStats.CurrentHp);
                 break;
             case 12: // boss chest: the kept drops come out and the exit opens where the boss was summoned
                 Assert.All(drops, d => Assert.True(d.activeSelf));
