@@ -50,8 +50,8 @@ public class MapBuilding9 : MapBuildingBase
 	}
 
 	/// <summary>
-	/// The base use count is not spent here; it is spent in OnUpdate once the active duration runs
-	/// out.
+	/// The base use count is spent here, on activation; OnUpdate only closes the ballista once the
+	/// active duration runs out.
 	/// </summary>
 	protected override void OnApply()
 	{
@@ -63,7 +63,7 @@ public class MapBuilding9 : MapBuildingBase
 
 	/// <summary>
 	/// While open, fires at the nearest enemy within 3.5 units each interval, then closes after the
-	/// duration and counts one use.
+	/// duration.
 	/// </summary>
 	protected override void OnUpdate()
 	{
@@ -106,7 +106,6 @@ public class MapBuilding9 : MapBuildingBase
 			animator.SetBool("active", false);
 			isOpen = false;
 			arrowBase.SetActive(false);
-			base.OnApply();
 		}
 	}
 }

@@ -161,6 +161,7 @@ public class BuildingTests : GameTest
         GameManager gm = UISingleton<GameManager>.Instance;
         UISingleton<EffectPool>.Instance.pools.First(p => p.EffectTag == EffectType.Arrow_Fire).Prefab.AddComponent<BallistaArrowCollision>();
         EnemyManager enemy = id == 9 ? CombatScene.Enemy(1, new Vector2(2, 0)) : null;
+        if (enemy) enemy.EnemyStats.Hp = 1000; // it stays in reach through the ballista's 10 s
         ScenePlayerData.curBossPoint = new Vector3(9, 9, 0);
         MapBuildingBase building = Building(Type(id), Vector3.zero, timed: true);
         Seconds(4);
@@ -170,8 +171,9 @@ public class BuildingTests : GameTest
             case 4: // magnet house: an upgrade pick
                 Assert.Same(UISingleton<UIUpgradeChoices>.Instance.gameObject, UIManager.Instance.GetCurrentUI());
                 break;
-            case 9: // ballista: shoots the enemy in reach
-                Assert.True(enemy.EnemyStats.Hp < enemy.EnemyStats.MaxHP);
+            case 9: // ballista: shoots the enemy in reach; its one use is not counted again when it closes after its 10 s
+                Assert.True(enemy.EnemyStats.Hp < 1000);
+                Seconds(10);
                 break;
             default: // boss altars: the boss comes out where the altar stood, inside a ring of fire, and the altar goes
                 Assert.Contains(ScenePlayerData.enemies, e => e.Id == (id == 13 ? 1000 : 1001) && e.IsAlive);
