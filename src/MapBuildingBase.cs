@@ -234,8 +234,8 @@ public class MapBuildingBase : MonoBehaviour
 		{
 			needTimeCount += Time.deltaTime;
 			OnHeroStay(needTimeCount / needTime);
-			// After OnApply the building may stay available (usageCount above 1) with
-			// needTimeCount not reset, so it applies again on every later frame while the hero
+			// After OnApply the building may stay available (usageCount above 1); needTimeCount
+			// is reset, so each further use needs another full hold while the hero
 			// stays.
 			if (needTimeCount >= needTime)
 			{
@@ -248,6 +248,7 @@ public class MapBuildingBase : MonoBehaviour
 						buildingRange.gameObject.SetActive(false);
 					});
 				buildingRange.transform.Find("Finish").GetComponent<SpriteRenderer>().DOFade(1f, 0.15f);
+				needTimeCount = 0f;
 				OnApply();
 			}
 		}
