@@ -23,6 +23,7 @@ public class ModalDialog : UISingleton<ModalDialog>
     
     private Vector2 contentPosWithoutTitle;
     private float contentFontSizeCached = -1f;
+    private bool isHiding;
 
     /// <summary>
     /// Show disables global key handling until the hide animation finishes and registers itself as
@@ -69,6 +70,12 @@ public class ModalDialog : UISingleton<ModalDialog>
     }
     void HideAnimation(Action cb)
     {
+        if (isHiding)
+        {
+            return;
+        }
+        isHiding = true;
+
         // Scale is reset to 1 first so a hide started mid-show shrinks from full size.
         panel.localScale = Vector3.one * 1f;
 
@@ -82,13 +89,14 @@ public class ModalDialog : UISingleton<ModalDialog>
         seq.Append(panel.DOScale(0.9f, 0.15f).SetEase(Ease.InOutQuad))
             .Append(panel.DOScale(0f, 0.25f).SetEase(Ease.InBack));
         
-        // The callback runs before deactivation, and keydown is re-enabled before it, so the
+        // The callback runs after deactivation, and keydown is re-enabled before it, so the
         // callback may open another dialog.
         seq.AppendCallback(() =>
         {
             UISingleton<UIManager>.Instance.disableKeydown = false;
-            cb?.Invoke();
+            isHiding = false;
             gameObject.SetActive(false);
+            cb?.Invoke();
             
         });
 
