@@ -70,8 +70,8 @@ public class PannelUpgradeMagic : PannelDetailBase
 
     public void Show(RectTransform target, MagicData data)
     {
-        ShowAni(target);
         UpdateUI(data);
+        ShowAni(target);
 
     }
     
