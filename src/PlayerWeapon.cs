@@ -101,6 +101,7 @@ public class PlayerWeapon : MonoBehaviour
             cb();
         }
         transform.DOKill();
+        isAttacking = true;
         float awayDis = 0.15f;
         // The swing starts 0.15 units out along the normalized direction from a point 0.17 above
         // the pivot. Without normalizing, the length of the direction vector would change the
