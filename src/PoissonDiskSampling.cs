@@ -75,8 +75,8 @@ public class PoissonDiskSampling
     
         // 初始化第一个点
         Vector2 firstPoint = Vector2.zero;
-        // The origin point is never written into the grid, and Vector2.zero also marks empty
-        // cells, so later points are not spaced against it.
+        // The origin point is never written into the grid, since Vector2.zero also marks empty
+        // cells, so later points are spaced against it directly.
         points.Add(firstPoint);
         activePoints.Add(firstPoint);
         
@@ -96,6 +96,8 @@ public class PoissonDiskSampling
             
                 // 检查是否在圆内
                 if (candidate.magnitude > radius)
+                    continue;
+                if (Vector2.Distance(candidate, firstPoint) < minDist)
                     continue;
             
                 // 检查网格空间
