@@ -85,6 +85,8 @@ public sealed class SayDialogButtonGamepadNav : MonoBehaviour
     {
         // Null and duplicate entries are dropped; a null argument yields an empty list, which
         // makes Update fall back to the name search.
+        ClearAllBorders();
+        selectedIndex = -1;
         buttons = list?.Where(b => b != null).Distinct().ToList() ?? new List<Button>();
         if (isActiveAndEnabled && gamepadNavEnabled && HasConnectedGamepad())
             SelectDefaultOnEnable();
@@ -281,7 +283,7 @@ public sealed class SayDialogButtonGamepadNav : MonoBehaviour
         if (Time.unscaledTime < _clickBlockUntil) return;
 
         // 物理按键兜底测试 (Editor/PC)
-        if (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.Space) || (hasPad && GameInput.ButtonSouthPressedThisFrame()) || Input.GetMouseButtonDown(0))
+        if (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.Space) || (hasPad && GameInput.ButtonSouthPressedThisFrame()))
         {
             var btn = GetSelected();
             if (btn != null && btn.interactable)
