@@ -77,11 +77,16 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
     
     protected virtual void OnDestroy()
     {
-        // Any non-persistent singleton's destruction, including a scene unload, sets the flag,
-        // after which Instance returns null for this T.
-        if (!persistAcrossScenes)
+        // A non-persistent singleton's destruction, including a scene unload, clears the cached
+        // instance so that the next access finds or creates a new one.
+        if (!persistAcrossScenes && _instance == this)
         {
-            _applicationIsQuitting = true; // 标记应用即将退出
+            _instance = null;
         }
+    }
+
+    private void OnApplicationQuit()
+    {
+        _applicationIsQuitting = true; // 标记应用即将退出
     }
 }
