@@ -40,14 +40,17 @@ public class SmartAspectAdaptor : MonoBehaviour
         //    Condition: The image is wider than the container or taller than the container
         bool isLargerThanContainer = (spriteWidth > containerWidth || spriteHeight > containerHeight);
 
-        // Both branches call SetNativeSize; they differ only in preserveAspect.
+        // Both branches call SetNativeSize; branch A then scales the result down to fit.
         if (isLargerThanContainer)
         {
             // [Branch A: Scale Down to Fit Inside]
             _image.preserveAspect = true;
-            // With preserveAspect on, the sprite draws letterboxed at its native size rather than
-            // stretched.
+            // The native size is then scaled down, keeping its ratio, to fit the container's area
+            // rather than overflowing it.
             _image.SetNativeSize();
+            float fitScale = Mathf.Min(containerWidth / spriteWidth, containerHeight / spriteHeight);
+            _rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, spriteWidth * fitScale);
+            _rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, spriteHeight * fitScale);
         }
         else
         {
