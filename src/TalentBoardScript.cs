@@ -77,9 +77,12 @@ public class TalentBoardScript : MonoBehaviour
         mIds = unlockIds;
         disableId = -1;
 
-        // DetachChildren only unparents the icons built by the previous call; they are not
-        // destroyed, so each refresh leaves the old spell icons in the scene and builds a new set
-        // below.
+        // The icons built by the previous call are destroyed and unparented, so each refresh
+        // removes the old spell icons from the scene and builds a new set below.
+        foreach (Transform child in rect.content)
+        {
+            Destroy(child.gameObject);
+        }
         rect.content.DetachChildren();
 
         // This runs after talent_id is set above, because CheckUnlockIds reads talent_id to pick
