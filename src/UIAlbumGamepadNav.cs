@@ -69,6 +69,8 @@ public sealed class UIAlbumGamepadNav : MonoBehaviour
         {
             if (_album.GridItems != null && _album.GridItems.Count > 0)
                 SelectItem(0);
+            else
+                HandleCancel();
             return;
         }
 
