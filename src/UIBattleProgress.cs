@@ -142,9 +142,8 @@ public class UIBattleProgress : MonoBehaviour
     }
 
     /// <summary>
-    /// Checks thresholds from highest to lowest and acts on the first one passed. A jump past
-    /// several marks therefore spends only the highest cart this call; lower carts go on later
-    /// calls.
+    /// Checks thresholds from highest to lowest and acts on the first one passed, also spending
+    /// any lower carts not yet spent, so a jump past several marks spends them all this call.
     /// </summary>
     private void UpdateMineCartsAndBoss(float currentProgress)
     {
@@ -176,11 +175,14 @@ public class UIBattleProgress : MonoBehaviour
             }
             if (currentProgress >= pValues[2])
             {
+                MineCart1Disappear();
+                MineCart2Disappear();
                 BossDisappears();
                 return;
             }
             if (currentProgress >= pValues[1])
             {
+                MineCart1Disappear();
                 MineCart2Disappear();
                 return;
             }
@@ -202,16 +204,22 @@ public class UIBattleProgress : MonoBehaviour
             }
             if (currentProgress >= pValues[3])
             {
+                MineCart1Disappear();
+                MineCart2Disappear();
+                MineCart3Disappear();
                 BossDisappears();
                 return;
             }
             if (currentProgress >= pValues[2])
             {
+                MineCart1Disappear();
+                MineCart2Disappear();
                 MineCart3Disappear();
                 return;
             }
             if (currentProgress >= pValues[1])
             {
+                MineCart1Disappear();
                 MineCart2Disappear();
                 return;
             }
