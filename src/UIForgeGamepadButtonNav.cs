@@ -23,9 +23,21 @@ public sealed class UIForgeGamepadButtonNav : MonoBehaviour
     public void SetButtons(IEnumerable<ChoicesButton> list)
     {
         // Nulls and duplicates are dropped so each entry is a distinct live button; a null list
-        // becomes an empty list. selectedIndex is kept, so an old index may now point at a
-        // different button.
+        // becomes an empty list. The selected index is kept: the old button loses its highlight and
+        // the button now at that index is highlighted.
+        int keepIndex = selectedIndex;
+        ChoicesButton oldSelected = GetSelected();
+        if (oldSelected != null)
+        {
+            oldSelected.SetSelected(false);
+        }
+
         buttons = list?.Where(b => b != null).Distinct().ToList() ?? new List<ChoicesButton>();
+        selectedIndex = -1;
+        if (keepIndex >= 0 && keepIndex < buttons.Count)
+        {
+            SelectIndex(keepIndex);
+        }
         // Only selects when nothing is selected yet; OnEnable covers the case where the list is
         // set while this component is inactive.
         if (isActiveAndEnabled && selectFirstOnEnable && selectedIndex < 0 && buttons.Count > 0)
