@@ -218,7 +218,7 @@ public class UIGold : MonoBehaviour
     /// <returns></returns>
     public int GetFightTime()
     {
-        // Elapsed seconds; after overtime starts levelTimerCount grows again, so this value falls.
-        return (int)(completionTime - levelTimerCount);
+        // Elapsed seconds; after overtime starts levelTimerCount counts the extra seconds.
+        return isGameTimeStopped ? (int)(completionTime + levelTimerCount) : (int)(completionTime - levelTimerCount);
     }
 }
