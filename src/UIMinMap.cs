@@ -71,12 +71,13 @@ public class UIMinMap : UISingleton<UIMinMap>
 
     public void RemoveIcon(GameObject target)
     {
-        // Iterates a copy so removal is allowed; the icon object is not returned to the pool here,
-        // only dropped from tracking.
+        // Iterates a copy so removal is allowed; the icon object is returned to the pool and
+        // dropped from tracking.
         foreach (var icon in activeIcons.ToList())
         {
             if (icon.target == target)
             {
+                UISingleton<EffectPool>.Instance.ReturnToPool(icon.gameObject, EffectType.Min_Map_Icon);
                 activeIcons.Remove(icon);
             }
         }
