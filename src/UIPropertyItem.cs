@@ -57,6 +57,7 @@ public class UIPropertyItem : MonoBehaviour
 
     void OnEnable()
     {
+        _quickSetShowCoroutine = null;
         var data = Singleton<DataSource>.Instance.weaponAffixesDatabase.GetData(type);
         Name.text = data.Name;
 
@@ -487,7 +488,7 @@ public class UIPropertyItem : MonoBehaviour
         }
 
         // Clearing the handle here reopens quick set; if the object is disabled mid-run, the
-        // handle stays non-null.
+        // handle is cleared in OnEnable instead.
         _quickSetShowCoroutine = null;
     }
 
