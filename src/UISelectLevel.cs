@@ -107,9 +107,9 @@ public class UISelectLevel : UISingleton<UISelectLevel>
         int lastLevel = AppData.saveData.lastPlayLevel;
         if (lastLevel < 1) lastLevel = 1;
 
-        // Mode comes from the level id. For example, level 5 gives (5-1)%3 = 1, normal. For level
-        // 7, (7-1)%3 = 0.
-        int modeFromLevel = (lastLevel - 1) % 3;
+        // Mode comes from the level's position in its chapter. For example, level 5 gives
+        // ((5-1)%7)%3 = 1, normal. For level 7, ((7-1)%7)%3 = 0.
+        int modeFromLevel = ((lastLevel - 1) % 7) % 3;
 
         AppData.curMapIndex = GetMapIndexByLevel(lastLevel);
         currentMode = modeFromLevel;
@@ -240,7 +240,7 @@ public class UISelectLevel : UISingleton<UISelectLevel>
     private string FormatLevelUnlockTip(int levelId, int difficultyIndex)
     {
         int mapIndex = GetMapIndexByLevel(levelId);
-        int modeRank = ((levelId - 1) % 3) + 1;
+        int modeRank = ((levelId - 1) % 7) % 3 + 1;
         return string.Format("{0}-L{1}-D{2}", mapIndex + 1, modeRank, difficultyIndex);
     }
 
@@ -749,7 +749,7 @@ public class UISelectLevel : UISingleton<UISelectLevel>
 
 
         int levelId = GetLevelByMapIndexAndMode(AppData.curMapIndex, mode, AppData.curMapLevel);
-        int modeRank = ((levelId - 1) % 3) + 1;
+        int modeRank = ((levelId - 1) % 7) % 3 + 1;
         int diseaseLevel = ComputeDiseaseLevelForLevel(levelId);
         mapId.text = string.Format("{0}-L{1}-D{2}", AppData.curMapIndex + 1, modeRank, diseaseLevel);
     }
