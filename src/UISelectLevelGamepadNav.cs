@@ -35,6 +35,7 @@ public sealed class UISelectLevelGamepadNav : MonoBehaviour
 
     // ───────── 内部状态 ─────────
     private int _selectedParamIndex = -1;
+    private bool _rowsAutoCollected;
     private float _hNavCooldown;
     private float _vNavCooldown;
     private float _editCooldown;
@@ -338,11 +339,16 @@ public sealed class UISelectLevelGamepadNav : MonoBehaviour
     /// </summary>
     private void RefreshParamRows()
     {
-        // A non-empty list is never rebuilt, so rows collected on first enable stay in use after a
-        // level or mode change; only an empty list triggers collection.
-        if (paramRows != null && paramRows.Count > 0) return;   // 已有手动配置则跳过
+        // A list set in the Inspector is kept; a list collected at runtime is rebuilt on every call,
+        // so a level or mode change or a new opening picks up the current rows.
+        if (!_rowsAutoCollected && paramRows != null && paramRows.Count > 0) return;   // 已有手动配置则跳过
+        int prevIndex = _selectedParamIndex;
+        ClearAllHighlights();
         // ★ 只收激活的 Params：当前选中的 mode 次级界面是激活的，其余次级界面的 Params 都是未激活的
         paramRows = new List<UISelectLevelParams>(
             GetComponentsInChildren<UISelectLevelParams>(false));
+        _rowsAutoCollected = true;
+        if (prevIndex >= 0 && paramRows.Count > 0)
+            SetSelectedParam(Mathf.Min(prevIndex, paramRows.Count - 1));
     }
 }
