@@ -90,7 +90,12 @@ public class UISelectLevelNew : MonoBehaviour
         }
         else
         {
+            bool wasRunning = breatheTween != null;
             StopTween();
+            if (wasRunning)
+            {
+                ResetTweenVisuals();
+            }
         }
     }
 
