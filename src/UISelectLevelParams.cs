@@ -426,7 +426,7 @@ internal class UISelectLevelParams : UISingleton<UISelectLevelParams>
 
         // Bonus is only applied when stage data exists for this slot; otherwise the previous
         // global value stays.
-        if (typeIndex >= dt.LevelFactors.Count)
+        if (dt.LevelFactors == null || typeIndex >= dt.LevelFactors.Count)
         {
             return;
         }
