@@ -392,8 +392,10 @@ public sealed class UISettingGamepadNav : MonoBehaviour
             case UISettingItemType.Slider:
                 if (item.slider != null)
                 {
+                    float step = item.sliderStep * (item.slider.maxValue - item.slider.minValue);
+                    if (item.slider.wholeNumbers) step = Mathf.Max(1f, Mathf.Round(step));
                     item.slider.value = Mathf.Clamp(
-                        item.slider.value + dir * item.sliderStep,
+                        item.slider.value + dir * step,
                         item.slider.minValue, item.slider.maxValue);
                     applied = true;
                 }
