@@ -84,7 +84,7 @@ internal static class UISettingSliderRowBuilder
 		Image component7 = gameObject4.GetComponent<Image>();
 		component7.sprite = UISettingSliderSprites.SliderBackground;
 		component7.type = Image.Type.Simple;
-		GameObject gameObject5 = CreateUiObject("Fill Area", gameObject3.transform);
+		GameObject gameObject5 = CreateUiObject("Fill Area", gameObject3.transform, typeof(RectTransform));
 		RectTransform component8 = gameObject5.GetComponent<RectTransform>();
 		component8.anchorMin = new Vector2(0f, 0.25f);
 		component8.anchorMax = new Vector2(1f, 0.75f);
@@ -102,7 +102,7 @@ internal static class UISettingSliderRowBuilder
 		// No sprite, so the fill draws as a solid tinted rectangle.
 		component10.sprite = null;
 		component10.color = new Color(0.098039225f, 0.65882355f, 0.5176471f, 1f);
-		GameObject gameObject7 = CreateUiObject("Handle Slide Area", gameObject3.transform);
+		GameObject gameObject7 = CreateUiObject("Handle Slide Area", gameObject3.transform, typeof(RectTransform));
 		RectTransform component11 = gameObject7.GetComponent<RectTransform>();
 		component11.anchorMin = Vector2.zero;
 		component11.anchorMax = Vector2.one;
@@ -279,7 +279,11 @@ internal static class UISettingSliderRowBuilder
 			// for the tab. Destroy takes effect at the end of the frame.
 			UnityEngine.Object.Destroy(transform.gameObject);
 		}
-		Toggle toggle = row.GetComponent<Toggle>() ?? row.gameObject.AddComponent<Toggle>();
+		Toggle toggle = row.GetComponent<Toggle>();
+		if (toggle == null)
+		{
+			toggle = row.gameObject.AddComponent<Toggle>();
+		}
 		toggle.targetGraphic = image;
 		toggle.graphic = null;
 		toggle.transition = Selectable.Transition.ColorTint;
