@@ -129,7 +129,7 @@ public class UISkillBar : UISingleton<UISkillBar>
             UpdateHandle();
         }
 
-        RefreshSkillState();
+        SyncCooldownVisual();
 
         if (AppData.isInBattle && PlayerManager.Instance.IsAlive)
         {
