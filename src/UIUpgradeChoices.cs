@@ -90,7 +90,7 @@ public class UIUpgradeChoices : UISingleton<UIUpgradeChoices> , IGamepadNorthPri
         List<UpgradeChoiceDataInfo> infos = new List<UpgradeChoiceDataInfo>();
         if (TalentManager.talentBonus.startWithExtraSpell && !ScenePlayerData.startWithExtraSpellUsed)
         {
-            infos = Singleton<DataSource>.Instance.upgradeChoicesDatabase.GetMagicUpgradeData(3);
+            infos = Singleton<DataSource>.Instance.upgradeChoicesDatabase.GetMagicUpgradeData(ItemCount);
         }
         else
         {
@@ -519,6 +519,7 @@ public class UIUpgradeChoices : UISingleton<UIUpgradeChoices> , IGamepadNorthPri
         {
             if (!InputModeState.IsGamepad)
             {
+                if (!keyboardNavActive) lastTrackedMousePosValid = false;
                 keyboardNavActive = true;
             }
             // Cooldowns are per axis, so a held horizontal press doesn't throttle vertical moves.
@@ -574,6 +575,7 @@ public class UIUpgradeChoices : UISingleton<UIUpgradeChoices> , IGamepadNorthPri
     private void ActivateKeyboardNav()
     {
         if (InputModeState.IsGamepad) return;
+        if (!keyboardNavActive) lastTrackedMousePosValid = false;
         keyboardNavActive = true;
     }
 
