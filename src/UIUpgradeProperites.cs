@@ -181,6 +181,7 @@ public class UIUpgradeProperites : MonoBehaviour
             // 重置尺寸为原始值
             try
             {
+                rect.DOKill();
                 rect.sizeDelta = originalSize;
                 // The panel starts at 0.8 scale and tweens to 1 in 0.2s. SetUpdate(true) makes the
                 // tween run on unscaled time, so it still animates while the game is paused on the
