@@ -132,7 +132,7 @@ public class UpgradeChoicesButton : MonoBehaviour, IPointerClickHandler,IPointer
         if (!showSubTitle)
             return;
 
-        // For functionType None both stay 0, giving "0/0" and locking the button, since 0 >= 0.
+        // For functionType None both stay 0, giving "0/0"; such a button is not locked by its count.
         int used = 0;
         int total = 0;
 
@@ -156,7 +156,7 @@ public class UpgradeChoicesButton : MonoBehaviour, IPointerClickHandler,IPointer
         SetSubTitle($"{total - used}/{total}");
 
         // 当剩余次数为0时，自动锁定按钮
-        SetLock(used >= total);
+        SetLock(functionType != TempFunctionType3.None && used >= total);
     }
 
     public void SetSubTitle(string value)
