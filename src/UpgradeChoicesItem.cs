@@ -382,7 +382,8 @@ public class UpgradeChoicesItem : MonoBehaviour, IPointerClickHandler, IPointerE
                 if (point != null && point.gameObject != null)
                 {
                     point.gameObject.SetActive(false);
-                    Destroy(point.gameObject);
+                    if (point.gameObject != levelPointSprite)
+                        Destroy(point.gameObject);
                 }
             }
             levelPointSprites.Clear();
