@@ -253,7 +253,7 @@ public sealed class VerticalMenuGamepadNav : MonoBehaviour
         if (UIUpgradeChoices.BlocksGlobalCancel) return;
 
         onCancel.Invoke();
-        if (bButtonClosesUI)
+        if (bButtonClosesUI && UISingleton<UIManager>.Instance != null)
             UISingleton<UIManager>.Instance.CloseTopUI();
     }
 
@@ -408,7 +408,7 @@ public sealed class VerticalMenuGamepadNav : MonoBehaviour
                     var dy = b.transform.position.y - a.transform.position.y;
                     // Rows run top to bottom with y within 5 units treated as the same row, and
                     // each row is ordered left to right.
-                    if (Mathf.Abs(dy) > 5f) return dy > 0 ? -1 : 1;
+                    if (Mathf.Abs(dy) > 5f) return dy > 0 ? 1 : -1;
                     var pa = a.transform.position;
                     return pa.x.CompareTo(b.transform.position.x);
                 });
@@ -479,7 +479,7 @@ public sealed class VerticalMenuGamepadNav : MonoBehaviour
         if (graphic != null)
         {
             var outline = graphic.GetComponent<Outline>();
-            if (outline != null) Destroy(outline);
+            if (outline != null) outline.enabled = false;
         }
     }
 
