@@ -262,6 +262,7 @@ public class WeaponForgeStats : ItemStatsPanel
 					{
 						iconSword.material.SetFloat("_RedIntensity", x);
 					}, 2f, 2f).SetEase(Ease.Linear).SetUpdate(isIndependentUpdate: true)
+					.SetTarget(iconSword)
 					.OnComplete(delegate
 					{
 						// 光剑爆炸并转变成最终装备图标
@@ -422,6 +423,9 @@ public class WeaponForgeStats : ItemStatsPanel
 			StartMoveToBag();
 		}
 		icon.DOKill();
+		icon.transform.DOKill();
+		iconSword.DOKill();
+		iconSword.transform.DOKill();
 		if ((bool)tempIcon)
 		{
 			Object.Destroy(tempIcon);
