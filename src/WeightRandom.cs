@@ -26,8 +26,8 @@ public class WeightRandomHelp
         float currentSum = 0;
         foreach (var w in weights) currentSum += w.weight;
 
-        // 计算目标权重的新总和
-        float newTotalSum = currentSum + increaseAmount;
+        // 新总和与当前总权重保持一致
+        float newTotalSum = currentSum;
         target.weight += increaseAmount;
 
         // 计算其他选项需要承接的差值
