@@ -35,20 +35,20 @@ public class PannelUpgradeDesc : PannelDetailBase
 
     public void Show(RectTransform target, string title, string desc)
     {
-        ShowAni(target);
         txtTitle.text = title;
         txtDesc.text = desc;
         // Without a detail string the detail line is hidden, so a reused panel does not show the
         // previous detail.
         txtDetail.gameObject.SetActive(false);
+        ShowAni(target);
     }
     
     public void Show(RectTransform target, string title, string desc,string detail)
     {
-        ShowAni(target);
         txtTitle.text = title;
         txtDesc.text = desc;
         txtDetail.text = detail;
         txtDetail.gameObject.SetActive(true);
+        ShowAni(target);
     }
 }
