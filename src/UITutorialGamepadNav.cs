@@ -100,7 +100,8 @@ public sealed class UITutorialGamepadNav : MonoBehaviour
         // The East press is consumed through the shared guard so that only one handler closes a UI
         // per press.
         if (!UINavInputGuard.TryConsumeEast()) return;
-        UISingleton<UIManager>.Instance.CloseTopUI();
+        if (UISingleton<UIManager>.Instance != null)
+            UISingleton<UIManager>.Instance.CloseTopUI();
     }
 
     private void ResolveScrollRect()
