@@ -37,6 +37,7 @@ public class EffectPool : UISingleton<EffectPool>
     public List<Pool> pools;
     private Dictionary<EffectType, Queue<GameObject>> poolDictionary;    // 运行时使用的对象池字典，键为特效标签
     private Dictionary<EffectType, Pool> dataDictionary = new Dictionary<EffectType, Pool>();
+    private Dictionary<GameObject, int> spawnIds = new Dictionary<GameObject, int>();    // 每个对象的生成次数
 
     /// <summary>
     /// 初始化对象池系统，根据配置创建所有需要的对象池
@@ -91,6 +92,8 @@ public class EffectPool : UISingleton<EffectPool>
 
         // 从对象池取出对象并激活
         GameObject spawnObj = poolDictionary[tag].Dequeue();
+        spawnIds.TryGetValue(spawnObj, out int lastId);
+        spawnIds[spawnObj] = lastId + 1;
 
         spawnObj.SetActive(true);
         // Opacity is reapplied on every spawn, so setting changes affect reused effects as well.
@@ -118,7 +121,9 @@ public class EffectPool : UISingleton<EffectPool>
     // 延迟回收的协程
     private IEnumerator ReturnToPoolAfter(GameObject obj, EffectType tag, float delay)
     {
+        spawnIds.TryGetValue(obj, out int spawnId);
         yield return new WaitForSeconds(delay);
+        if (spawnIds.TryGetValue(obj, out int currentId) && currentId != spawnId) yield break;
         ReturnToPool(obj, tag);
     }
 
