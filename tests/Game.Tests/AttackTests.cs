@@ -1,8 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 25 (weapon auto-attack to kill), issue 9 (the mounted starting weapon kills, the hero levels) and
-/// issue 12 (a hit enemy's body stops for 0.15 s).</summary>
+/// <summary>Job 25 (weapon auto-attack to kill): the mounted starting weapon kills, the hero levels, and
+/// a hit enemy's body stops for 0.15 s.</summary>
 public class AttackTests : GameTest
 {
     readonly PlayerManager hero;

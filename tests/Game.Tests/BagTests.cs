@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using Xunit;
 
-/// <summary>The on-screen bag item (issue 8), timed and star-linked props (job 33), the character screen and temp bag (job 36).</summary>
+/// <summary>The on-screen bag item, timed and star-linked props (job 33), the character screen and temp bag (job 36).</summary>
 public class BagTests : GameTest
 {
     static MaterialData Material(int id) => DataSource.Instance.materialsDatabase.GetData(id);

@@ -4,7 +4,7 @@ using Xunit;
 using static ForgeScene;
 using static VillageScene;
 
-/// <summary>Issue 12, converter screen: switching between bag and temp bag keeps both grids' clicks working.</summary>
+/// <summary>The converter screen: switching between bag and temp bag keeps both grids' clicks working.</summary>
 public class ConverterTests : GameTest
 {
     [Fact]

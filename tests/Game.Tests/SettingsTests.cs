@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 5, the settings screen, opened and closed through the screen stack (issue 6: the pause and the resume).</summary>
+/// <summary>Job 5, the settings screen, opened and closed through the screen stack (the pause and the resume).</summary>
 public class SettingsTests : GameTest
 {
     static string SettingsFile => (string)typeof(AudioSave).GetField("SavePath", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);

@@ -17,7 +17,7 @@ public class ShopTests : GameTest
         VillageScene.Open<UIShop>();
     }
 
-    /// <summary>Issue 23: the sell price talent (503) raises what a sale pays by its rate.</summary>
+    /// <summary>The sell price talent (503) raises what a sale pays by its rate.</summary>
     [Theory]
     [InlineData(0, 1.0)]
     [InlineData(2, 1.2)]
@@ -52,7 +52,7 @@ public class ShopTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    /// <summary>Issue 12: a quick-use prop (tried on the quick bar first) was given free when gold was short.</summary>
+    /// <summary>A quick-use prop (tried on the quick bar first) is not given free when gold is short.</summary>
     [Theory]
     [InlineData(29)]
     [InlineData(0)]
