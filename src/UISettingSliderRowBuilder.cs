@@ -23,179 +23,179 @@ internal static class UISettingSliderRowBuilder
 	/// </summary>
 	public static Slider EnsureRow(Transform parent, string rowName, string chinese, string english, Vector2 anchoredPos, float min, float max, float defaultValue)
 	{
-		Transform transform = parent.Find(rowName);
+		Transform existing = parent.Find(rowName);
 		// An existing row is reused: only its range is updated, while its value, labels and layout
 		// stay as they are and defaultValue is ignored. Returns null if that row holds no Slider.
-		if (transform != null)
+		if (existing != null)
 		{
-			Slider componentInChildren = transform.GetComponentInChildren<Slider>(true);
-			if (componentInChildren != null)
+			Slider existingSlider = existing.GetComponentInChildren<Slider>(true);
+			if (existingSlider != null)
 			{
-				componentInChildren.minValue = min;
-				componentInChildren.maxValue = max;
+				existingSlider.minValue = min;
+				existingSlider.maxValue = max;
 			}
-			return componentInChildren;
+			return existingSlider;
 		}
 		// Row is 367 wide, so its edges sit at x = -183.5 and 183.5 around the anchored centre.
-		GameObject gameObject = CreateUiObject(rowName, parent, typeof(RectTransform), typeof(CanvasRenderer), typeof(Image));
-		RectTransform component = gameObject.GetComponent<RectTransform>();
-		component.anchorMin = (component.anchorMax = new Vector2(0.5f, 0.5f));
-		component.pivot = new Vector2(0.5f, 0.5f);
-		component.sizeDelta = new Vector2(RowWidth, RowHeight);
-		component.anchoredPosition = anchoredPos;
-		Image component2 = gameObject.GetComponent<Image>();
-		component2.sprite = UISettingSliderSprites.RowBackground;
-		component2.type = Image.Type.Simple;
-		GameObject gameObject2 = CreateUiObject("Text (TMP)", gameObject.transform, typeof(RectTransform), typeof(CanvasRenderer), typeof(TextMeshProUGUI), typeof(LocalizedTextMeshProGui));
-		RectTransform component3 = gameObject2.GetComponent<RectTransform>();
-		component3.anchorMin = (component3.anchorMax = new Vector2(0.5f, 0.5f));
-		component3.pivot = new Vector2(0.5f, 0.5f);
-		component3.sizeDelta = new Vector2(162.183f, RowHeight);
+		GameObject row = CreateUiObject(rowName, parent, typeof(RectTransform), typeof(CanvasRenderer), typeof(Image));
+		RectTransform rowRect = row.GetComponent<RectTransform>();
+		rowRect.anchorMin = (rowRect.anchorMax = new Vector2(0.5f, 0.5f));
+		rowRect.pivot = new Vector2(0.5f, 0.5f);
+		rowRect.sizeDelta = new Vector2(RowWidth, RowHeight);
+		rowRect.anchoredPosition = anchoredPos;
+		Image rowImage = row.GetComponent<Image>();
+		rowImage.sprite = UISettingSliderSprites.RowBackground;
+		rowImage.type = Image.Type.Simple;
+		GameObject label = CreateUiObject("Text (TMP)", row.transform, typeof(RectTransform), typeof(CanvasRenderer), typeof(TextMeshProUGUI), typeof(LocalizedTextMeshProGui));
+		RectTransform labelRect = label.GetComponent<RectTransform>();
+		labelRect.anchorMin = (labelRect.anchorMax = new Vector2(0.5f, 0.5f));
+		labelRect.pivot = new Vector2(0.5f, 0.5f);
+		labelRect.sizeDelta = new Vector2(162.183f, RowHeight);
 		// Label spans x = -87.41 ± 81.09, roughly -168.5 to -6.3, leaving a 15-unit left margin.
-		component3.anchoredPosition = new Vector2(-87.40851f, 0f);
-		TextMeshProUGUI component4 = gameObject2.GetComponent<TextMeshProUGUI>();
-		component4.text = chinese;
-		component4.fontSize = 8f;
-		component4.alignment = TextAlignmentOptions.MidlineLeft;
-		component4.color = new Color(0.8117648f, 0.6117647f, 0.38431376f, 1f);
+		labelRect.anchoredPosition = new Vector2(-87.40851f, 0f);
+		TextMeshProUGUI labelText = label.GetComponent<TextMeshProUGUI>();
+		labelText.text = chinese;
+		labelText.fontSize = 8f;
+		labelText.alignment = TextAlignmentOptions.MidlineLeft;
+		labelText.color = new Color(0.8117648f, 0.6117647f, 0.38431376f, 1f);
 		// Without the shared font asset the label keeps TextMeshPro's default font.
 		if (UISettingSliderSprites.FontAsset != null)
 		{
-			component4.font = UISettingSliderSprites.FontAsset;
+			labelText.font = UISettingSliderSprites.FontAsset;
 		}
-		ApplyLocalizedStrings(gameObject2.GetComponent<LocalizedTextMeshProGui>(), chinese, english);
-		GameObject gameObject3 = CreateUiObject("Slider", gameObject.transform, typeof(RectTransform), typeof(Slider));
-		RectTransform component5 = gameObject3.GetComponent<RectTransform>();
-		component5.anchorMin = (component5.anchorMax = new Vector2(0.5f, 0.5f));
-		component5.pivot = new Vector2(0.5f, 0.5f);
-		component5.sizeDelta = new Vector2(SliderWidth, SliderHeight);
+		ApplyLocalizedStrings(label.GetComponent<LocalizedTextMeshProGui>(), chinese, english);
+		GameObject sliderObject = CreateUiObject("Slider", row.transform, typeof(RectTransform), typeof(Slider));
+		RectTransform sliderRect = sliderObject.GetComponent<RectTransform>();
+		sliderRect.anchorMin = (sliderRect.anchorMax = new Vector2(0.5f, 0.5f));
+		sliderRect.pivot = new Vector2(0.5f, 0.5f);
+		sliderRect.sizeDelta = new Vector2(SliderWidth, SliderHeight);
 		// Slider spans about 107.72 ± 74.88, roughly 32.8 to 182.6, ending just inside the row's
 		// right edge.
-		component5.anchoredPosition = new Vector2(107.72267f, -0.40001678f);
-		GameObject gameObject4 = CreateUiObject("Background", gameObject3.transform, typeof(RectTransform), typeof(CanvasRenderer), typeof(Image));
-		RectTransform component6 = gameObject4.GetComponent<RectTransform>();
-		component6.anchorMin = new Vector2(0f, 0.25f);
-		component6.anchorMax = new Vector2(0f, 0.25f);
-		component6.pivot = new Vector2(0.5f, 0.5f);
-		component6.sizeDelta = new Vector2(138f, 9f);
+		sliderRect.anchoredPosition = new Vector2(107.72267f, -0.40001678f);
+		GameObject background = CreateUiObject("Background", sliderObject.transform, typeof(RectTransform), typeof(CanvasRenderer), typeof(Image));
+		RectTransform backgroundRect = background.GetComponent<RectTransform>();
+		backgroundRect.anchorMin = new Vector2(0f, 0.25f);
+		backgroundRect.anchorMax = new Vector2(0f, 0.25f);
+		backgroundRect.pivot = new Vector2(0.5f, 0.5f);
+		backgroundRect.sizeDelta = new Vector2(138f, 9f);
 		// Anchored at the slider's (0, 0.25) point, (-74.88, -3.75), so the 138x9 track centres
 		// near the slider's middle.
-		component6.anchoredPosition = new Vector2(74.7f, 3.8f);
-		Image component7 = gameObject4.GetComponent<Image>();
-		component7.sprite = UISettingSliderSprites.SliderBackground;
-		component7.type = Image.Type.Simple;
-		GameObject gameObject5 = CreateUiObject("Fill Area", gameObject3.transform, typeof(RectTransform));
-		RectTransform component8 = gameObject5.GetComponent<RectTransform>();
-		component8.anchorMin = new Vector2(0f, 0.25f);
-		component8.anchorMax = new Vector2(1f, 0.75f);
-		component8.anchoredPosition = new Vector2(-5f, 0f);
+		backgroundRect.anchoredPosition = new Vector2(74.7f, 3.8f);
+		Image backgroundImage = background.GetComponent<Image>();
+		backgroundImage.sprite = UISettingSliderSprites.SliderBackground;
+		backgroundImage.type = Image.Type.Simple;
+		GameObject fillArea = CreateUiObject("Fill Area", sliderObject.transform, typeof(RectTransform));
+		RectTransform fillAreaRect = fillArea.GetComponent<RectTransform>();
+		fillAreaRect.anchorMin = new Vector2(0f, 0.25f);
+		fillAreaRect.anchorMax = new Vector2(1f, 0.75f);
+		fillAreaRect.anchoredPosition = new Vector2(-5f, 0f);
 		// Fill Area is 20 narrower than the slider and shifted 5 left: about x = -69.9 to 59.9,
 		// half the slider's height.
-		component8.sizeDelta = new Vector2(-20f, 0f);
-		GameObject gameObject6 = CreateUiObject("Fill", gameObject5.transform, typeof(RectTransform), typeof(CanvasRenderer), typeof(Image));
-		RectTransform component9 = gameObject6.GetComponent<RectTransform>();
-		component9.anchorMin = Vector2.zero;
-		component9.anchorMax = Vector2.one;
-		component9.offsetMin = new Vector2(2.8f, 0.1f);
-		component9.offsetMax = new Vector2(-0.79f, -3.6f);
-		Image component10 = gameObject6.GetComponent<Image>();
+		fillAreaRect.sizeDelta = new Vector2(-20f, 0f);
+		GameObject fill = CreateUiObject("Fill", fillArea.transform, typeof(RectTransform), typeof(CanvasRenderer), typeof(Image));
+		RectTransform fillRect = fill.GetComponent<RectTransform>();
+		fillRect.anchorMin = Vector2.zero;
+		fillRect.anchorMax = Vector2.one;
+		fillRect.offsetMin = new Vector2(2.8f, 0.1f);
+		fillRect.offsetMax = new Vector2(-0.79f, -3.6f);
+		Image fillImage = fill.GetComponent<Image>();
 		// No sprite, so the fill draws as a solid tinted rectangle.
-		component10.sprite = null;
-		component10.color = new Color(0.098039225f, 0.65882355f, 0.5176471f, 1f);
-		GameObject gameObject7 = CreateUiObject("Handle Slide Area", gameObject3.transform, typeof(RectTransform));
-		RectTransform component11 = gameObject7.GetComponent<RectTransform>();
-		component11.anchorMin = Vector2.zero;
-		component11.anchorMax = Vector2.one;
+		fillImage.sprite = null;
+		fillImage.color = new Color(0.098039225f, 0.65882355f, 0.5176471f, 1f);
+		GameObject handleSlideArea = CreateUiObject("Handle Slide Area", sliderObject.transform, typeof(RectTransform));
+		RectTransform handleSlideAreaRect = handleSlideArea.GetComponent<RectTransform>();
+		handleSlideAreaRect.anchorMin = Vector2.zero;
+		handleSlideAreaRect.anchorMax = Vector2.one;
 		// The handle travels 10 inside each end so it stays over the track at min and max.
-		component11.offsetMin = new Vector2(10f, 0f);
-		component11.offsetMax = new Vector2(-10f, 0f);
-		GameObject gameObject8 = CreateUiObject("Handle", gameObject7.transform, typeof(RectTransform), typeof(CanvasRenderer), typeof(Image));
-		RectTransform component12 = gameObject8.GetComponent<RectTransform>();
-		component12.sizeDelta = new Vector2(8f, SliderHeight);
-		Image component13 = gameObject8.GetComponent<Image>();
-		component13.sprite = UISettingSliderSprites.SliderHandle;
-		component13.type = Image.Type.Simple;
-		Slider component14 = gameObject3.GetComponent<Slider>();
+		handleSlideAreaRect.offsetMin = new Vector2(10f, 0f);
+		handleSlideAreaRect.offsetMax = new Vector2(-10f, 0f);
+		GameObject handle = CreateUiObject("Handle", handleSlideArea.transform, typeof(RectTransform), typeof(CanvasRenderer), typeof(Image));
+		RectTransform handleRect = handle.GetComponent<RectTransform>();
+		handleRect.sizeDelta = new Vector2(8f, SliderHeight);
+		Image handleImage = handle.GetComponent<Image>();
+		handleImage.sprite = UISettingSliderSprites.SliderHandle;
+		handleImage.type = Image.Type.Simple;
+		Slider slider = sliderObject.GetComponent<Slider>();
 		// The Slider drives the anchors of fillRect and handleRect from its value, so these must
 		// be the Fill and Handle transforms.
-		component14.fillRect = component9;
-		component14.handleRect = component12;
-		component14.targetGraphic = component13;
-		component14.direction = Slider.Direction.LeftToRight;
+		slider.fillRect = fillRect;
+		slider.handleRect = handleRect;
+		slider.targetGraphic = handleImage;
+		slider.direction = Slider.Direction.LeftToRight;
 		// Range is set before value so defaultValue is clamped to the new range, not the Slider's
 		// default 0 to 1.
-		component14.minValue = min;
-		component14.maxValue = max;
-		component14.value = defaultValue;
-		return component14;
+		slider.minValue = min;
+		slider.maxValue = max;
+		slider.value = defaultValue;
+		return slider;
 	}
 
 	public static Toggle EnsureToggleRow(Transform parent, string rowName, string chinese, string english, Vector2 anchoredPos, bool defaultOn = true)
 	{
-		Transform transform = parent.Find(rowName);
+		Transform existing = parent.Find(rowName);
 		// Existing rows are returned unchanged, including their on/off state; defaultOn applies
 		// only to new rows.
-		if (transform != null)
+		if (existing != null)
 		{
-			return transform.GetComponentInChildren<Toggle>(true);
+			return existing.GetComponentInChildren<Toggle>(true);
 		}
-		GameObject gameObject = CreateUiObject(rowName, parent, typeof(RectTransform), typeof(CanvasRenderer), typeof(Image));
-		RectTransform component = gameObject.GetComponent<RectTransform>();
-		component.anchorMin = (component.anchorMax = new Vector2(0.5f, 0.5f));
-		component.pivot = new Vector2(0.5f, 0.5f);
-		component.sizeDelta = new Vector2(RowWidth, RowHeight);
-		component.anchoredPosition = anchoredPos;
-		Image component2 = gameObject.GetComponent<Image>();
-		component2.sprite = UISettingSliderSprites.RowBackground;
-		component2.type = Image.Type.Simple;
-		GameObject gameObject2 = CreateUiObject("Text (TMP)", gameObject.transform, typeof(RectTransform), typeof(CanvasRenderer), typeof(TextMeshProUGUI), typeof(LocalizedTextMeshProGui));
-		RectTransform component3 = gameObject2.GetComponent<RectTransform>();
-		component3.anchorMin = (component3.anchorMax = new Vector2(0.5f, 0.5f));
-		component3.pivot = new Vector2(0.5f, 0.5f);
-		component3.sizeDelta = new Vector2(161.02f, RowHeight);
-		component3.anchoredPosition = new Vector2(-80.509f, 0f);
-		TextMeshProUGUI component4 = gameObject2.GetComponent<TextMeshProUGUI>();
-		component4.text = chinese;
-		component4.fontSize = 8f;
-		component4.alignment = TextAlignmentOptions.MidlineLeft;
-		component4.color = new Color(0.8117648f, 0.6117647f, 0.38431376f, 1f);
+		GameObject row = CreateUiObject(rowName, parent, typeof(RectTransform), typeof(CanvasRenderer), typeof(Image));
+		RectTransform rowRect = row.GetComponent<RectTransform>();
+		rowRect.anchorMin = (rowRect.anchorMax = new Vector2(0.5f, 0.5f));
+		rowRect.pivot = new Vector2(0.5f, 0.5f);
+		rowRect.sizeDelta = new Vector2(RowWidth, RowHeight);
+		rowRect.anchoredPosition = anchoredPos;
+		Image rowImage = row.GetComponent<Image>();
+		rowImage.sprite = UISettingSliderSprites.RowBackground;
+		rowImage.type = Image.Type.Simple;
+		GameObject label = CreateUiObject("Text (TMP)", row.transform, typeof(RectTransform), typeof(CanvasRenderer), typeof(TextMeshProUGUI), typeof(LocalizedTextMeshProGui));
+		RectTransform labelRect = label.GetComponent<RectTransform>();
+		labelRect.anchorMin = (labelRect.anchorMax = new Vector2(0.5f, 0.5f));
+		labelRect.pivot = new Vector2(0.5f, 0.5f);
+		labelRect.sizeDelta = new Vector2(161.02f, RowHeight);
+		labelRect.anchoredPosition = new Vector2(-80.509f, 0f);
+		TextMeshProUGUI labelText = label.GetComponent<TextMeshProUGUI>();
+		labelText.text = chinese;
+		labelText.fontSize = 8f;
+		labelText.alignment = TextAlignmentOptions.MidlineLeft;
+		labelText.color = new Color(0.8117648f, 0.6117647f, 0.38431376f, 1f);
 		if (UISettingSliderSprites.FontAsset != null)
 		{
-			component4.font = UISettingSliderSprites.FontAsset;
+			labelText.font = UISettingSliderSprites.FontAsset;
 		}
-		ApplyLocalizedStrings(gameObject2.GetComponent<LocalizedTextMeshProGui>(), chinese, english);
-		GameObject gameObject3 = CreateUiObject("Toggle", gameObject.transform, typeof(RectTransform), typeof(Toggle));
-		RectTransform component5 = gameObject3.GetComponent<RectTransform>();
-		component5.anchorMin = (component5.anchorMax = new Vector2(0.5f, 0.5f));
-		component5.pivot = new Vector2(0.5f, 0.5f);
-		component5.sizeDelta = new Vector2(160f, 20f);
-		component5.anchoredPosition = Vector2.zero;
-		GameObject gameObject4 = CreateUiObject("Background", gameObject3.transform, typeof(RectTransform), typeof(CanvasRenderer), typeof(Image));
-		RectTransform component6 = gameObject4.GetComponent<RectTransform>();
-		component6.anchorMin = new Vector2(0f, 1f);
-		component6.anchorMax = new Vector2(0f, 1f);
-		component6.pivot = new Vector2(0.5f, 0.5f);
-		component6.sizeDelta = new Vector2(27f, 18f);
+		ApplyLocalizedStrings(label.GetComponent<LocalizedTextMeshProGui>(), chinese, english);
+		GameObject toggleObject = CreateUiObject("Toggle", row.transform, typeof(RectTransform), typeof(Toggle));
+		RectTransform toggleRect = toggleObject.GetComponent<RectTransform>();
+		toggleRect.anchorMin = (toggleRect.anchorMax = new Vector2(0.5f, 0.5f));
+		toggleRect.pivot = new Vector2(0.5f, 0.5f);
+		toggleRect.sizeDelta = new Vector2(160f, 20f);
+		toggleRect.anchoredPosition = Vector2.zero;
+		GameObject background = CreateUiObject("Background", toggleObject.transform, typeof(RectTransform), typeof(CanvasRenderer), typeof(Image));
+		RectTransform backgroundRect = background.GetComponent<RectTransform>();
+		backgroundRect.anchorMin = new Vector2(0f, 1f);
+		backgroundRect.anchorMax = new Vector2(0f, 1f);
+		backgroundRect.pivot = new Vector2(0.5f, 0.5f);
+		backgroundRect.sizeDelta = new Vector2(27f, 18f);
 		// Anchor is the Toggle rect's top-left, (-80, 10) from the row centre, so the box centres
 		// at (103.6, 0).
-		component6.anchoredPosition = new Vector2(183.6f, -10f);
-		Image component7 = gameObject4.GetComponent<Image>();
-		component7.sprite = UISettingSliderSprites.ToggleBackground;
-		component7.type = Image.Type.Simple;
-		GameObject gameObject5 = CreateUiObject("Checkmark", gameObject4.transform, typeof(RectTransform), typeof(CanvasRenderer), typeof(Image));
-		RectTransform component8 = gameObject5.GetComponent<RectTransform>();
-		component8.anchorMin = (component8.anchorMax = new Vector2(0.5f, 0.5f));
-		component8.pivot = new Vector2(0.5f, 0.5f);
-		component8.sizeDelta = new Vector2(SliderHeight, 11f);
-		component8.anchoredPosition = Vector2.zero;
-		Image component9 = gameObject5.GetComponent<Image>();
-		component9.sprite = UISettingSliderSprites.ToggleCheckmark;
-		component9.type = Image.Type.Simple;
-		Toggle component10 = gameObject3.GetComponent<Toggle>();
-		component10.targetGraphic = component7;
-		component10.graphic = component9;
-		component10.isOn = defaultOn;
-		return component10;
+		backgroundRect.anchoredPosition = new Vector2(183.6f, -10f);
+		Image backgroundImage = background.GetComponent<Image>();
+		backgroundImage.sprite = UISettingSliderSprites.ToggleBackground;
+		backgroundImage.type = Image.Type.Simple;
+		GameObject checkmark = CreateUiObject("Checkmark", background.transform, typeof(RectTransform), typeof(CanvasRenderer), typeof(Image));
+		RectTransform checkmarkRect = checkmark.GetComponent<RectTransform>();
+		checkmarkRect.anchorMin = (checkmarkRect.anchorMax = new Vector2(0.5f, 0.5f));
+		checkmarkRect.pivot = new Vector2(0.5f, 0.5f);
+		checkmarkRect.sizeDelta = new Vector2(SliderHeight, 11f);
+		checkmarkRect.anchoredPosition = Vector2.zero;
+		Image checkmarkImage = checkmark.GetComponent<Image>();
+		checkmarkImage.sprite = UISettingSliderSprites.ToggleCheckmark;
+		checkmarkImage.type = Image.Type.Simple;
+		Toggle toggle = toggleObject.GetComponent<Toggle>();
+		toggle.targetGraphic = backgroundImage;
+		toggle.graphic = checkmarkImage;
+		toggle.isOn = defaultOn;
+		return toggle;
 	}
 
 	/// <summary>
@@ -203,50 +203,50 @@ internal static class UISettingSliderRowBuilder
 	/// </summary>
 	public static Toggle EnsureSubTabToggle(Transform parent, string tabName, string chinese, string english, Vector2 anchoredPos, Vector2 size)
 	{
-		Transform transform = parent.Find(tabName);
-		if (transform != null)
+		Transform existing = parent.Find(tabName);
+		if (existing != null)
 		{
-			return ConfigureSubTabToggle(transform, chinese, english, anchoredPos, size);
+			return ConfigureSubTabToggle(existing, chinese, english, anchoredPos, size);
 		}
-		GameObject gameObject = CreateUiObject(tabName, parent, typeof(RectTransform), typeof(CanvasRenderer), typeof(Image), typeof(Toggle));
-		RectTransform component = gameObject.GetComponent<RectTransform>();
-		component.anchorMin = (component.anchorMax = new Vector2(0.5f, 0.5f));
-		component.pivot = new Vector2(0.5f, 0.5f);
-		component.sizeDelta = size;
-		component.anchoredPosition = anchoredPos;
-		Image component2 = gameObject.GetComponent<Image>();
-		component2.sprite = UISettingSliderSprites.RowBackground;
-		component2.type = Image.Type.Simple;
-		component2.raycastTarget = true;
+		GameObject tab = CreateUiObject(tabName, parent, typeof(RectTransform), typeof(CanvasRenderer), typeof(Image), typeof(Toggle));
+		RectTransform tabRect = tab.GetComponent<RectTransform>();
+		tabRect.anchorMin = (tabRect.anchorMax = new Vector2(0.5f, 0.5f));
+		tabRect.pivot = new Vector2(0.5f, 0.5f);
+		tabRect.sizeDelta = size;
+		tabRect.anchoredPosition = anchoredPos;
+		Image tabImage = tab.GetComponent<Image>();
+		tabImage.sprite = UISettingSliderSprites.RowBackground;
+		tabImage.type = Image.Type.Simple;
+		tabImage.raycastTarget = true;
 		// ConfigureSubTabToggle calls this again; the second call finds the label and only
 		// reapplies text and style.
-		SetupSubTabLabel(gameObject.transform, chinese, english);
-		return ConfigureSubTabToggle(gameObject.transform, chinese, english, anchoredPos, size);
+		SetupSubTabLabel(tab.transform, chinese, english);
+		return ConfigureSubTabToggle(tab.transform, chinese, english, anchoredPos, size);
 	}
 
 	private static void SetupSubTabLabel(Transform row, string chinese, string english)
 	{
-		Transform transform = row.Find("Text (TMP)");
-		if (transform == null)
+		Transform label = row.Find("Text (TMP)");
+		if (label == null)
 		{
-			transform = CreateUiObject("Text (TMP)", row, typeof(RectTransform), typeof(CanvasRenderer), typeof(TextMeshProUGUI), typeof(LocalizedTextMeshProGui)).transform;
-			RectTransform component = transform.GetComponent<RectTransform>();
-			component.anchorMin = Vector2.zero;
-			component.anchorMax = Vector2.one;
-			component.offsetMin = (component.offsetMax = Vector2.zero);
+			label = CreateUiObject("Text (TMP)", row, typeof(RectTransform), typeof(CanvasRenderer), typeof(TextMeshProUGUI), typeof(LocalizedTextMeshProGui)).transform;
+			RectTransform labelRect = label.GetComponent<RectTransform>();
+			labelRect.anchorMin = Vector2.zero;
+			labelRect.anchorMax = Vector2.one;
+			labelRect.offsetMin = (labelRect.offsetMax = Vector2.zero);
 		}
-		TextMeshProUGUI component2 = transform.GetComponent<TextMeshProUGUI>();
-		component2.text = chinese;
-		component2.fontSize = 8f;
-		component2.alignment = TextAlignmentOptions.Center;
-		component2.color = new Color(0.8117648f, 0.6117647f, 0.38431376f, 1f);
+		TextMeshProUGUI labelText = label.GetComponent<TextMeshProUGUI>();
+		labelText.text = chinese;
+		labelText.fontSize = 8f;
+		labelText.alignment = TextAlignmentOptions.Center;
+		labelText.color = new Color(0.8117648f, 0.6117647f, 0.38431376f, 1f);
 		// Label ignores raycasts so clicks land on the tab's Image, the toggle's target graphic.
-		component2.raycastTarget = false;
+		labelText.raycastTarget = false;
 		if (UISettingSliderSprites.FontAsset != null)
 		{
-			component2.font = UISettingSliderSprites.FontAsset;
+			labelText.font = UISettingSliderSprites.FontAsset;
 		}
-		ApplyLocalizedStrings(transform.GetComponent<LocalizedTextMeshProGui>(), chinese, english);
+		ApplyLocalizedStrings(label.GetComponent<LocalizedTextMeshProGui>(), chinese, english);
 	}
 
 	/// <summary>
@@ -272,12 +272,12 @@ internal static class UISettingSliderRowBuilder
 			}
 			image.raycastTarget = true;
 		}
-		Transform transform = row.Find("Toggle");
-		if (transform != null)
+		Transform childToggle = row.Find("Toggle");
+		if (childToggle != null)
 		{
 			// A child "Toggle" from a toggle-style row is removed so it cannot take clicks meant
 			// for the tab. Destroy takes effect at the end of the frame.
-			UnityEngine.Object.Destroy(transform.gameObject);
+			UnityEngine.Object.Destroy(childToggle.gameObject);
 		}
 		Toggle toggle = row.GetComponent<Toggle>();
 		if (toggle == null)
