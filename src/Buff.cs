@@ -228,10 +228,10 @@ public class BuffManager : MonoBehaviour
     {
         float chance = data.Chance;
 
-        var list2 = upgradeRelations[data.Type];
+        var relatedUpgradeIds = upgradeRelations[data.Type];
         foreach (var item in ScenePlayerData.upgradeChoiceDatas)
         {
-            if (item.Id == list2[0] || item.Id == list2[2])
+            if (item.Id == relatedUpgradeIds[0] || item.Id == relatedUpgradeIds[2])
             {
                 chance += item.ExtraValue1;
             }
@@ -253,14 +253,14 @@ public class BuffManager : MonoBehaviour
     {
         float effect = data.EffectValue;
 
-        var list2 = upgradeRelations[data.Type];
+        var relatedUpgradeIds = upgradeRelations[data.Type];
         foreach (var item in ScenePlayerData.upgradeChoiceDatas)
         {
-            if (item.Id == list2[1])
+            if (item.Id == relatedUpgradeIds[1])
             {
                 effect += item.ExtraValue1;
             }
-            else if (item.Id == list2[2])
+            else if (item.Id == relatedUpgradeIds[2])
             {
                 effect += item.ExtraValue2;
             }

@@ -32,16 +32,16 @@ public class MapBuilding6 : MapBuildingBase
 		GameObject obj = UISingleton<EffectPool>.Instance.SpawnEffect(EffectType.Item_Drop_Prop);
 		obj.transform.parent = UISingleton<GameManager>.Instance.effectLayer;
 		obj.transform.position = base.transform.position;
-		ItemDrop component = obj.GetComponent<ItemDrop>();
-		component.SetItemData(propData, EffectType.Item_Drop_Prop);
-		float num = Random.Range(0.3f, 0.6f);
-		float num2 = Random.Range(0.3f, 0.8f);
-		Vector2 vector = Random.insideUnitCircle.normalized;
-		Vector3 vector2 = base.transform.position + (Vector3)(vector * num);
+		ItemDrop itemDrop = obj.GetComponent<ItemDrop>();
+		itemDrop.SetItemData(propData, EffectType.Item_Drop_Prop);
+		float jumpDistance = Random.Range(0.3f, 0.6f);
+		float jumpDuration = Random.Range(0.3f, 0.8f);
+		Vector2 direction = Random.insideUnitCircle.normalized;
+		Vector3 landPos = base.transform.position + (Vector3)(direction * jumpDistance);
 		Sequence sequence = DOTween.Sequence();
 		// Update is set to true so the drop jump still plays while time scale is zero.
 		sequence.SetUpdate(true);
-		sequence.Append(obj.transform.DOJump(vector2, 1.2f, 1, num2).SetEase(Ease.OutQuad));
+		sequence.Append(obj.transform.DOJump(landPos, 1.2f, 1, jumpDuration).SetEase(Ease.OutQuad));
 		// Damage is taken after the prop is spawned, so the item drops even if this hit kills the
 		// player.
 		Singleton<PlayerManager>.Instance.TakeDamage(damageResult);

@@ -49,9 +49,9 @@ public class UIAlbumWeaponInfo : MonoBehaviour
         WeaponShapeData data = Singleton<DataSource>.Instance.weaponShapesDatabase.GetData(id);
         // Weapons that map to an item id (greater than zero) stay masked until their note is in
         // the save's obtained list; weapons with no item id always show in full.
-        bool flag = AppData.GetItemIdByWeaponId(id) > 0;
-        bool flag2 = AppData.saveData.obtainedWeaponNoteIds.Contains(id);
-        if (flag && !flag2)
+        bool hasItemId = AppData.GetItemIdByWeaponId(id) > 0;
+        bool noteObtained = AppData.saveData.obtainedWeaponNoteIds.Contains(id);
+        if (hasItemId && !noteObtained)
         {
             txtAttr.text = "?";
             // Keeps only the label before the first colon, so the heading stays readable while the
@@ -82,8 +82,8 @@ public class UIAlbumWeaponInfo : MonoBehaviour
                 LayoutRebuilder.ForceRebuildLayoutImmediate(componentInParent.content);
                 componentInParent.verticalNormalizedPosition = 1f;
             }
-            bool flag3 = data.BluePrints != null && data.BluePrints.Count > 0;
-            if (flag3)
+            bool hasBluePrints = data.BluePrints != null && data.BluePrints.Count > 0;
+            if (hasBluePrints)
             {
                 bluePrint.gameObject.SetActive(true);
                 BuildBluePrint(data);
@@ -98,8 +98,8 @@ public class UIAlbumWeaponInfo : MonoBehaviour
                 bluePrint.gameObject.SetActive(false);
             }
             // A weapon with a recipe shows the blueprint in place of the description scroll view.
-            sv.gameObject.SetActive(!flag3);
-            if (!flag3)
+            sv.gameObject.SetActive(!hasBluePrints);
+            if (!hasBluePrints)
             {
                 txtDesc.ForceMeshUpdate();
                 LayoutRebuilder.ForceRebuildLayoutImmediate(sv.content);
@@ -121,14 +121,14 @@ public class UIAlbumWeaponInfo : MonoBehaviour
         }
         // The full-width colon is searched first, so it takes precedence even when an ASCII colon
         // appears earlier.
-        int num = original.IndexOf('：');
-        if (num < 0)
+        int colon = original.IndexOf('：');
+        if (colon < 0)
         {
-            num = original.IndexOf(':');
+            colon = original.IndexOf(':');
         }
-        if (num >= 0)
+        if (colon >= 0)
         {
-            return original.Substring(0, num + 1) + "?";
+            return original.Substring(0, colon + 1) + "?";
         }
         return "?";
     }
@@ -141,9 +141,9 @@ public class UIAlbumWeaponInfo : MonoBehaviour
         }
         // Iterates backwards, though Destroy is deferred to the end of the frame, so children
         // still count toward layout until then.
-        for (int num = bluePrint.childCount - 1; num >= 0; num--)
+        for (int i = bluePrint.childCount - 1; i >= 0; i--)
         {
-            Destroy(bluePrint.GetChild(num).gameObject);
+            Destroy(bluePrint.GetChild(i).gameObject);
         }
     }
 
@@ -157,9 +157,9 @@ public class UIAlbumWeaponInfo : MonoBehaviour
         {
             return false;
         }
-        for (int num = bluePrint.childCount - 1; num >= 0; num--)
+        for (int i = bluePrint.childCount - 1; i >= 0; i--)
         {
-            Destroy(bluePrint.GetChild(num).gameObject);
+            Destroy(bluePrint.GetChild(i).gameObject);
         }
         List<WeaponBluePrint> blueprints = shape.BluePrints;
         if (blueprints == null || blueprints.Count == 0)

@@ -217,58 +217,58 @@ public class UISetting : UISingleton<UISetting>
 		{
 			if (moveStickSensitivitySlider == null)
 			{
-				Transform transform = UISettingControllerBox.FindSettingRow(controllerBox.transform, "MoveStickSensitivity");
-				if (transform != null)
+				Transform row = UISettingControllerBox.FindSettingRow(controllerBox.transform, "MoveStickSensitivity");
+				if (row != null)
 				{
-					moveStickSensitivitySlider = transform.GetComponentInChildren<Slider>(includeInactive: true);
+					moveStickSensitivitySlider = row.GetComponentInChildren<Slider>(includeInactive: true);
 				}
 			}
 			if (uiCursorSensitivitySlider == null)
 			{
-				Transform transform2 = UISettingControllerBox.FindSettingRow(controllerBox.transform, "UiCursorSensitivity");
-				if (transform2 != null)
+				Transform row = UISettingControllerBox.FindSettingRow(controllerBox.transform, "UiCursorSensitivity");
+				if (row != null)
 				{
-					uiCursorSensitivitySlider = transform2.GetComponentInChildren<Slider>(includeInactive: true);
+					uiCursorSensitivitySlider = row.GetComponentInChildren<Slider>(includeInactive: true);
 				}
 			}
 			if (stickDeadzoneSlider == null)
 			{
-				Transform transform3 = UISettingControllerBox.FindSettingRow(controllerBox.transform, "StickDeadzone");
-				if (transform3 != null)
+				Transform row = UISettingControllerBox.FindSettingRow(controllerBox.transform, "StickDeadzone");
+				if (row != null)
 				{
-					stickDeadzoneSlider = transform3.GetComponentInChildren<Slider>(includeInactive: true);
+					stickDeadzoneSlider = row.GetComponentInChildren<Slider>(includeInactive: true);
 				}
 			}
 			if (gamepadRumbleToggle == null)
 			{
-				Transform transform4 = UISettingControllerBox.FindSettingRow(controllerBox.transform, "GamepadRumble");
-				if (transform4 != null)
+				Transform row = UISettingControllerBox.FindSettingRow(controllerBox.transform, "GamepadRumble");
+				if (row != null)
 				{
-					gamepadRumbleToggle = transform4.GetComponentInChildren<Toggle>(includeInactive: true);
+					gamepadRumbleToggle = row.GetComponentInChildren<Toggle>(includeInactive: true);
 				}
 			}
 			if (gamepadRumbleIntensitySlider == null)
 			{
-				Transform transform5 = UISettingControllerBox.FindSettingRow(controllerBox.transform, "GamepadRumbleIntensity");
-				if (transform5 != null)
+				Transform row = UISettingControllerBox.FindSettingRow(controllerBox.transform, "GamepadRumbleIntensity");
+				if (row != null)
 				{
-					gamepadRumbleIntensitySlider = transform5.GetComponentInChildren<Slider>(includeInactive: true);
+					gamepadRumbleIntensitySlider = row.GetComponentInChildren<Slider>(includeInactive: true);
 				}
 			}
 			if (bagItemAutoSnapToggle == null)
 			{
-				Transform transform6 = UISettingControllerBox.FindSettingRow(controllerBox.transform, "BagItemAutoSnap");
-				if (transform6 != null)
+				Transform row = UISettingControllerBox.FindSettingRow(controllerBox.transform, "BagItemAutoSnap");
+				if (row != null)
 				{
-					bagItemAutoSnapToggle = transform6.GetComponentInChildren<Toggle>(includeInactive: true);
+					bagItemAutoSnapToggle = row.GetComponentInChildren<Toggle>(includeInactive: true);
 				}
 			}
 			if (bagItemSnapRightStickToggle == null)
 			{
-				Transform transform7 = UISettingControllerBox.FindSettingRow(controllerBox.transform, "BagItemSnapRightStick");
-				if (transform7 != null)
+				Transform row = UISettingControllerBox.FindSettingRow(controllerBox.transform, "BagItemSnapRightStick");
+				if (row != null)
 				{
-					bagItemSnapRightStickToggle = transform7.GetComponentInChildren<Toggle>(includeInactive: true);
+					bagItemSnapRightStickToggle = row.GetComponentInChildren<Toggle>(includeInactive: true);
 				}
 			}
 		}
