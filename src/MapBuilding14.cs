@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
@@ -183,16 +182,16 @@ public class MapBuilding14 : MapBuildingBase
 	public List<Vector2> GetPointsOnArc(Vector2 center, float radius, float startAngle, float angleRange, float distanceBetweenPoints)
 	{
 		List<Vector2> list = new List<Vector2>();
-		int num = Mathf.CeilToInt(Mathf.Abs(angleRange) * ((float)Math.PI / 180f) * radius / distanceBetweenPoints);
-		if (num <= 1)
+		int pointCount = Mathf.CeilToInt(Mathf.Abs(angleRange) * Mathf.Deg2Rad * radius / distanceBetweenPoints);
+		if (pointCount <= 1)
 		{
-			num = 2;
+			pointCount = 2;
 		}
 		// Dividing by count minus one puts the last point exactly at startAngle + angleRange.
-		float num2 = angleRange / (float)(num - 1);
-		for (int i = 0; i < num; i++)
+		float stepAngle = angleRange / (pointCount - 1);
+		for (int i = 0; i < pointCount; i++)
 		{
-			float f = (startAngle + (float)i * num2) * ((float)Math.PI / 180f);
+			float f = (startAngle + i * stepAngle) * Mathf.Deg2Rad;
 			float x = center.x + radius * Mathf.Cos(f);
 			float y = center.y + radius * Mathf.Sin(f);
 			list.Add(new Vector2(x, y));

@@ -125,33 +125,33 @@ public class MapBuilding15 : MapBuildingBase
 		// One hidden point per growth interval. Example: 95 s with interval 30 gives 3, raising
 		// the thresholds to 0.65 and 0.95.
 		hiddenPoint = (int)(startTime / hiddenPointGrowthInterval);
-		float num = minThreshold + (float)hiddenPoint * hiddenPointStep;
-		float num2 = maxThreshold + (float)hiddenPoint * hiddenPointStep;
+		float lowerMult = minThreshold + hiddenPoint * hiddenPointStep;
+		float upperMult = maxThreshold + hiddenPoint * hiddenPointStep;
 		// The upper multiplier is capped at 1, but the lower one is not.
-		num2 = Mathf.Min(num2, 1f);
-		Vector2Int vector2Int = curMaxLevelReward.SwordAttackRange;
-		vector2Int = new Vector2Int((int)((float)vector2Int.x * num), (int)((float)vector2Int.y * num2));
+		upperMult = Mathf.Min(upperMult, 1f);
+		Vector2Int attackRange = curMaxLevelReward.SwordAttackRange;
+		attackRange = new Vector2Int((int)(attackRange.x * lowerMult), (int)(attackRange.y * upperMult));
 		// Keeps the lower bound at most 90% of the upper so the roll range never inverts.
-		vector2Int.x = Mathf.Min(vector2Int.x, (int)((float)vector2Int.y * 0.9f));
-		Vector2 vector = curMaxLevelReward.SwordAttackIntervalRange;
-		vector = new Vector2(vector.x * num, vector.y * num2);
-		vector.x = Mathf.Min(vector.x, vector.y * 0.9f);
-		float num3 = 0f;
+		attackRange.x = Mathf.Min(attackRange.x, (int)(attackRange.y * 0.9f));
+		Vector2 intervalRange = curMaxLevelReward.SwordAttackIntervalRange;
+		intervalRange = new Vector2(intervalRange.x * lowerMult, intervalRange.y * upperMult);
+		intervalRange.x = Mathf.Min(intervalRange.x, intervalRange.y * 0.9f);
+		float luckBonus = 0f;
 		float statsFinalValue = Singleton<PlayerManager>.Instance.CharacterStats.GetStatsFinalValue(WeaponAffixesType.Luck);
 		// The luck stat times luckProbInc is the chance of a surplus. Example: luck 20 gives a 20%
 		// chance of a 1.3 times bonus.
 		if (UnityEngine.Random.Range(0f, 1f) < statsFinalValue * luckProbInc)
 		{
-			num3 = luckStatMult;
+			luckBonus = luckStatMult;
 		}
-		vector2Int = new Vector2Int((int)((float)vector2Int.x * (1f + num3)), (int)((float)vector2Int.y * (1f + num3)));
-		vector2Int.x = Mathf.Min(vector2Int.x, vector2Int.y);
-		// Random.Range with ints excludes the upper bound, so atk is below vector2Int.y unless
+		attackRange = new Vector2Int((int)(attackRange.x * (1f + luckBonus)), (int)(attackRange.y * (1f + luckBonus)));
+		attackRange.x = Mathf.Min(attackRange.x, attackRange.y);
+		// Random.Range with ints excludes the upper bound, so atk is below attackRange.y unless
 		// both bounds are equal.
-		int atk = UnityEngine.Random.Range(vector2Int.x, vector2Int.y);
-		vector = new Vector2(vector.x * (1f + num3), vector.y * (1f + num3));
-		vector.x = Mathf.Min(vector.x, vector.y);
-		float attackInterval = UnityEngine.Random.Range(vector.x, vector.y);
+		int atk = UnityEngine.Random.Range(attackRange.x, attackRange.y);
+		intervalRange = new Vector2(intervalRange.x * (1f + luckBonus), intervalRange.y * (1f + luckBonus));
+		intervalRange.x = Mathf.Min(intervalRange.x, intervalRange.y);
+		float attackInterval = UnityEngine.Random.Range(intervalRange.x, intervalRange.y);
 		return WeaponFactory.CreateSwordHilt(atk, attackInterval);
 	}
 

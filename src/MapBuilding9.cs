@@ -83,10 +83,9 @@ public class MapBuilding9 : MapBuildingBase
 			}
 			animator.SetTrigger("attack");
 			Vector3 direction = nearestEnemy[0].enemyManager.Center.position - base.transform.position;
-			// 57.29578 converts radians to degrees; the extra 90 degrees turns the sprite, which
-			// points up, toward the target. A target straight to the right gives 0 + 90 = 90
-			// degrees.
-			float angle = Mathf.Atan2(direction.y, direction.x) * 57.29578f + 90f;
+			// The extra 90 degrees turns the sprite, which points up, toward the target. A target
+			// straight to the right gives 0 + 90 = 90 degrees.
+			float angle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg + 90f;
 			arrowBase.transform.DORotate(new Vector3(0f, 0f, angle), 0.3f);
 			GameObject gameObject = UISingleton<EffectPool>.Instance.SpawnEffect(EffectType.Arrow_Fire, 0.3f);
 			gameObject.GetComponent<BallistaArrowCollision>().buildingData = Singleton<DataSource>.Instance.buildingsDatabase.GetData(buildingId);
