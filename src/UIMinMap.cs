@@ -44,7 +44,7 @@ public class UIMinMap : UISingleton<UIMinMap>
         StartCoroutine(UpdatePos());
         // Map level is shown cycling 1..3 within each 7-level chapter: levels 1,2,3,4 display as
         // L1,L2,L3,L1, and level 8 as L1.
-        int level = ((AppData.curMapLevel - 1) % 7) % 3 + 1;
+        int level = UISelectLevel.GetModeByLevel(AppData.curMapLevel) + 1;
         txtTitle.text = string.Format("{0}-L{1}-D{2}", (AppData.curMapIndex + 1), level, AppData.curMapLevelDifficulty);
     }
 

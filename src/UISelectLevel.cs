@@ -109,7 +109,7 @@ public class UISelectLevel : UISingleton<UISelectLevel>
 
         // Mode comes from the level's position in its chapter. For example, level 5 gives
         // ((5-1)%7)%3 = 1, normal. For level 7, ((7-1)%7)%3 = 0.
-        int modeFromLevel = ((lastLevel - 1) % 7) % 3;
+        int modeFromLevel = GetModeByLevel(lastLevel);
 
         AppData.curMapIndex = GetMapIndexByLevel(lastLevel);
         currentMode = modeFromLevel;
@@ -240,7 +240,7 @@ public class UISelectLevel : UISingleton<UISelectLevel>
     private string FormatLevelUnlockTip(int levelId, int difficultyIndex)
     {
         int mapIndex = GetMapIndexByLevel(levelId);
-        int modeRank = ((levelId - 1) % 7) % 3 + 1;
+        int modeRank = GetModeByLevel(levelId) + 1;
         return string.Format("{0}-L{1}-D{2}", mapIndex + 1, modeRank, difficultyIndex);
     }
 
@@ -361,6 +361,14 @@ public class UISelectLevel : UISingleton<UISelectLevel>
         if (normalizedLevel <= 3) return 0;
         if (normalizedLevel <= 6) return 1;
         return 2;
+    }
+
+    /// <summary>
+    /// The mode (0-2) of a level, from its position in its 7-level chapter.
+    /// </summary>
+    public static int GetModeByLevel(int level)
+    {
+        return ((level - 1) % 7) % 3;
     }
 
     private int GetLevelByMapIndexAndMode(int mapIndex, int mode, int fallbackLevel)
@@ -749,7 +757,7 @@ public class UISelectLevel : UISingleton<UISelectLevel>
 
 
         int levelId = GetLevelByMapIndexAndMode(AppData.curMapIndex, mode, AppData.curMapLevel);
-        int modeRank = ((levelId - 1) % 7) % 3 + 1;
+        int modeRank = GetModeByLevel(levelId) + 1;
         int diseaseLevel = ComputeDiseaseLevelForLevel(levelId);
         mapId.text = string.Format("{0}-L{1}-D{2}", AppData.curMapIndex + 1, modeRank, diseaseLevel);
     }
