@@ -467,11 +467,10 @@ public class ForgeSmeltBagGrid : BaseBagGrid
                 weaponData.SmeltTimes = weaponData.SmeltTimes + 1;
                 // Carry-over roll: with keepEntryOnSmeltProb of 0.25, about one reforge in four
                 // keeps one random affix from the old weapon and drops all the new weapon's
-                // affixes. An old weapon with no affixes makes Range(0, 0) return 0 and the index
-                // throws.
-                if (UnityEngine.Random.Range(0f, 1f) < TalentManager.talentBonus.keepEntryOnSmeltProb)
+                // affixes. An old weapon with no affixes has none to keep, so its new ones stay.
+                var affixes = (weaponItem.BagItemBase as WeaponData).Affixes;
+                if (UnityEngine.Random.Range(0f, 1f) < TalentManager.talentBonus.keepEntryOnSmeltProb && affixes.Count > 0)
                 {
-                    var affixes = (weaponItem.BagItemBase as WeaponData).Affixes;
                     var affixToKeep = affixes[UnityEngine.Random.Range(0, affixes.Count)];
                     weaponData.Affixes.Clear();
                     weaponData.Affixes.Add(affixToKeep);

@@ -97,12 +97,20 @@ public class ForgeTests : GameTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    [Fact]
-    public void SmeltingAWeaponTurnsItIntoAHiltForSoulIngots()
+    /// <summary>An affixless weapon smelted while the keep-an-affix talent always rolls still gives its hilt.</summary>
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void SmeltingAWeaponTurnsItIntoAHiltForSoulIngots(bool affixlessWithCarryOver)
     {
         OpenForge(1);
         AppData.saveData.SoulIngot = 100;
         var weapon = WeaponFactory.CreateWeapon(WeaponFactory.CreateSwordHilt(-1), new() { 0, 5, 10, 15, 20 });
+        if (affixlessWithCarryOver)
+        {
+            weapon.Affixes.Clear();
+            TalentManager.talentBonus.keepEntryOnSmeltProb = 1;
+        }
         Click(PlayerBagGrid.Instance.AddItem(weapon));
 
         ForgeSmeltBagGrid.Instance.OnClickSmelt();
