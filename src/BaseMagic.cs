@@ -180,8 +180,8 @@ public class BaseMagic : MonoBehaviour {
             float attackNum = AttackNumAdd(magicData);
             float mulAttackFloat = MulAttackAdd(magicData);
             int mulAttack = (int)mulAttackFloat;
-            // AttackNumAdd and MulAttackAdd already return ints, so chance is always 0 and the
-            // luck roll adds one more only if luckRate(0) is above 0.
+            // The fraction of multi-attack, raised by luck, is the chance of one more; for
+            // example 1.5 gives one more and a 50% chance of a second.
             float chance = mulAttackFloat - mulAttack;
             attackNum += mulAttack;
             // Re-rolled on every read; read this property once per cast.
@@ -726,7 +726,7 @@ public class BaseMagic : MonoBehaviour {
         // Fractional counts are cut off here.
         return (int)attackNum;
     }
-    public static int MulAttackAdd(MagicData magicData)
+    public static float MulAttackAdd(MagicData magicData)
     {
         float mulAttack = 0;
         if(magicData != null)
@@ -742,8 +742,7 @@ public class BaseMagic : MonoBehaviour {
         {
             mulAttack = GetUpgradeAdd(magicData, mulAttack, statType);
         }
-        // The int cast drops the fraction, so AttackCountAdd always gets a whole number.
-        return (int)mulAttack;
+        return mulAttack;
     }
 
     #endregion

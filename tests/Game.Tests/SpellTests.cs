@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -27,6 +28,20 @@ public class SpellTests : GameTest
         Assert.Null(hero.Character.playerWeaponAttackBase);
         Assert.True(CombatScene.Until(() => enemy.EnemyStats.Hp < enemy.EnemyStats.MaxHP, 2f));
         Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void AHalfMultiAttackUpgradeGivesTheSpellAnExtraProjectileAboutHalfTheTime()
+    {
+        UISingleton<MagicManger>.Instance.AddMagic(48);
+        var multiAttack = Singleton<DataSource>.Instance.upgradeChoicesDatabase.GetData(53);
+        ScenePlayerData.upgradeChoiceDatas.Add(new UpgradeChoiceDataInfo { upgradeChoiceData = multiAttack, finalQuality = QualityType.Purple });
+        BaseMagic magic = UISingleton<MagicManger>.Instance.magics[0];
+
+        var counts = Enumerable.Range(0, 100).Select(_ => magic.AttackCountAdd).ToList();
+
+        Assert.Contains(1, counts);
+        Assert.Contains(2, counts);
     }
 
     [Fact]
