@@ -120,6 +120,8 @@ public class ForgeChainSegments : MonoBehaviour
     }
     public void Retract(float duration = 0)
     {
+        // Stops a launch still under way, so it does not carry the head back out.
+        chainHead.DOKill();
         if (duration == 0)
         {
             chainHead.transform.position = chainStart.position;

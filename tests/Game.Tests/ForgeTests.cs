@@ -52,6 +52,8 @@ public class ForgeTests : GameTest
         Assert.Equal(1, AppData.saveData.forgeTotalTimes);
         Assert.Contains(AppData.saveData.BagItems, s => s.itemType == BagItemType.Weapon && s.pos != new Vector2Int(3, 2));
         Assert.True(WeaponForgeStats.Instance.gameObject.activeSelf);
+        Seconds(3f);
+        Assert.All(UISingleton<UIForge>.Instance.forgeChainSegments, c => Assert.Equal(c.chainStart.position, c.chainHead.position));
     }
 
     [Fact]
