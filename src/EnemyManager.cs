@@ -253,13 +253,14 @@ public class EnemyManager : MonoBehaviour
     {
         // Reading sprite.material gives this renderer its own material instance. Assigning the
         // saved shared material afterwards puts the renderer back on the common material once the
-        // flash ends.
+        // flash ends, and the instance is destroyed.
         Material sharedMat = sprite.sharedMaterial;
         Material mat = sprite.material;
         mat.SetFloat("_Flash", 1f);
         yield return new WaitForSeconds(duration);
         mat.SetFloat("_Flash", 0f);
         sprite.sharedMaterial = sharedMat;
+        Destroy(mat);
         isDamaging = false;
     }
     void DropItem(bool isCrit, GameObject attacker)
