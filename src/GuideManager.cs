@@ -126,7 +126,6 @@ public class GuideManager : UISingleton<GuideManager>
 
    private IEnumerator DelayExecuteBlock(int index, float time)
    {
-      time = guideLevelTime;
       yield return new WaitForSeconds(time);
       
       ExecuteBlock(index);
