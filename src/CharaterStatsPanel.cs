@@ -138,6 +138,8 @@ public class CharaterStatsPanel : UISingleton<CharaterStatsPanel>
 
         // 获取RectTransform
         RectTransform rectTransform = GetComponent<RectTransform>();
+        // A slide still under way, such as an animated hide that would deactivate the panel, stops here.
+        rectTransform.DOKill();
 
         // SetUpdate(true) makes the tween run on unscaled time, so it still moves while the game
         // is paused with timeScale 0.
